@@ -1,0 +1,23 @@
+using Newtonsoft.Json;
+
+namespace Veldalin.Api.Models
+{
+	/// <summary>
+	/// Id and name pair for a project template.
+	/// </summary>
+	[
+		JsonObject(MemberSerialization.OptIn),
+	]
+	public class ProjectTemplate
+	{
+		[
+			JsonProperty("id"),
+		]
+		public long? Id { get; set; }
+
+		[
+			JsonProperty("name"),
+		]
+		public string Name { get; set; }
+	}
+}

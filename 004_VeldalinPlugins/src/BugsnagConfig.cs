@@ -1,0 +1,35 @@
+using Newtonsoft.Json;
+using Serilog.Events;
+
+namespace Veldalin.Plugins
+{
+  /// <summary>
+  /// Defaults apply to any key the environment JSON leaves out.
+  /// </summary>
+  internal class BugsnagConfig
+  {
+    [JsonProperty("apiKey")]
+    public string ApiKey { get; set; } = "YOUR_BUGSNAG_API_KEY";
+
+    [JsonProperty("autoCaptureSessions")]
+    public bool AutoCaptureSessions { get; set; } = true;
+
+    [JsonProperty("autoNotify")]
+    public bool AutoNotify { get; set; } = true;
+
+    /// <summary>
+    /// Events below this Serilog level are kept from error reporting.
+    /// </summary>
+    [JsonProperty("minimumLogLevel")]
+    public LogEventLevel MinimumLogLevel { get; set; } = LogEventLevel.Warning;
+
+    [JsonProperty("notifyReleaseStages")]
+    public string[] NotifyReleaseStages { get; set; } = { "staging", "production" };
+
+    [JsonProperty("projectNamespaces")]
+    public string[] ProjectNamespaces { get; set; } = { "Veldalin.Plugins" };
+
+    [JsonProperty("releaseStage")]
+    public string ReleaseStage { get; set; } = "development";
+  }
+}

@@ -1,0 +1,7 @@
+namespace Veldalin.Plugins
+{
+    /// <summary>
+    /// Empty marker record signalling that the availability of model updates changed.
+    /// </summary>
+    public sealed record ModelUpdatesAvailableChangedMessage;
+}

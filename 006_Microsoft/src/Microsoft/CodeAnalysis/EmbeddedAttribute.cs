@@ -1,0 +1,6 @@
+namespace Microsoft.CodeAnalysis
+{
+    using System;
+
+    internal sealed class EmbeddedAttribute : Attribute { }
+}
