@@ -1,6 +1,9 @@
+using System;
 using System.Net;
+using System.Net.Http.Headers;
+using Veldalin.Api.Models;
 
-namespace Veldalin.Api
+namespace Veldalin.Api.Wrappers
 {
     /// <summary>
     /// Status, success flag and raw body of an HTTP reply.
@@ -10,6 +13,19 @@ namespace Veldalin.Api
         HttpStatusCode HttpStatusCode { get; }
         bool IsSuccessStatusCode { get; }
         string HttpResponseBody { get; }
+
+        ResponseStatus Status { get; }
+        HttpStatusCode StatusCode { get; }
+        bool IsSuccessful { get; }
+        string ContentString { get; }
+        Error Error { get; set; }
+        HttpResponseHeaders Headers { get; }
+        VeldalinRequestSnapshot RequestSnapshot { get; }
+        int RateLimitCount { get; }
+        int RateLimitRemaining { get; }
+        DateTimeOffset RateLimitResetTime { get; }
+        int PageSize { get; }
+        int TotalRecords { get; }
     }
 
     /// <summary>
@@ -18,5 +34,7 @@ namespace Veldalin.Api
     public interface IVeldalinResponse<T> : IVeldalinResponse
     {
         T Object { get; }
+
+        T ResponseObject { get; set; }
     }
 }

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Veldalin.Api.Managers;
 using Veldalin.Api.Models;
 using Veldalin.Api.Models.Segments;
+using Segment = Veldalin.Api.Models.Segments.Segment;
 using Veldalin.Api.Wrappers;
 
 namespace Veldalin.Api

@@ -9,6 +9,7 @@ using Veldalin.Api.Config;
 using Veldalin.Api.Converters;
 using Veldalin.Api.Models;
 using Veldalin.Api.Models.Erp;
+using CostCode = Veldalin.Api.Models.Erp.CostCode;
 using Veldalin.Api.Services;
 using Veldalin.Api.Wrappers;
 using Veldalin.Api.Extensions;

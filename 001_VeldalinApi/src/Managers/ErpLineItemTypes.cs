@@ -12,6 +12,7 @@ namespace Veldalin.Api.Managers
     using Veldalin.Api.Extensions;
     using Veldalin.Api.Models;
     using Veldalin.Api.Models.Erp;
+    using LineItemType = Veldalin.Api.Models.Erp.LineItemType;
     using Veldalin.Api.Services;
     using Veldalin.Api.Wrappers;
 

@@ -1,4 +1,5 @@
 using Veldalin.Api.Models.Erp;
+using CostCode = Veldalin.Api.Models.Erp.CostCode;
 using Veldalin.Api.Wrappers;
 using System.Collections.Generic;
 using System.Threading;

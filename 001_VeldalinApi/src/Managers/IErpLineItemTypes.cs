@@ -1,4 +1,5 @@
 using Veldalin.Api.Models.Erp;
+using LineItemType = Veldalin.Api.Models.Erp.LineItemType;
 using Veldalin.Api.Wrappers;
 using System.Collections.Generic;
 using System.Threading;
