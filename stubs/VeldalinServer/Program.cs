@@ -389,7 +389,7 @@ sealed class Stub(long expiresIn)
     JsonObject Add(string coll, Dictionary<string, string> q, JsonObject o)
     {
         Scoped(o, q);
-        if (Long(o["id"]) is long given) _nextId = Math.Max(_nextId, given);
+        if (Long(o["id"]) is long given and > 0) _nextId = Math.Max(_nextId, given);
         else o["id"] = ++_nextId;
         List(coll).Add(o);
         return o;

@@ -1,0 +1,55 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+
+namespace Veldalin.Tests;
+
+/// <summary>
+/// Starts the API stand-in (stubs/VeldalinServer, built through the test project's reference) on a free port of
+/// 127.0.0.1 and stops it when disposed.
+/// </summary>
+public sealed class VeldalinServerProcess : IDisposable
+{
+    private readonly Process _process;
+
+    public VeldalinServerProcess()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Uri = new Uri($"http://127.0.0.1:{port}/");
+
+        var root = AppDomain.CurrentDomain.BaseDirectory;
+        while (!File.Exists(Path.Combine(root, "Veldalin.sln")))
+        {
+            root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+        }
+
+        var bin = Path.Combine(root, "stubs", "VeldalinServer", "bin");
+        // The newest build, as bin may also hold a stale one of another configuration.
+        var dll = Directory.GetFiles(bin, "VeldalinServer.dll", SearchOption.AllDirectories).OrderByDescending(File.GetLastWriteTimeUtc).First();
+        _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {Uri.AbsoluteUri.TrimEnd('/')}")
+        {
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+        });
+        string line;
+        while ((line = _process.StandardOutput.ReadLine()) != null && !line.Contains("Now listening on"))
+        {
+        }
+        _process.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
+    }
+
+    public Uri Uri { get; }
+
+    public void Dispose()
+    {
+        _process.Kill();
+        _process.WaitForExit();
+        _process.Dispose();
+    }
+}
