@@ -13,7 +13,6 @@ using Veldalin.Api.RequestHandlers;
 using Veldalin.Api.Services;
 using Veldalin.Api.Storage;
 using Veldalin.Api.Wrappers;
-using Veldalin.Extensions;
 using Serilog.Events;
 
 namespace Veldalin.Plugins;
@@ -51,6 +50,8 @@ internal sealed partial class ApiManager: ObservableObject, IDisposable, IRecipi
 
         // Initialize components
         var apiConfig = new Veldalin.Api.Config.VeldalinConfig(config.ClientId, config.ClientSecret, new Uri(config.AuthCallbackUrl));
+        if (!string.IsNullOrEmpty(config.ApiUri)) apiConfig.VeldalinApiUri = new Uri(config.ApiUri);
+        if (!string.IsNullOrEmpty(config.AuthUri)) apiConfig.VeldalinAuthUri = new Uri(config.AuthUri);
         var converter = new VeldalinJsonConverter();
         var veldalinService = new VeldalinService(new VeldalinRequestHandler(new HttpRequestExceptionHandler()));
 
@@ -267,7 +268,7 @@ internal sealed partial class ApiManager: ObservableObject, IDisposable, IRecipi
 
     public async void Receive(FeatureFlagChangedMessage message)
     {
-        if (message.Flag == FeatureFlags.AutoRefreshToken)
+        if (message.Flag == FeatureFlag.AutoRefreshToken)
         {
             // The flag is stored before starting, because StartRefreshTimer reads _useTimer to
             // decide whether to arm.

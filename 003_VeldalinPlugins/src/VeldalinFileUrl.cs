@@ -88,7 +88,7 @@ internal class VeldalinFileUrl
     {
         // Empty segments are dropped, so doubled or trailing slashes do not change the index
         // positions.
-        string[] segments = uri.AbsolutePath.Split('/', StringSplitOptions.RemoveEmptyEntries);
+        string[] segments = uri.AbsolutePath.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 
         Guard.IsGreaterThan(segments.Length, 0);
 

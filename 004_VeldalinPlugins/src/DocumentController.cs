@@ -12,6 +12,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Model = Autodesk.Navisworks.Api.Model;
+using File = System.IO.File;
 
 namespace Veldalin.Plugins;
 

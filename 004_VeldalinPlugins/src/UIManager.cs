@@ -428,8 +428,8 @@ namespace Veldalin.Plugins
             // sit in front of any panels already on a reused tab.
             var panel = tab.InsertPanel(0, Strings.RibbonPanelDocuments);
 
-            var openButton = panel.AddButton<OpenButtonVM>(Strings.RibbonButtonOpen, VectorIcons.GetIcon("Icon.Open"), Orientation.Vertical, RibbonItemSize.Large, new RibbonToolTip { Content = Strings.RibbonButtonOpenToolTip, Title = Strings.RibbonButtonOpen });
-            var appendButton = panel.AddButton<AppendButtonVM>(Strings.RibbonButtonAppend, VectorIcons.GetIcon("Icon.Append"), Orientation.Vertical, RibbonItemSize.Large, new RibbonToolTip { Content = Strings.RibbonButtonAppendToolTip, Title = Strings.RibbonButtonAppend });
+            panel.AddButton<OpenButtonVM>(Strings.RibbonButtonOpen, VectorIcons.GetIcon("Icon.Open"), Orientation.Vertical, RibbonItemSize.Large, new RibbonToolTip { Content = Strings.RibbonButtonOpenToolTip, Title = Strings.RibbonButtonOpen });
+            panel.AddButton<AppendButtonVM>(Strings.RibbonButtonAppend, VectorIcons.GetIcon("Icon.Append"), Orientation.Vertical, RibbonItemSize.Large, new RibbonToolTip { Content = Strings.RibbonButtonAppendToolTip, Title = Strings.RibbonButtonAppend });
 
             var saveIcon = VectorIcons.GetIcon("Icon.Save");
 
@@ -441,13 +441,13 @@ namespace Veldalin.Plugins
             // Save As reuses the Save tooltip text and differs only in its title.
             saveButton.AddButton<SaveAsButtonVM>(Strings.RibbonButtonSaveAs, saveIcon, Orientation.Horizontal, RibbonItemSize.Standard, new RibbonToolTip { Content = Strings.RibbonButtonSaveToolTip, Title = Strings.RibbonButtonSaveAs });
 
-            var fileInfoButton = panel.AddToggleButton<FileInfoButtonVM>(Strings.RibbonButtonFileInfo, VectorIcons.GetIcon("Icon.FileInfo"), Orientation.Vertical, RibbonItemSize.Large);
+            panel.AddToggleButton<FileInfoButtonVM>(Strings.RibbonButtonFileInfo, VectorIcons.GetIcon("Icon.FileInfo"), Orientation.Vertical, RibbonItemSize.Large);
 
-            var exportButton = panel.AddButton<ExportButtonVM>(Strings.RibbonButtonExport, VectorIcons.GetIcon("Icon.Export"), Orientation.Vertical, RibbonItemSize.Large, new RibbonToolTip { Content = Strings.RibbonButtonExportToolTip, Title = Strings.RibbonButtonExport });
+            panel.AddButton<ExportButtonVM>(Strings.RibbonButtonExport, VectorIcons.GetIcon("Icon.Export"), Orientation.Vertical, RibbonItemSize.Large, new RibbonToolTip { Content = Strings.RibbonButtonExportToolTip, Title = Strings.RibbonButtonExport });
 
             var issuesPanel = tab.InsertPanel(1, Strings.RibbonPanelIssues);
 
-            var issuesButton = issuesPanel.AddToggleButton<IssuesButtonVM>(Strings.RibbonButtonIssues, VectorIcons.GetIcon("Icon.Issues"), Orientation.Vertical, RibbonItemSize.Large);
+            issuesPanel.AddToggleButton<IssuesButtonVM>(Strings.RibbonButtonIssues, VectorIcons.GetIcon("Icon.Issues"), Orientation.Vertical, RibbonItemSize.Large);
 
             // The host's own Append split button may be missing. That stops only this last step;
             // the tab and panels above are already built.

@@ -16,6 +16,14 @@ namespace Veldalin.Plugins
     [JsonProperty("clientSecret")]
     public string ClientSecret { get; set; } = "YOUR_CLIENT_SECRET";
 
+    /// <summary>The cloud API's address; empty keeps the SDK's production default.</summary>
+    [JsonProperty("apiUri")]
+    public string ApiUri { get; set; }
+
+    /// <summary>The sign-in service's address; empty keeps the SDK's production default.</summary>
+    [JsonProperty("authUri")]
+    public string AuthUri { get; set; }
+
     [JsonProperty("uiServiceUrl")]
     public string UIServiceUrl { get; set; } = "http://localdev:5001"; 
   }

@@ -3,9 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Web.WebView2.Core;
-using Veldalin.Plugins.Framework;
-using Veldalin.Plugins.Messaging;
-using VeldalinWebView = Veldalin.Controls.VeldalinWebView;
+using VeldalinWebView = Veldalin.Plugins.VeldalinWebView;
 
 namespace Veldalin.Plugins
 {

@@ -48,7 +48,7 @@ public abstract class BaseHostObject
     public void Unsubscribe(string eventName, object callback)
     {
         // Unknown pairs are ignored.
-        if (_handlers.Remove((eventName, callback), out var handler))
+        if (_handlers.TryGetValue((eventName, callback), out var handler) && _handlers.Remove((eventName, callback)))
         {
             _internalEvent -= handler;
         }

@@ -166,6 +166,7 @@ internal class CameraController
                     // Asks Revit to switch to the issues view before the camera is changed.
                     uiApp.ActiveUIDocument.RequestViewChange(view3d);
                     view3d.SetBcfCamera(uiApp.ActiveUIDocument, bcfCamera);
+                    RaiseCameraUpdated();
                 }
             }
             catch (Exception e)
@@ -186,6 +187,7 @@ internal class CameraController
                 {
                     uiApp.ActiveUIDocument.RequestViewChange(view3d);
                     view3d.SetViewOrigin(new XYZ(x, y, z));
+                    RaiseCameraUpdated();
                 }
             }
             catch (Exception e)
@@ -211,6 +213,7 @@ internal class CameraController
                 {
                     uiApp.ActiveUIDocument.RequestViewChange(view3d);
                     view3d.SetViewDirection(new XYZ(x, y, z));
+                    RaiseCameraUpdated();
                 }
             }
             catch (Exception e)

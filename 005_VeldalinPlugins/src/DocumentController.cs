@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI;
 using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Messaging;
 using Veldalin.Api.Exceptions;
 using Veldalin.Plugins.Resources;
 using Veldalin.Plugins.Revit;

@@ -27,6 +27,11 @@ namespace Veldalin.Plugins
             BuiltInCategory.OST_Windows
         };
 
+        public ElementsController()
+        {
+            PluginHost.ApplicationChanged += HandleApplicationChanged;
+        }
+
         public async Task<IEnumerable<BimElement>?> GetCeilings() =>
             await RevitTask.RunAsync(app =>
             {

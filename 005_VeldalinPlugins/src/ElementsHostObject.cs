@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
-using Veldalin.Plugins.Messages;
 using System.Runtime.InteropServices;
 
 namespace Veldalin.Plugins;

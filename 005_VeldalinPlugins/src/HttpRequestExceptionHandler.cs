@@ -19,7 +19,11 @@ namespace Veldalin.Plugins
   {
     public HttpRequestExceptionHandler()
     {
+#if NETFRAMEWORK
+      AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
+#else
       AutomaticDecompression = DecompressionMethods.All;
+#endif
     }
 
     protected override async Task<HttpResponseMessage> SendAsync(
@@ -35,7 +39,7 @@ namespace Veldalin.Plugins
       {
         // Only failures that carry an HTTP response become a message. Timeouts and connection
         // errors are still thrown.
-        if (ex.InnerException is WebException webEx
+        if (ex.InnerException is System.Net.WebException webEx
             && webEx.Response is HttpWebResponse webResponse)
         {
           return CreateResponseMessage(webResponse, request);

@@ -177,7 +177,7 @@ static class UIManager
                     "buttonLinkFromVeldalin",
                     Resources.Strings.RibbonButtonFromVeldalin,
                     Resources.VectorIcons.GetIcon("Icon.Append"),
-                    isEnabled: PluginHost.FeatureFlags.IsRevitLinkEnabled
+                    isVisible: PluginHost.FeatureFlags.IsRevitLinkEnabled
                 );
         }
     }
@@ -190,7 +190,7 @@ static class UIManager
             "buttonLink",
             Strings.RibbonButtonLink,
             Resources.VectorIcons.GetIcon("Icon.Append"),
-            isEnabled: PluginHost.FeatureFlags.IsRevitLinkEnabled
+            isVisible: PluginHost.FeatureFlags.IsRevitLinkEnabled
         );
 
         _ = panel.AddButton<ExportButtonVM>(
@@ -214,14 +214,14 @@ static class UIManager
             Resources.VectorIcons.GetIcon("Icon.Grids"),
             toolTip: Strings.RibbonButtonGridsTooltip,
             helpUrl: Strings.RibbonButtonGridsHelpUrl,
-            isEnabled: PluginHost.FeatureFlags.IsExportGridsEnabled
+            isVisible: PluginHost.FeatureFlags.IsExportGridsEnabled
         );
 
         _ = panel.AddButton<LocationsButtonVM>(
             "buttonLocations",
             Strings.RibbonButtonLocations,
             Resources.VectorIcons.GetIcon("Icon.Locations"),
-            isEnabled: PluginHost.FeatureFlags.IsExportLocationsEnabled
+            isVisible: PluginHost.FeatureFlags.IsExportLocationsEnabled
         );
 
         panel.UpdateVisibility();
@@ -236,7 +236,7 @@ static class UIManager
             Strings.RibbonButtonInsights,
             Resources.VectorIcons.GetIcon("Icon.Insights"),
             toolTip: Strings.RibbonButtonInsightsToolTip,
-            isEnabled: PluginHost.FeatureFlags.IsVeldalinInsightsEnabled
+            isVisible: PluginHost.FeatureFlags.IsVeldalinInsightsEnabled
         );
 
         panel.UpdateVisibility();
@@ -250,7 +250,7 @@ static class UIManager
             "buttonIssues",
             Strings.RibbonButtonIssues,
             Resources.VectorIcons.GetIcon("Icon.Issues"),
-            isEnabled: PluginHost.FeatureFlags.IsCoordinationIssuesEnabled
+            isVisible: PluginHost.FeatureFlags.IsCoordinationIssuesEnabled
         );
 
         panel.UpdateVisibility();

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
 using Autodesk.Navisworks.Api;
+using Application = Autodesk.Navisworks.Api.Application;
 
 namespace Veldalin.Plugins.Navisworks
 {

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
 using Autodesk.Navisworks.Api;
+using Application = Autodesk.Navisworks.Api.Application;
 using Veldalin.Plugins.Navisworks.ClashManager.Settings;
 
 namespace Veldalin.Plugins.Navisworks

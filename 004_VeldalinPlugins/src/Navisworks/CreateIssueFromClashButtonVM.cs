@@ -22,6 +22,7 @@ using Veldalin.Plugins.Navisworks.ClashManager.ClashManager.IssueOptions;
 
 using Veldalin.Plugins.Navisworks.ClashManager.Connections;
 using Veldalin.Plugins.Navisworks.ClashManager.Connections.Veldalin;
+using Assignee = Veldalin.Plugins.Navisworks.ClashManager.ClashManager.Assignee;
 
 namespace Veldalin.Plugins.Navisworks
 {

@@ -275,7 +275,7 @@ internal static class ViewExtensions
         // calculations as per the actual BCF viewpoint definition:
         // https://github.com/buildingSMART/BCF-XML/blob/master/Documentation/ImplementersGuide_v2.1.md#viewpoint
         // UIView.ZoomCorners doesn't match exactly the BIM360/FieldUser representation, must adjust specially for BCF export
-        using var orient3D = UnitConverter.ConvertBasePoint(view.Document, viewPoint, view.UpDirection, view.ViewDirection);
+        using var orient3D = UnitConverter.ConvertBasePoint(view.Document, viewPoint, view.UpDirection, view.ViewDirection, false);
 
         XYZ dif = corner0.Subtract(corner1);
         // Half the corner-to-corner distance is scaled by the sine of the angle between the
@@ -306,7 +306,7 @@ internal static class ViewExtensions
         // calculations as per the actual BCF viewpoint definition:
         // https://github.com/buildingSMART/BCF-XML/blob/master/Documentation/ImplementersGuide_v2.1.md#viewpoint
         // UIView.ZoomCorners doesn't match exactly the BIM360/FieldUser representation, must adjust specially for BCF export
-        using var orient3D = UnitConverter.ConvertBasePoint(view.Document, view.Origin, view.UpDirection, view.ViewDirection);
+        using var orient3D = UnitConverter.ConvertBasePoint(view.Document, view.Origin, view.UpDirection, view.ViewDirection, false);
 
         return new BcfPerspectiveCamera
         {

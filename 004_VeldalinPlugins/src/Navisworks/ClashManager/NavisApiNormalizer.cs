@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace Veldalin.Plugins.Navisworks.ClashManager
 {
-    public class NavisApiNormalizer
+    public static class NavisApiNormalizer
     {
         public static Bitmap GenerateImageWithOverlay()
         {
@@ -47,7 +47,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager
             return new LcOpRedlineArrow(start, end);
         }
 
-        internal static void SetClashTestStatus(DocumentClashTests tests, IClashResult clash, ClashResultStatus status)
+        internal static void SetClashTestStatus(this DocumentClashTests tests, IClashResult clash, ClashResultStatus status)
         {
             // Single results and groups take different overloads; any other result type is
             // ignored, and the current assignee is kept in both cases.

@@ -295,7 +295,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Area
                 {
                     // The first world point is projected back to the screen, so the snap distance
                     // is in pixels and holds after panning or zooming.
-                    ProjectionResult projectionResult = view.ProjectPoint(AreaRendererPlugin.world3DPointList[0], requireOnPlane: false, projectToPickPlane: false);
+                    ProjectionResult projectionResult = view.ProjectPoint(AreaRendererPlugin.world3DPointList[0], false, false);
 
                     if (RevPt.DistanceTo(new Point2D(projectionResult.X, projectionResult.Y)) <= AreaRendererPlugin.threshold)
                     {

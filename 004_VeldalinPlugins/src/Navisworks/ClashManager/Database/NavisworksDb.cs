@@ -2,7 +2,7 @@ using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.Api.Data;
 using Newtonsoft.Json;
 using Veldalin.Plugins.Navisworks.ClashManager.Area;
-using Veldalin.Plugins.Navisworks.ClashManager.Distill.DistillSettings;
+using static Veldalin.Plugins.Navisworks.ClashManager.Distill.DistillSettings;
 using Veldalin.Plugins.Navisworks.ClashManager.Settings;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Veldalin.Plugins.Navisworks.ClashManager.Extensions;
 using static Veldalin.Plugins.Navisworks.ClashManager.Distill.DistillSettings;
 
 namespace Veldalin.Plugins.Navisworks.ClashManager.Distill

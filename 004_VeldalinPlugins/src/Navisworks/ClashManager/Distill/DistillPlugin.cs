@@ -29,7 +29,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Distill
 
         public int Execute(params string[] parameters)
         {
-            ClashManagerUtils.DeselectAnySelectedClashes();
+            ClashDetective.DeselectAnySelectedClashes();
 
             // Progress starts before the dialog is built because building it analyses the clash
             // tests; the finally ends it even when construction throws.

@@ -4,8 +4,7 @@ using Autodesk.Navisworks.Api.Interop;
 using Veldalin.Plugins.Navisworks.ClashManager.Area;
 using Veldalin.Plugins.Navisworks.ClashManager.AutoPropagate;
 using Veldalin.Plugins.Navisworks.ClashManager.Distill;
-using Veldalin.Plugins.Navisworks.ClashManager.Distill.DistillSettings;
-using Veldalin.Plugins.Navisworks.ClashManager.Generic.Utils;
+using static Veldalin.Plugins.Navisworks.ClashManager.Distill.DistillSettings;
 using Veldalin.Plugins.Navisworks.ClashManager.HeatMap.Logging;
 using Veldalin.Plugins.Navisworks.ClashManager.Settings;
 using System;
@@ -131,7 +130,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.HeatMap
                     var distiller = new Distiller("all clash tests", settings);
                     // HotSpot tests are excluded from the input, so previously published results
                     // are not counted twice.
-                    var distillate = distiller.ClassifyTests(GetNonHotSpotClashTests(ClashTestNamesToExclude()));
+                    var distillate = distiller.ClassifyTests(GetNonHotSpotClashTests(ClashTestNamesToExclude()), true);
                     clashProgress.Update(.30);
                     var resultLookup = new Dictionary<SelectionSet, ModelItemCollection>();
                     distillate = distiller.Distill(distillate, out var _, ref resultLookup);
@@ -326,7 +325,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.HeatMap
                 }
 
                 _heatEllipses = _heatEllipses.OrderByDescending(x => x.Hotness).ToList();
-                PluginRecord autopropPlugin = PluginHost.GetPluginRecord("Veldalin.Plugins.Navisworks.AutoPropagateClashChanges", "PRCR");
+                var autopropPlugin = PluginHost.GetPluginRecord("Veldalin.Plugins.Navisworks.AutoPropagateClashChanges", "PRCR");
                 var autoPropClashes = (PropagateClashChanges)autopropPlugin;
                 // Automatic propagation is paused while tests are replaced, so the bulk edits are
                 // not propagated as user changes. If the transaction throws, StartMonitor is not

@@ -3,7 +3,6 @@ using Autodesk.Navisworks.Api.Plugins;
 using Veldalin.Plugins.Navisworks.ClashManager.Orient;
 using System;
 using static System.Math;
-using Point = Autodesk.Navisworks.Api.Point;
 
 namespace Veldalin.Plugins.Navisworks.ClashManager.Isolate
 {

@@ -19,6 +19,17 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Isolate
     [Plugin("Veldalin.Plugins.Navisworks.Isolate.AddIn", "PRCR")]
     public class IsolateRenderer : RenderPlugin
     {
+        /// <summary>The section box face of each drag handle, in the handle index order below.</summary>
+        public enum Side
+        {
+            Top,
+            Bottom,
+            Left,
+            Right,
+            Back,
+            Front,
+        }
+
         public static bool isShowing = false;
         /// <summary>
         /// All per-handle arrays share one index order: 0/1 = "+Z/−Z" (Y max/min in model space),

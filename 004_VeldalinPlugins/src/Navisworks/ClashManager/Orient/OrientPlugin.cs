@@ -60,7 +60,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Orient
             {
                 if (IsShowing)
                 {
-                    ClashManagerUtils.TrySelectClash(selectedClash);
+                    ClashDetective.TrySelectClash(selectedClash as Autodesk.Navisworks.Api.Clash.IClashResult);
                     OrientFunctions.RevertToViewpoint();
                     // Grid state is read after showing, so the value restored is the one current
                     // at that moment.
@@ -71,7 +71,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Orient
                 {
                     // Clashes are deselected before showing so the highlighter does not move the
                     // view.
-                    selectedClash = ClashManagerUtils.DeselectAnySelectedClashes();
+                    selectedClash = ClashDetective.DeselectAnySelectedClashes();
                     OrientFunctions.ShowSelectedModelItemInPlan();
                     OrientFunctions.GridState = Application.Options.Grids.Enabled;
                     IsShowing = true;

@@ -1,6 +1,5 @@
 using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.Api.Plugins;
-using Veldalin.Plugins.Navisworks.ClashManager.Utilities;
 using System;
 using System.Drawing;
 using System.Linq;

@@ -130,7 +130,7 @@ public class SettingsModel
             }
 
             var settings = settingsInfo;
-            settingsDb.ReplaceAll(settings);
+            settingsDb.ReplaceAll(new[] { settings });
             settingsList = settingsDb.ReadAll(false);
         }
 

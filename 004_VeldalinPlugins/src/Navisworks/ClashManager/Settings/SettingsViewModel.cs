@@ -12,7 +12,6 @@ using Veldalin.Plugins.Navisworks.ClashManager.Area;
 using Veldalin.Plugins.Navisworks.ClashManager.HeatMap;
 using Autodesk.Navisworks.Api.Clash;
 using System;
-using Veldalin.Plugins.Navisworks.ClashManager.ClashPath;
 using Veldalin.Plugins.Navisworks.ClashManager.Distill;
 using MessageBox = System.Windows.Forms.MessageBox;
 using MessageBoxButtons = System.Windows.Forms.MessageBoxButtons;

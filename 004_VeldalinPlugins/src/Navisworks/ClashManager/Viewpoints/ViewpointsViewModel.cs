@@ -6,6 +6,7 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Drawing;
+using Graphics = System.Drawing.Graphics;
 using System.Windows.Forms;
 using System.Windows.Input;
 using Autodesk.Navisworks.Api;

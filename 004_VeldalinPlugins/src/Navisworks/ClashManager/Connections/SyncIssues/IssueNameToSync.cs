@@ -83,10 +83,10 @@ internal class IssueNameToSync : SyncBase
 
     internal override async Task ExecuteSync(VeldalinUtils veldalinUtils, DocumentClash clashDoc, LinkedClashDb linkedClashDb)
     {
-        if (PendingChange.ChangeType == SyncBase.TypeOfChange.None)
+        if (PendingChange.ChangeType == TypeOfChange.None)
             return;
 
-        if (PendingChange.ChangeType == SyncBase.TypeOfChange.Navisworks)
+        if (PendingChange.ChangeType == TypeOfChange.Navisworks)
         {
             try
             {
@@ -103,7 +103,7 @@ internal class IssueNameToSync : SyncBase
                 PluginHost.Log.Error(ex, "Failed to change clash name");
             }
         }
-        else if (PendingChange.ChangeType == SyncBase.TypeOfChange.Veldalin)
+        else if (PendingChange.ChangeType == TypeOfChange.Veldalin)
         {
             var response = new Veldalin.VeldalinCoordinationIssueTitleUpdate()
             {

@@ -19,10 +19,10 @@ internal class IssueStatusToSync : SyncBase
 
     internal override async Task ExecuteSync(VeldalinUtils veldalinUtils, DocumentClash clashDoc, LinkedClashDb linkedClashDb)
     {
-        if (PendingChange.ChangeType == SyncBase.TypeOfChange.None)
+        if (PendingChange.ChangeType == TypeOfChange.None)
             return;
 
-        if (PendingChange.ChangeType == SyncBase.TypeOfChange.Navisworks)
+        if (PendingChange.ChangeType == TypeOfChange.Navisworks)
         {
             try
             {
@@ -41,7 +41,7 @@ internal class IssueStatusToSync : SyncBase
                 PluginHost.Log.Error(ex, "Failed to set Clash status");
             }
         }
-        else if (PendingChange.ChangeType == SyncBase.TypeOfChange.Veldalin)
+        else if (PendingChange.ChangeType == TypeOfChange.Veldalin)
         {
             var response = new Veldalin.VeldalinCoordinationIssueStatusUpdate()
             {

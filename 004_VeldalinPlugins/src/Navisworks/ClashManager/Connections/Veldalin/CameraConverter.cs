@@ -188,16 +188,16 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Connections.Veldalin
                             // converted.
                             if (unit != Application.ActiveDocument.Units)
                             {
-                                navisCamera.Position[0] = UnitConverter.UnitConvert(navisCamera.Position[0],
+                                navisCamera.Position[0] = UnitConverter.Convert(navisCamera.Position[0],
                                     Application.ActiveDocument.Units, unit);
-                                navisCamera.Position[1] = UnitConverter.UnitConvert(navisCamera.Position[1],
+                                navisCamera.Position[1] = UnitConverter.Convert(navisCamera.Position[1],
                                     Application.ActiveDocument.Units, unit);
-                                navisCamera.Position[2] = UnitConverter.UnitConvert(navisCamera.Position[2],
+                                navisCamera.Position[2] = UnitConverter.Convert(navisCamera.Position[2],
                                     Application.ActiveDocument.Units, unit);
 
-                                navisCamera.TargetDistance = UnitConverter.UnitConvert(navisCamera.TargetDistance,
+                                navisCamera.TargetDistance = UnitConverter.Convert(navisCamera.TargetDistance,
                                     Application.ActiveDocument.Units, unit);
-                                navisCamera.VerticalExtent = UnitConverter.UnitConvert(navisCamera.VerticalExtent,
+                                navisCamera.VerticalExtent = UnitConverter.Convert(navisCamera.VerticalExtent,
                                     Application.ActiveDocument.Units, unit);
                             }
                         }
@@ -226,13 +226,13 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Connections.Veldalin
                             Units unit = UnitConverter.UnitFromAbbreviation(wrapper.PerspectiveCamera.Unit);
                             if (unit != Application.ActiveDocument.Units)
                             {
-                                navisCamera.Position[0] = UnitConverter.UnitConvert(navisCamera.Position[0],
+                                navisCamera.Position[0] = UnitConverter.Convert(navisCamera.Position[0],
                                     Application.ActiveDocument.Units, unit);
-                                navisCamera.Position[1] = UnitConverter.UnitConvert(navisCamera.Position[1],
+                                navisCamera.Position[1] = UnitConverter.Convert(navisCamera.Position[1],
                                     Application.ActiveDocument.Units, unit);
-                                navisCamera.Position[2] = UnitConverter.UnitConvert(navisCamera.Position[2],
+                                navisCamera.Position[2] = UnitConverter.Convert(navisCamera.Position[2],
                                     Application.ActiveDocument.Units, unit);
-                                navisCamera.TargetDistance = UnitConverter.UnitConvert(navisCamera.TargetDistance,
+                                navisCamera.TargetDistance = UnitConverter.Convert(navisCamera.TargetDistance,
                                     Application.ActiveDocument.Units, unit);
                             }
                         }

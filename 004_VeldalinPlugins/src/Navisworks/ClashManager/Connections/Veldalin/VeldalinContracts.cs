@@ -221,18 +221,18 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Connections.Veldalin
                 public const string Unblocked = "unblocked";
                 public const string MovedToObservation = "moved_to_observation";
 
-                public static List<ClashManager.ClashManager.Status> IssueStatusesList()
+                public static List<ClashManager.Status> IssueStatusesList()
 
                 {
-                    return new List<ClashManager.ClashManager.Status>()
+                    return new List<ClashManager.Status>()
                    {
 
-                        new ClashManager.ClashManager.Status(DisplayNameify(Blocked), Blocked),
-                        new ClashManager.ClashManager.Status(DisplayNameify(Closed), Closed),
-                        new ClashManager.ClashManager.Status(DisplayNameify(Open), Open),
-                        new ClashManager.ClashManager.Status(DisplayNameify(ReadyForReview), ReadyForReview),
-                        new ClashManager.ClashManager.Status(DisplayNameify(Unblocked), Unblocked),
-                        new ClashManager.ClashManager.Status(DisplayNameify(MovedToObservation), MovedToObservation),
+                        new ClashManager.Status(DisplayNameify(Blocked), Blocked),
+                        new ClashManager.Status(DisplayNameify(Closed), Closed),
+                        new ClashManager.Status(DisplayNameify(Open), Open),
+                        new ClashManager.Status(DisplayNameify(ReadyForReview), ReadyForReview),
+                        new ClashManager.Status(DisplayNameify(Unblocked), Unblocked),
+                        new ClashManager.Status(DisplayNameify(MovedToObservation), MovedToObservation),
 
                     };
 
@@ -276,19 +276,19 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Connections.Veldalin
         public const string Other = "other";
         public const string RequirementChange = "requirement_change";
 
-        public static List<ClashManager.ClashManager.IssueType> IssueTypesList()
+        public static List<ClashManager.IssueType> IssueTypesList()
         {
-            return new List<ClashManager.ClashManager.IssueType>()
+            return new List<ClashManager.IssueType>()
             {
-                 new ClashManager.ClashManager.IssueType(DisplayNameify(Clash), Clash),
-                 new ClashManager.ClashManager.IssueType(DisplayNameify(BuildingCode), BuildingCode),
-                 new ClashManager.ClashManager.IssueType(DisplayNameify(ClientFeedback), ClientFeedback),
-                 new ClashManager.ClashManager.IssueType(DisplayNameify(Constructability), Constructability),
-                 new ClashManager.ClashManager.IssueType(DisplayNameify(Coordination), Coordination),
-                 new ClashManager.ClashManager.IssueType(DisplayNameify(DesignReview), DesignReview),
-                 new ClashManager.ClashManager.IssueType(DisplayNameify(ExistingCondition), ExistingCondition),
-                 new ClashManager.ClashManager.IssueType(DisplayNameify(Other), Other),
-                 new ClashManager.ClashManager.IssueType(DisplayNameify(RequirementChange), RequirementChange)
+                 new ClashManager.IssueType(DisplayNameify(Clash), Clash),
+                 new ClashManager.IssueType(DisplayNameify(BuildingCode), BuildingCode),
+                 new ClashManager.IssueType(DisplayNameify(ClientFeedback), ClientFeedback),
+                 new ClashManager.IssueType(DisplayNameify(Constructability), Constructability),
+                 new ClashManager.IssueType(DisplayNameify(Coordination), Coordination),
+                 new ClashManager.IssueType(DisplayNameify(DesignReview), DesignReview),
+                 new ClashManager.IssueType(DisplayNameify(ExistingCondition), ExistingCondition),
+                 new ClashManager.IssueType(DisplayNameify(Other), Other),
+                 new ClashManager.IssueType(DisplayNameify(RequirementChange), RequirementChange)
             };
 
         }
@@ -347,14 +347,14 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Connections.Veldalin
         public const string High = "high";
         public const string Critical = "critical";
 
-        public static List<ClashManager.ClashManager.Priority> PriorityList()
+        public static List<ClashManager.Priority> PriorityList()
         {
-            return new List<ClashManager.ClashManager.Priority>()
+            return new List<ClashManager.Priority>()
             {
-                new ClashManager.ClashManager.Priority(DisplayNameify(Low), Low),
-                new ClashManager.ClashManager.Priority(DisplayNameify(Medium), Medium),
-                new ClashManager.ClashManager.Priority(DisplayNameify(High), High),
-                new ClashManager.ClashManager.Priority(DisplayNameify(Critical), Critical)
+                new ClashManager.Priority(DisplayNameify(Low), Low),
+                new ClashManager.Priority(DisplayNameify(Medium), Medium),
+                new ClashManager.Priority(DisplayNameify(High), High),
+                new ClashManager.Priority(DisplayNameify(Critical), Critical)
 
             };
 
@@ -428,10 +428,10 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Connections.Veldalin
     {
 
         public VeldalinLocationResponse LastLocation { get; set; }
-        public ClashManager.ClashManager.Assignee LastAssignee { get; set; }
-        public ClashManager.ClashManager.IssueType LastType { get; set; }
+        public ClashManager.Assignee LastAssignee { get; set; }
+        public ClashManager.IssueType LastType { get; set; }
         public DateTime? LastDueDate { get; set; }
-        public ClashManager.ClashManager.Priority LastPriority { get; set; }
+        public ClashManager.Priority LastPriority { get; set; }
         public TradesResponse LastTrade { get; set; }
 
         public string Description { get; set; }
