@@ -21,7 +21,15 @@ namespace Navisworks.Host
             var pluginPath = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(exeFolder, "..", "..", "..", "..", "..", "004_VeldalinPlugins", "bin", "Debug", "net48", "Veldalin.Plugins.Navisworks.dll"));
             var documentPath = args.Length > 1 ? Path.GetFullPath(args[1]) : WriteSampleDocument();
 
-            Step("Start Navisworks (ribbon, application menu, empty main document)", NavisworksHost.Start);
+            if (!Step("Start Navisworks (ribbon, application menu, empty main document)", NavisworksHost.Start))
+            {
+                // The ribbon is WPF (AdWindows); without WPF (Mono) the rest of the start runs without it.
+                Step("Start below the ribbon: the Clash Detective plug-in and an empty main document", () =>
+                {
+                    NavisworksHost.LoadPluginAssembly(typeof(NavisworksHost).Assembly);
+                    NavisworksHost.SetMainDocument(new Document());
+                });
+            }
 
             Assembly plugin = null;
             Step($"Load plug-in assembly {pluginPath}", () => plugin = Assembly.LoadFrom(pluginPath));
@@ -29,6 +37,9 @@ namespace Navisworks.Host
             {
                 return 1;
             }
+
+            // The plug-in's messenger registrations go through WPF types, which Mono lacks.
+            Veldalin.Tests.MessengerWithoutWpf.Use(plugin);
 
             Step("Create the plug-ins Navisworks creates at start-up and call OnLoaded", () =>
             {
@@ -45,7 +56,7 @@ namespace Navisworks.Host
             Step("Create the main document (MainDocumentChanging/MainDocumentChanged)", () => NavisworksHost.SetMainDocument(new Document()));
             Step("Raise Idle (App: UIManager.Initialize, messenger registration, FeatureFlags.Initialize)", NavisworksHost.RaiseIdle);
             Step("Raise Idle again (plug-ins that wait for the ribbon)", NavisworksHost.RaiseIdle);
-            PrintRibbon();
+            Step("Ribbon", PrintRibbon);
 
             Step($"Open document {documentPath}", () =>
             {
@@ -54,22 +65,24 @@ namespace Navisworks.Host
                 System.Threading.Thread.Sleep(500);
                 NavisworksHost.RaiseIdle();
             });
-            PrintDocument();
+            Step("Main document", PrintDocument);
             PrintPluginHost(plugin);
             return 0;
         }
 
-        private static void Step(string title, Action action)
+        private static bool Step(string title, Action action)
         {
             Console.WriteLine($"== {title}");
             try
             {
                 action();
                 Console.WriteLine("  ok");
+                return true;
             }
             catch (Exception ex)
             {
                 Console.WriteLine($"  stopped: {Describe(ex)}");
+                return false;
             }
         }
 
@@ -87,7 +100,12 @@ namespace Navisworks.Host
 
         private static void PrintRibbon()
         {
-            Console.WriteLine("== Ribbon");
+            if (ComponentManager.Ribbon == null)
+            {
+                Console.WriteLine("  no ribbon");
+                return;
+            }
+
             foreach (var tab in ComponentManager.Ribbon.Tabs)
             {
                 Console.WriteLine($"  tab {tab.Id} \"{tab.Title}\"{(tab.IsVisible ? string.Empty : " (hidden)")}{(tab.IsEnabled ? string.Empty : " (disabled)")}");
@@ -116,7 +134,6 @@ namespace Navisworks.Host
         private static void PrintDocument()
         {
             var document = Application.MainDocument;
-            Console.WriteLine("== Main document");
             Console.WriteLine($"  file: {document.FileName}, source GUID {document.DocumentInfo.Value.SourceGuid}");
             Console.WriteLine($"  models: {string.Join(", ", document.Models.Select(m => $"{m.FileName} ({m.RootItem.DescendantsAndSelf.Count()} items)"))}");
             Console.WriteLine($"  clash tests: {string.Join(", ", document.GetClash().TestsData.Tests.Select(t => $"{t.DisplayName} ({((GroupItem)t).Children.Count} results)"))}");
@@ -134,8 +151,11 @@ namespace Navisworks.Host
                     Console.WriteLine($"  {name} = {host.GetProperty(name, BindingFlags.Public | BindingFlags.Static)?.GetValue(null)}");
                 }
 
-                var documents = host.GetProperty("Document", BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
-                Console.WriteLine($"  Document controller: {(documents == null ? "not created" : documents.GetType().FullName)}");
+                foreach (var name in new[] { "Log", "Messenger", "FeatureFlags", "UpdateManager", "Api", "RecentProject", "Session", "Camera", "Document" })
+                {
+                    var module = host.GetProperty(name, BindingFlags.Public | BindingFlags.Static)?.GetValue(null);
+                    Console.WriteLine($"  {name}: {(module == null ? "not created" : module.GetType().FullName)}");
+                }
             }
             catch (Exception ex)
             {

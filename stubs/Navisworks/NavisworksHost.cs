@@ -47,9 +47,8 @@ namespace Autodesk.Navisworks.Api
         public static IReadOnlyList<PluginRecord> LoadPluginAssembly(Assembly assembly)
         {
             var records = Application.Plugins.AddPluginAssembly(assembly);
-            var windows = ComponentManager.Ribbon?.FindItem("RoamerGUI_VIEW_WORKSPACE_WINDOWS", false) as NWRibbonChecklistButton;
-            foreach (var pane in records.OfType<DockPanePluginRecord>())
-                windows?.Items.Add(new NWRibbonDockWindowCommandItem { AutomationName = pane.Name, Text = pane.DisplayName });
+            if (ComponentManager.Ribbon != null)
+                ListDockPanes(records);
 
             var started = records.Where(r => r is EventWatcherPluginRecord || r is RenderPluginRecord || r is InputPluginRecord || r is FileProtocolPluginRecord).ToList();
             foreach (var record in started)
@@ -65,6 +64,14 @@ namespace Autodesk.Navisworks.Api
                 }
             }
             return started.Where(r => r.IsLoaded && !LoadFailures.ContainsKey(r.Id)).ToList();
+        }
+
+        // Apart from the rest so that loading plug-ins does not need the (WPF) ribbon types when there is no ribbon.
+        private static void ListDockPanes(IEnumerable<PluginRecord> records)
+        {
+            var windows = ComponentManager.Ribbon.FindItem("RoamerGUI_VIEW_WORKSPACE_WINDOWS", false) as NWRibbonChecklistButton;
+            foreach (var pane in records.OfType<DockPanePluginRecord>())
+                windows?.Items.Add(new NWRibbonDockWindowCommandItem { AutomationName = pane.Name, Text = pane.DisplayName });
         }
 
         /// <summary>The plug-ins that failed to load at start-up, by id, with what they threw.</summary>

@@ -260,7 +260,17 @@ namespace Autodesk.Navisworks.Api.Plugins
         public IReadOnlyList<PluginRecord> AddPluginAssembly(Assembly assembly)
         {
             var added = new List<PluginRecord>();
-            foreach (var type in assembly.GetTypes().Where(t => !t.IsAbstract && typeof(Plugin).IsAssignableFrom(t)))
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                // Types that need an assembly the machine lacks are left out; the others still load.
+                types = ex.Types.Where(t => t != null).ToArray();
+            }
+            foreach (var type in types.Where(t => !t.IsAbstract && IsPlugin(t)))
             {
                 var attribute = type.GetCustomAttribute<PluginAttribute>();
                 if (attribute == null || FindPlugin($"{attribute.Name}.{attribute.DeveloperId}") != null)
@@ -270,6 +280,18 @@ namespace Autodesk.Navisworks.Api.Plugins
                 added.Add(record);
             }
             return added;
+        }
+
+        private static bool IsPlugin(Type type)
+        {
+            try
+            {
+                return typeof(Plugin).IsAssignableFrom(type);
+            }
+            catch (TypeLoadException)
+            {
+                return false;
+            }
         }
 
         /// <summary>Runs an add-in plug-in's command as its ribbon or context-menu entry does.</summary>
