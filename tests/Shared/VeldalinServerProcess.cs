@@ -15,12 +15,17 @@ public sealed class VeldalinServerProcess : IDisposable
 {
     private readonly Process _process;
 
-    public VeldalinServerProcess()
+    /// <param name="port">The port, e.g. the one the plug-in's Development configuration names; 0 takes a free one.</param>
+    public VeldalinServerProcess(int port = 0)
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
+        if (port == 0)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+        }
+
         Uri = new Uri($"http://127.0.0.1:{port}/");
 
         var root = AppDomain.CurrentDomain.BaseDirectory;
