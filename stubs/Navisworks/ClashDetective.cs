@@ -115,6 +115,18 @@ namespace Autodesk.Navisworks.Clash
                 .RegisterInstance(new TestsVM(service, ui))
                 .RegisterInstance(new ReportTabVM())
                 .RegisterInstance(new ClashWindowVM(regions));
+            // The views are WPF controls: where WPF can't load (Mono) the pane has its view models only.
+            try
+            {
+                AddViews(regions, results, display);
+            }
+            catch (TypeLoadException)
+            {
+            }
+        }
+
+        private static void AddViews(RegionManager regions, ResultsTabVM results, DisplayOptionsVM display)
+        {
             var tabs = new Region("ClashTabs");
             tabs.ViewList.Add(new ResultsTab { DataContext = results });
             var options = new Region("DisplayOptions");
@@ -223,6 +235,7 @@ namespace Autodesk.Navisworks.Clash
         {
             Raise(nameof(SelectedItems));
             Raise(nameof(HasSelectionWithAtleastOneIssue));
+            Raise("SelectionHasChildren");
         }
     }
 

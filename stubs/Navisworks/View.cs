@@ -63,6 +63,19 @@ namespace Autodesk.Navisworks.Api
             ["VerticalExtent"] = HeightField,
             ["HorizontalExtent"] = HeightField * AspectRatio,
             ["TargetDistance"] = FocalDistance,
+            // The rest of the form, which readers of it require: a plain camera has no lens effects.
+            ["WorldFrontDirection"] = new JArray(0.0, 1.0, 0.0),
+            ["WorldRightDirection"] = new JArray(1.0, 0.0, 0.0),
+            ["HorizontalScale"] = 1.0,
+            ["ImageFit"] = "Automatic",
+            ["NearDistance"] = 0.1,
+            ["NearDistanceType"] = "Automatic",
+            ["FarDistance"] = 1000.0,
+            ["FarDistanceType"] = "Automatic",
+            ["UpOffset"] = 0.0,
+            ["RightOffset"] = 0.0,
+            ["ApertureDiameter"] = 0.0,
+            ["ShutterSpeed"] = 0.0,
         }.ToString(Formatting.None);
 
         public void SetCamera(string json)

@@ -8,7 +8,7 @@ namespace Veldalin.Tests;
 
 /// <summary>
 /// The plug-ins register with the messenger through RegisterAll, whose generated lookup resolves every recipient type of
-/// the plug-in assembly, WPF panels included; WPF can't be loaded here. This registers the plug-in's other recipients
+/// the plug-in assembly, WPF panels included; WPF can't be loaded here. This registers the plug-in's other classes
 /// the way RegisterAll does without the generated code (one Register call per IRecipient interface).
 /// </summary>
 public static class MessengerWithoutWpf
@@ -30,7 +30,8 @@ public static class MessengerWithoutWpf
             .GetNestedType("DiscoveredRecipients", BindingFlags.NonPublic)
             .GetField("RegistrationMethods", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
             .GetValue(null);
-        foreach (var type in LoadableTypes(plugin).Where(t => t.GetInterfaces().Any(IsRecipient)))
+        // Every class: RegisterAll on one that receives nothing (a ribbon button's view model) also looks up the generated code.
+        foreach (var type in LoadableTypes(plugin).Where(t => t.IsClass))
         {
             table.Remove(type);
             table.Add(type, registerAll);

@@ -84,10 +84,13 @@ namespace Veldalin.Plugins.Navisworks.ClashManager
 
         public static IEnumerable<Model> GetActiveDocumentModels() => ActiveDocument.Models;
 
-        /// <summary>Each item of the clash selection as a named selection of itself and everything below it.</summary>
+        /// <summary>
+        /// Each item of the clash selection as a named selection of itself and everything below it; none without a selection
+        /// (the heat map's distillate of several tests).
+        /// </summary>
         public static List<ExpandedSelection> ExpandClashSelection(ClashSelection selection)
         {
-            return selection.Selection.Select(item => new ExpandedSelection
+            return (selection?.Selection ?? new ModelItemCollection()).Select(item => new ExpandedSelection
             {
                 Name = item.DisplayName,
                 ModelItems = new ModelItemCollection(item.DescendantsAndSelf),

@@ -175,6 +175,8 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Rename
                     // Stores the counter reached by the last preview. If the template was never
                     // previewed, the value is the starting number unchanged.
                     clashTestSettings.MaxNumberUsed = maxNumberAfterUsed;
+                    // A test without stored settings gets them now, or its numbering would start over next time.
+                    if (!distillModel.TestSettings.Contains(clashTestSettings)) distillModel.TestSettings.Add(clashTestSettings);
                 }
 
                 DistillUtil.SaveDistillSettingsToNavisworksDatabase(distillModel);
