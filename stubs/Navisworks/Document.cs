@@ -93,8 +93,9 @@ namespace Autodesk.Navisworks.Api
             if (!NavisworksHost.TryGetLocalFile(fileName, out var localPath) && (localPath = Application.ResolveFile(fileName, true)) == null)
                 return false;
             Clear();
-            DocumentFile.Load(this, localPath, fileName);
+            // The new file name is set before the models arrive, so a models change tells an open from an append.
             FileName = fileName;
+            DocumentFile.Load(this, localPath, fileName);
             return true;
         }
 

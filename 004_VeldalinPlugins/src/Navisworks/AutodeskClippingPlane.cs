@@ -20,7 +20,7 @@ namespace Veldalin.Plugins.Navisworks
             // A section without a unit is taken to be in feet.
             var valueUnit = UnitConverter.UnitFromAbbreviation(section.Unit ?? "ft");
 
-            Distance = UnitConverter.Convert(section.Value, valueUnit, documentUnit);
+            Distance = UnitConverter.Convert(section.Value, documentUnit, valueUnit);
             Enabled = true;
             // The normal is stored as whole numbers, so the section direction is turned into an
             // integer array.
