@@ -82,6 +82,8 @@ sealed class Stub(long expiresIn)
         }
 
         if (status == 0) { await next(ctx); return; }
+        // The unread body of a refused request would otherwise be taken for the connection's next request.
+        await ctx.Request.Body.CopyToAsync(Stream.Null);
         if (status == 401) ctx.Response.Headers.WWWAuthenticate = "Bearer realm=\"Veldalin\", error=\"invalid_token\", error_description=\"The access token is invalid or has expired\"";
         await Error(status, ReasonPhrases.GetReasonPhrase(status)).ExecuteAsync(ctx);
     }
