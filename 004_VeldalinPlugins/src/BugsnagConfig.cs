@@ -11,6 +11,10 @@ namespace Veldalin.Plugins
     [JsonProperty("apiKey")]
     public string ApiKey { get; set; } = "YOUR_BUGSNAG_API_KEY";
 
+    /// <summary>Where reports are sent; empty keeps Bugsnag's own service.</summary>
+    [JsonProperty("endpoint")]
+    public string Endpoint { get; set; }
+
     [JsonProperty("autoCaptureSessions")]
     public bool AutoCaptureSessions { get; set; } = true;
 

@@ -60,6 +60,11 @@ namespace Veldalin.Plugins
                 ReleaseStage = bugsnagConfig.ReleaseStage
             };
 
+            if (!string.IsNullOrEmpty(bugsnagConfig.Endpoint))
+            {
+                bugsnagConfiguration.Endpoint = new Uri(bugsnagConfig.Endpoint);
+            }
+
             // NOTE: Since the logger config is being configured manually here and the logger is being
             // assigned to the static logger property, logger configuration is not able to be
             // defined in an external appsettings.json file, etc. because the static logger is the only
