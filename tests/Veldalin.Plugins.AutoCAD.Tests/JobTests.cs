@@ -12,6 +12,21 @@ namespace Veldalin.Plugins.AutoCAD.Tests;
 public class JobTests
 {
     /// <summary>
+    /// The start: NETLOAD creates the plug-in's App and runs Initialize, which sets the product; the UI waits for an idle
+    /// with the ribbon, which the stand-in can't build here (WPF).
+    /// </summary>
+    [Fact]
+    public void NetloadStartsThePlugin()
+    {
+        var drawing = AutoCADSession.OpenDrawing("Start.dwg");
+
+        drawing.Editor.Command("NETLOAD", typeof(App).Assembly.Location);
+
+        Assert.Equal("AutoCAD", PluginHost.ProductName);
+        Assert.Equal(ProductType.AutoCAD, PluginHost.ProductType);
+    }
+
+    /// <summary>
     /// Export (job 1) and save to the cloud (job 2): DocumentController.NativeSave's exports of the active drawing, the files
     /// that get uploaded.
     /// </summary>
