@@ -12,7 +12,8 @@ namespace Veldalin.Plugins
         public BcfPerspectiveCamera PerspectiveCamera { get; set; }
     }
 
-    public class BcfOrthogonalCamera
+    /// <summary>What the two BCF cameras share.</summary>
+    public abstract class BcfCameraBase
     {
         [JsonProperty("camera_view_point")]
         public BcfCoordinate CameraViewPoint { get; set; }
@@ -23,38 +24,26 @@ namespace Veldalin.Plugins
         [JsonProperty("camera_up_vector")]
         public BcfCoordinate CameraUpVector { get; set; }
 
-        [JsonProperty("view_to_world_scale")]
-        public double ViewToWorldScale { get; set; }
-
         [JsonProperty("target_distance", NullValueHandling = NullValueHandling.Ignore)]
         public double? TargetDistance { get; set; }
-
-        [JsonProperty("vertical_extent", NullValueHandling = NullValueHandling.Ignore)]
-        public double? VerticalExtent { get; set; }
 
         [JsonProperty("unit", NullValueHandling = NullValueHandling.Ignore)]
         public string Unit { get; set; }
     }
 
-    public sealed class BcfPerspectiveCamera
+    public sealed class BcfOrthogonalCamera : BcfCameraBase
     {
-        [JsonProperty("camera_view_point")]
-        public BcfCoordinate CameraViewPoint { get; set; }
+        [JsonProperty("view_to_world_scale")]
+        public double ViewToWorldScale { get; set; }
 
-        [JsonProperty("camera_direction")]
-        public BcfCoordinate CameraDirection { get; set; }
+        [JsonProperty("vertical_extent", NullValueHandling = NullValueHandling.Ignore)]
+        public double? VerticalExtent { get; set; }
+    }
 
-        [JsonProperty("camera_up_vector")]
-        public BcfCoordinate CameraUpVector { get; set; }
-
+    public sealed class BcfPerspectiveCamera : BcfCameraBase
+    {
         [JsonProperty("field_of_view")]
         public double FieldOfView { get; set; }
-
-        [JsonProperty("target_distance", NullValueHandling = NullValueHandling.Ignore)]
-        public double? TargetDistance { get; set; }
-
-        [JsonProperty("unit", NullValueHandling = NullValueHandling.Ignore)]
-        public string Unit { get; set; }
     }
 
     public sealed class BcfClippingPlane
