@@ -104,7 +104,7 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         Assert.Equal(new[] { "Clash5" }, groups["Group 3"]);
         Assert.Same(distilled, document.Test());
         Assert.Equal(3, DistillUtil.GetClashTestSetting(test.DisplayName, DistillUtil.GetDistillSettingsFromNavisworkDatabase()).MaxNumberUsed);
-        SpinWait.SpinUntil(() => plugin.DistillLogs.Count == 0, 5000);
+        SpinWait.SpinUntil(() => !plugin.DistillLogs.Any(), 5000);
         Assert.Empty(plugin.DistillLogs);
     }
 
