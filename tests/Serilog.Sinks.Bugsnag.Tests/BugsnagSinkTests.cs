@@ -1,68 +1,34 @@
 using System;
-using System.Collections.Concurrent;
-using System.IO;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
+using System.Threading.Tasks;
 using Serilog;
 using Serilog.Events;
+using Veldalin.Tests;
 using Xunit;
 
 namespace Serilog.Sinks.Bugsnag.Tests;
 
 public class BugsnagSinkTests : IDisposable
 {
-    private readonly HttpListener _listener = new();
-    private readonly BlockingCollection<string> _reports = new();
+    private readonly BugsnagListener _bugsnag = new();
     private readonly ILogger _logger;
 
     public BugsnagSinkTests()
     {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        _listener.Prefixes.Add($"http://127.0.0.1:{port}/");
-        _listener.Start();
-        new Thread(Listen) { IsBackground = true }.Start();
-
         var configuration = new global::Bugsnag.Configuration("0123456789abcdef0123456789abcdef")
         {
-            Endpoint = new Uri($"http://127.0.0.1:{port}/notify"),
-            SessionEndpoint = new Uri($"http://127.0.0.1:{port}/sessions"),
+            Endpoint = new Uri(_bugsnag.Url + "notify"),
+            SessionEndpoint = new Uri(_bugsnag.Url + "sessions"),
             AutoCaptureSessions = false,
         };
         _logger = new LoggerConfiguration().MinimumLevel.Verbose().WriteTo.Bugsnag(configuration).CreateLogger();
     }
 
-    private void Listen()
-    {
-        try
-        {
-            while (true)
-            {
-                var context = _listener.GetContext();
-                using (var reader = new StreamReader(context.Request.InputStream))
-                {
-                    _reports.Add(reader.ReadToEnd());
-                }
-                context.Response.StatusCode = 200;
-                context.Response.Close();
-            }
-        }
-        catch (Exception e) when (e is HttpListenerException or ObjectDisposedException)
-        {
-        }
-    }
-
-    private string NextReport(int seconds = 10) => _reports.TryTake(out var report, TimeSpan.FromSeconds(seconds)) ? report : null;
-
     [Fact]
-    public void LoggedErrorWithExceptionReachesBugsnag()
+    public async Task LoggedErrorWithExceptionReachesBugsnag()
     {
         _logger.Error(new InvalidOperationException("upload failed"), "Export failed");
 
-        var report = NextReport();
+        var report = await _bugsnag.Next();
         Assert.NotNull(report);
         Assert.Contains("InvalidOperationException", report);
         Assert.Contains("upload failed", report);
@@ -70,27 +36,27 @@ public class BugsnagSinkTests : IDisposable
     }
 
     [Fact]
-    public void EventsWithoutExceptionAreDropped()
+    public async Task EventsWithoutExceptionAreDropped()
     {
         _logger.Fatal("no exception here");
         _logger.Warning(new TimeoutException("slow"), "with one");
 
-        var report = NextReport();
+        var report = await _bugsnag.Next();
         Assert.Contains("TimeoutException", report);
         Assert.DoesNotContain("no exception here", report);
-        Assert.Null(NextReport(2));
+        Assert.Null(await _bugsnag.Next(2));
     }
 
     [Theory]
     [InlineData(LogEventLevel.Warning, "warning")]
     [InlineData(LogEventLevel.Debug, "info")]
     [InlineData(LogEventLevel.Fatal, "error")]
-    public void LevelMapsToSeverity(LogEventLevel level, string severity)
+    public async Task LevelMapsToSeverity(LogEventLevel level, string severity)
     {
         _logger.Write(level, new ArgumentException("bad"), "mapped");
 
-        Assert.Contains($"\"severity\":\"{severity}\"", NextReport());
+        Assert.Contains($"\"severity\":\"{severity}\"", await _bugsnag.Next());
     }
 
-    public void Dispose() => _listener.Close();
+    public void Dispose() => _bugsnag.Dispose();
 }

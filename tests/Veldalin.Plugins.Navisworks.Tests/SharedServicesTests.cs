@@ -1,11 +1,11 @@
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using Autodesk.Navisworks.Api;
 using Newtonsoft.Json.Linq;
 using CommunityToolkit.Mvvm.Messaging;
 using Veldalin.Api.Wrappers;
+using Veldalin.Tests;
 using File = System.IO.File;
 using User = Veldalin.Api.Models.User;
 using Xunit;
@@ -263,49 +263,5 @@ public class SharedServicesTests(NavisworksFixture navisworks)
         Assert.Same(native, CloudDocumentCache.AddOrUpdate(url, native));
         Assert.True(CloudDocumentCache.TryGetValue(url, out cached));
         Assert.False(CloudDocumentCache.TryGetValue("veldalin://docs/v1/61/62/2/site.nwc", out _));
-    }
-
-    /// <summary>A local stand-in for Bugsnag's notify endpoint: the report bodies it receives.</summary>
-    private sealed class BugsnagListener : IDisposable
-    {
-        private readonly HttpListener _listener = new();
-        private readonly BlockingCollection<string> _reports = new();
-
-        public BugsnagListener()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
-        }
-
-        public string Url { get; }
-
-        public Task<string> Next() => Task.Run(() => _reports.TryTake(out var report, TimeSpan.FromSeconds(10)) ? report : null);
-
-        public void Dispose() => _listener.Close();
-
-        private void Listen()
-        {
-            try
-            {
-                while (true)
-                {
-                    var context = _listener.GetContext();
-                    using (var reader = new StreamReader(context.Request.InputStream))
-                    {
-                        _reports.Add(reader.ReadToEnd());
-                    }
-                    context.Response.StatusCode = 200;
-                    context.Response.Close();
-                }
-            }
-            catch (Exception e) when (e is HttpListenerException or ObjectDisposedException or InvalidOperationException)
-            {
-            }
-        }
     }
 }
