@@ -58,14 +58,6 @@ internal static class PluginHost
         }
         catch (Exception ex)
         {
-            // The event log exists only on Windows, where AutoCAD runs; elsewhere (a stand-in host)
-            // the error goes to the console.
-            if (!OperatingSystem.IsWindows())
-            {
-                Console.Error.WriteLine($"Veldalin plug-in: {ex.GetType().Name}: {ex.Message}");
-                return;
-            }
-
             using var eventLog = new EventLog("Application") { Source = "Application" };
 
             eventLog.WriteEntry(ex.Message + Environment.NewLine + ex.StackTrace, EventLogEntryType.Error);

@@ -1,4 +1,3 @@
-using System.Collections.Immutable;
 using System.IO;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;

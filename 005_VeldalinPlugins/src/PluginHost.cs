@@ -93,7 +93,11 @@ namespace Veldalin.Plugins
 
         private static PluginConfig LoadConfig()
         {
+#if DEBUG
+            return PluginConfig.Load(PluginEnvironment.Development);
+#else
             return PluginConfig.Load(PluginEnvironment.Production);
+#endif
         }
 
         // Assigns the plugin product properties and raises the ApplicationChanged event.

@@ -1,8 +1,9 @@
 // Stand-in for AutoCAD itself (the program that loads the plug-in): only what AutoCAD does to the Veldalin plug-in. It
 // builds its ribbon and application menu, starts with a new drawing, loads Veldalin.Plugins.AutoCAD.dll with NETLOAD
-// (which runs the plug-in's IExtensionApplication.Initialize), goes idle, opens a drawing saved with a cloud file URL,
-// quits (Terminate), and prints what the plug-in did. Runs on Linux: no WPF here, so the ribbon and menu (WPF types)
-// cannot be built and what the plug-in builds with WPF fails where it first touches it; the steps after still run.
+// (which runs the plug-in's IExtensionApplication.Initialize), goes idle, opens a drawing (the path given, else a new
+// one), quits (Terminate), and prints what AutoCAD sees of the plug-in: its ribbon, menu and status bar items, and the
+// exceptions it throws. Runs under Mono, which has no WPF: the ribbon and menu (WPF types) cannot be built and what the
+// plug-in builds with WPF fails where it first touches it; the steps after still run.
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -43,17 +44,12 @@ Console.WriteLine($"  new drawing {drawing1.Name}");
 
 step = "NETLOAD";
 Console.WriteLine($"NETLOAD {pluginPath}");
-Assembly plugin = null;
 try
 {
+    // The plug-in's messenger registrations go through WPF types, which Mono lacks: made without them first.
+    Veldalin.Tests.MessengerWithoutWpf.Use(Assembly.LoadFrom(pluginPath));
     drawing1.Editor.Command("NETLOAD", pluginPath);
-    plugin = AppDomain.CurrentDomain.GetAssemblies().First(a => a.GetName().Name == "Veldalin.Plugins.AutoCAD");
-    Console.WriteLine($"  loaded; product {PluginHostProperty("ProductName")} {PluginHostProperty("ProductVersion")} ({PluginHostProperty("ProductType")}), plug-in {PluginHostProperty("PluginVersion")}");
-    var modules = new[] { "Log", "Messenger", "FeatureFlags", "UpdateManager", "Api", "RecentProject", "Session", "Camera", "Document" };
-    Console.WriteLine($"  modules built: {string.Join(", ", modules.Where(m => PluginHostProperty(m) is not null))}");
-    Console.WriteLine($"  modules not built: {string.Join(", ", modules.Where(m => PluginHostProperty(m) is null).DefaultIfEmpty("(none)"))}");
-    if (PluginHostProperty("FeatureFlags") is { } flags)
-        Console.WriteLine($"  flags: export-models {flags.GetType().GetProperty("IsExportModelsEnabled").GetValue(flags)}, coordination-issues {flags.GetType().GetProperty("IsCoordinationIssuesEnabled").GetValue(flags)}");
+    Console.WriteLine($"  loaded; open drawings: {Application.DocumentManager.Count}");
 }
 catch (Exception e)
 {
@@ -71,40 +67,15 @@ await Task.Delay(500);
 Autodesk.AutoCAD.ApplicationServices.Core.Application.RaiseIdle();
 PrintUi();
 
-// A drawing the plug-in exported carries its cloud file URL; opening it again is how the plug-in recognises it. The URL
-// is written as the plug-in's export writes it (its DocumentExtensions.SetVeldalinFileUrl).
 step = "open drawing";
-var fileUrl = "veldalin://docs/v1/1/2/3/Site Plan.dwg";
-var drawingPath = Path.Combine(Path.GetTempPath(), "Site Plan.dwg");
-Console.WriteLine($"Preparing {drawingPath} with file URL {fileUrl}");
-try
-{
-    var prepared = Application.DocumentManager.Add("acad.dwt");
-    plugin.GetType("Veldalin.Plugins.AutoCAD.DocumentExtensions", true)
-        .GetMethod("SetVeldalinFileUrl")
-        .Invoke(null, new object[] { prepared, fileUrl });
-    prepared.CloseAndSave(drawingPath);
-}
-catch (Exception e)
-{
-    Console.WriteLine($"  could not prepare the drawing: {Unwrap(e)}");
-}
-
+var drawingPath = args.Length > 0 ? Path.GetFullPath(args[0]) : Path.Combine(Path.GetTempPath(), "Site Plan.dwg");
+if (args.Length == 0)
+    Application.DocumentManager.Add("acad.dwt").CloseAndSave(drawingPath);
 Console.WriteLine($"Opening {drawingPath}");
 var opened = Application.DocumentManager.Open(drawingPath);
 await Task.Delay(500);
-var documentController = PluginHostProperty("Document");
-if (documentController is not null)
-{
-    var recognised = await (dynamic)documentController.GetType().GetMethod("GetVeldalinFileUrl").Invoke(documentController, null);
-    Console.WriteLine($"  drawing \"{Path.GetFileName(opened.Name)}\": the plug-in reads its file URL as {recognised?.ToString() ?? "(none)"}");
-}
-else
-{
-    // Without its DocumentController the plug-in does not follow opened drawings; its reader still works.
-    var recognised = plugin.GetType("Veldalin.Plugins.AutoCAD.DocumentExtensions", true).GetMethod("GetVeldalinFileUrl").Invoke(null, new object[] { opened });
-    Console.WriteLine($"  drawing \"{Path.GetFileName(opened.Name)}\": no DocumentController; the plug-in's reader gives file URL {recognised?.ToString() ?? "(none)"}");
-}
+Console.WriteLine($"  drawing \"{Path.GetFileName(opened.Name)}\" is active: {Application.DocumentManager.MdiActiveDocument == opened}");
+PrintUi();
 
 step = "Quit";
 Console.WriteLine("Quit (the plug-in's Terminate runs)");
@@ -150,12 +121,6 @@ static void PrintRibbonAndMenu()
     }
     foreach (var item in ComponentManager.ApplicationMenu.MenuContent.Items.OfType<RibbonMenuItem>())
         Console.WriteLine($"  application menu \"{item.Text}\": {string.Join(", ", item.Items.Select(x => $"{x.Id} \"{x.Text}\""))}");
-}
-
-object PluginHostProperty(string name)
-{
-    try { return plugin.GetType("Veldalin.Plugins.PluginHost", true).GetProperty(name).GetValue(null); }
-    catch (Exception e) { Console.WriteLine($"  PluginHost.{name}: {Unwrap(e)}"); return null; }
 }
 
 static string Unwrap(Exception e)

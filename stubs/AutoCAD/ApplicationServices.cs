@@ -201,10 +201,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
         {
             while (_queued.Count > 0)
             {
-                foreach (var line in _queued.Dequeue().Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+                foreach (var line in _queued.Dequeue().Split('\n').Select(x => x.Trim()).Where(x => x.Length > 0))
                 {
-                    var parts = line.Split(' ', 2, StringSplitOptions.TrimEntries);
-                    Editor.Command(parts.Length > 1 ? new object[] { parts[0], parts[1].Trim('"') } : new object[] { parts[0] });
+                    var parts = line.Split(new[] { ' ' }, 2);
+                    Editor.Command(parts.Length > 1 ? new object[] { parts[0], parts[1].Trim().Trim('"') } : new object[] { parts[0] });
                 }
             }
         }
@@ -248,7 +248,11 @@ namespace Autodesk.AutoCAD.ApplicationServices
             var types = declared.Count > 0 ? declared : loadable.Where(t => typeof(IExtensionApplication).IsAssignableFrom(t) && !t.IsAbstract).ToList();
             foreach (var method in loadable.SelectMany(t => t.GetMethods()))
             {
-                if (method.GetCustomAttribute<CommandMethodAttribute>() is { } attribute) Core.Application.Commands[attribute.GlobalName] = method;
+                // A method whose signature names a type this machine lacks can't be read here (under Mono): skipped.
+                CommandMethodAttribute attribute;
+                try { attribute = method.GetCustomAttribute<CommandMethodAttribute>(); }
+                catch (FileNotFoundException) { continue; }
+                if (attribute is not null) Core.Application.Commands[attribute.GlobalName] = method;
             }
             foreach (var type in types)
             {

@@ -8,7 +8,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Text;
-using System.Text.Json;
+using Newtonsoft.Json;
 
 namespace Autodesk.AutoCAD.DatabaseServices
 {
@@ -71,7 +71,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void SaveAs(string fileName, DwgVersion version)
         {
             var info = SummaryInfo;
-            File.WriteAllText(fileName, JsonSerializer.Serialize(new Stored(info.Title, info.Subject, info.Author, info.Keywords, info.Comments, info.Custom)));
+            File.WriteAllText(fileName, JsonConvert.SerializeObject(new Stored(info.Title, info.Subject, info.Author, info.Keywords, info.Comments, info.Custom)));
             Filename = Path.GetFullPath(fileName);
         }
 
@@ -82,7 +82,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal static Database Read(string fileName)
         {
-            var stored = new FileInfo(fileName).Length == 0 ? null : JsonSerializer.Deserialize<Stored>(File.ReadAllText(fileName));
+            var stored = new FileInfo(fileName).Length == 0 ? null : JsonConvert.DeserializeObject<Stored>(File.ReadAllText(fileName));
             return new Database(fileName)
             {
                 SummaryInfo = new DatabaseSummaryInfo(stored?.Title, stored?.Subject, stored?.Author, stored?.Keywords, stored?.Comments, stored?.Custom ?? new()),

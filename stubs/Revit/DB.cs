@@ -8,7 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
+using Newtonsoft.Json;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using Autodesk.Revit.Exceptions;
@@ -556,15 +556,15 @@ namespace Autodesk.Revit.DB
             var stored = new StoredDocument(
                 entities.Select(x => x.x.Schema).Distinct().Select(s => new StoredSchema(s.GUID, s.SchemaName, s.VendorId, s.ApplicationGUID,
                     s.ListFields().Select(f => new StoredField(f.FieldName, f.ValueType.FullName)).ToList())).ToList(),
-                entities.Select(x => new StoredEntity(x.e.Id.Value, x.x.Schema.GUID, x.x.Values.ToDictionary(v => v.Key, v => JsonSerializer.Serialize(v.Value, x.x.Schema.GetField(v.Key).ValueType)))).ToList());
-            File.WriteAllText(path, JsonSerializer.Serialize(stored));
+                entities.Select(x => new StoredEntity(x.e.Id.Value, x.x.Schema.GUID, x.x.Values.ToDictionary(v => v.Key, v => JsonConvert.SerializeObject(v.Value, x.x.Schema.GetField(v.Key).ValueType, null)))).ToList());
+            File.WriteAllText(path, JsonConvert.SerializeObject(stored));
         }
 
         /// <summary>Schemas stored in the file are registered, as Revit does when it opens a document.</summary>
         private void Load(string path)
         {
             if (new FileInfo(path).Length == 0) return;
-            var stored = JsonSerializer.Deserialize<StoredDocument>(File.ReadAllText(path));
+            var stored = JsonConvert.DeserializeObject<StoredDocument>(File.ReadAllText(path));
             foreach (var s in stored.Schemas.Where(s => Schema.Lookup(s.Guid) is null))
             {
                 using var builder = new SchemaBuilder(s.Guid).SetSchemaName(s.Name).SetVendorId(s.VendorId).SetApplicationGUID(s.ApplicationGuid);
@@ -575,7 +575,7 @@ namespace Autodesk.Revit.DB
             {
                 var schema = Schema.Lookup(e.Schema);
                 var entity = new Entity(schema);
-                foreach (var (field, json) in e.Values) entity.Values[field] = JsonSerializer.Deserialize(json, schema.GetField(field).ValueType);
+                foreach (var (field, json) in e.Values) entity.Values[field] = JsonConvert.DeserializeObject(json, schema.GetField(field).ValueType);
                 GetElement(new ElementId(e.ElementId))?.RestoreEntity(entity);
             }
         }

@@ -13,7 +13,7 @@ namespace Veldalin.Tests;
 /// </summary>
 public sealed class VeldalinServerProcess : IDisposable
 {
-    private readonly Process _process;
+    private Process _process;
 
     /// <param name="port">The port, e.g. the one the plug-in's Development configuration names; 0 takes a free one.</param>
     public VeldalinServerProcess(int port = 0)
@@ -37,14 +37,31 @@ public sealed class VeldalinServerProcess : IDisposable
         var bin = Path.Combine(root, "stubs", "VeldalinServer", "bin");
         // The newest build, as bin may also hold a stale one of another configuration.
         var dll = Directory.GetFiles(bin, "VeldalinServer.dll", SearchOption.AllDirectories).OrderByDescending(File.GetLastWriteTimeUtc).First();
-        _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {Uri.AbsoluteUri.TrimEnd('/')}")
+        // A fixed port may be held by another test project's stand-in (dotnet test runs projects side by side): the
+        // stand-in then stops at once, and is started again once the port is free.
+        for (var attempt = 0; ; attempt++)
         {
-            UseShellExecute = false,
-            RedirectStandardOutput = true,
-        });
-        string line;
-        while ((line = _process.StandardOutput.ReadLine()) != null && !line.Contains("Now listening on"))
-        {
+            _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {Uri.AbsoluteUri.TrimEnd('/')}")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+            });
+            _process.StandardError.BaseStream.CopyToAsync(Stream.Null);
+            string line;
+            while ((line = _process.StandardOutput.ReadLine()) != null && !line.Contains("Now listening on"))
+            {
+            }
+            if (line != null)
+            {
+                break;
+            }
+            _process.WaitForExit();
+            if (attempt == 600)
+            {
+                throw new InvalidOperationException($"The API stand-in could not listen on {Uri}.");
+            }
+            System.Threading.Thread.Sleep(500);
         }
         _process.StandardOutput.BaseStream.CopyToAsync(Stream.Null);
     }

@@ -8,22 +8,24 @@ using Xunit;
 namespace Veldalin.Plugins.AutoCAD.Tests;
 
 /// <summary>
-/// The plug-in as loaded here. PluginHost builds Log, Messenger, FeatureFlags and UpdateManager, then stops at ApiManager
-/// (its credential store creates a named wait handle, which .NET on Linux lacks): Api, RecentProject, Session, Camera and
-/// Document stay null, so the jobs are run from the plug-in's classes below them.
+/// An AutoCAD session on the stand-in, with the API stand-in on the port the plug-in's Development configuration names
+/// and the Credential Manager stand-in's store in a folder of its own.
 /// </summary>
-public static class AutoCADSession
+public sealed class AutoCADSession : IDisposable
 {
-    static AutoCADSession()
+    public AutoCADSession()
     {
+        Environment.SetEnvironmentVariable("VELDALIN_CREDENTIALS", Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName);
+        Server = new VeldalinServerProcess(5000);
         MessengerWithoutWpf.Use(typeof(PluginHost).Assembly);
-        _ = PluginHost.Messenger;
     }
+
+    public VeldalinServerProcess Server { get; }
 
     /// <summary>A new drawing, prepared and saved to a folder of its own; returns its path.</summary>
     public static string NewDrawingFile(string fileName, Action<Document> prepare = null)
     {
-        var path = Path.Combine(Directory.CreateTempSubdirectory().FullName, fileName);
+        var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName, fileName);
         var drawing = Application.DocumentManager.Add("acad.dwt");
         prepare?.Invoke(drawing);
         drawing.CloseAndSave(path);
@@ -31,4 +33,11 @@ public static class AutoCADSession
     }
 
     public static Document OpenDrawing(string fileName) => Application.DocumentManager.Open(NewDrawingFile(fileName));
+
+    public void Dispose() => Server.Dispose();
+}
+
+[CollectionDefinition("autocad")]
+public class AutoCADCollection : ICollectionFixture<AutoCADSession>
+{
 }

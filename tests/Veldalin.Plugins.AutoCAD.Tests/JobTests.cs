@@ -1,19 +1,23 @@
 using System.IO.Compression;
+using System.Reflection;
 using Veldalin.Plugins.AutoCAD;
+using Veldalin.Tests;
 using Xunit;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 
 namespace Veldalin.Plugins.AutoCAD.Tests;
 
 /// <summary>
-/// Issue 11's jobs, each run through the plug-in's own classes down from the highest one that runs here: every
-/// DocumentController job method starts with UIManager.CloseDialog (WPF), then needs PluginHost.Api.
+/// The plug-in's jobs through PluginHost on the AutoCAD and API stand-ins. DocumentController's public job methods
+/// (ExportFile, SaveFile, SaveLocal) start by closing the dialog through UIManager, which Mono can't load (its dialog
+/// field is a WPF window): those jobs run from the controller's step below that call.
 /// </summary>
+[Collection("autocad")]
 public class JobTests
 {
     /// <summary>
-    /// The start: NETLOAD creates the plug-in's App and runs Initialize, which sets the product; the UI waits for an idle
-    /// with the ribbon, which the stand-in can't build here (WPF).
+    /// The start: NETLOAD creates the plug-in's App and runs Initialize, which sets the product and builds every module
+    /// of PluginHost; the UI waits for an idle with the ribbon, which the stand-in can't build here (WPF).
     /// </summary>
     [Fact]
     public void NetloadStartsThePlugin()
@@ -24,44 +28,46 @@ public class JobTests
 
         Assert.Equal("AutoCAD", PluginHost.ProductName);
         Assert.Equal(ProductType.AutoCAD, PluginHost.ProductType);
+        Assert.NotNull(PluginHost.Document);
     }
 
     /// <summary>
-    /// Export (job 1) and save to the cloud (job 2): DocumentController.NativeSave's exports of the active drawing, the files
-    /// that get uploaded.
+    /// Export and save to the cloud: DocumentController.NativeSave writes the file that gets uploaded, in the format its
+    /// extension names, and leaves the open drawing as it was.
     /// </summary>
     [Fact]
-    public void DocumentExtensionsExportTheDrawingInEachFormat()
+    public async Task NativeSaveWritesEachFormatOfTheActiveDrawing()
     {
         var drawing = AutoCADSession.OpenDrawing("Site Plan.dwg");
         Application.SetSystemVariable("BACKGROUNDPLOT", (short)2);
         var name = drawing.Name;
-        var folder = Directory.CreateTempSubdirectory().FullName;
-        string In(string file) => Path.Combine(folder, file);
+        var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        async Task<string> Save(string file)
+        {
+            Assert.Equal(SaveResult.Success, await Below<SaveResult>("NativeSave", Path.Combine(folder, file), null));
+            return File.ReadAllText(Path.Combine(folder, file));
+        }
 
-        Assert.Equal(SaveResult.Success, drawing.SaveDWG(In("Site Plan.dwg")));
-        Assert.Equal(SaveResult.Success, drawing.ExportDWF(In("Site Plan.dwf")));
-        Assert.Equal(SaveResult.Success, drawing.ExportDWFx(In("Site Plan.dwfx")));
-        Assert.Equal(SaveResult.Success, drawing.ExportPDF(In("Site Plan.pdf")));
-        Assert.Equal(SaveResult.Success, drawing.ExportNWC(In("Site Plan.nwc")));
+        Assert.Equal(File.ReadAllText(name), await Save("Site Plan.dwg"));
+        Assert.StartsWith("(DWF V06.00)", await Save("Site Plan.dwf"));
+        await Save("Site Plan.dwfx");
+        using (ZipFile.OpenRead(Path.Combine(folder, "Site Plan.dwfx"))) { }
+        Assert.StartsWith("%PDF", await Save("Site Plan.pdf"));
+        Assert.StartsWith("NWC Site Plan.dwg", await Save("Site Plan.nwc"));
+        Assert.Equal(SaveResult.NotImplemented, await Below<SaveResult>("NativeSave", Path.Combine(folder, "Site Plan.ifc"), null));
 
         Assert.Equal(name, drawing.Name);
-        Assert.True(File.Exists(In("Site Plan.dwg")));
-        Assert.StartsWith("(DWF V06.00)", File.ReadAllText(In("Site Plan.dwf")));
-        using (ZipFile.OpenRead(In("Site Plan.dwfx"))) { }
-        Assert.StartsWith("%PDF", File.ReadAllText(In("Site Plan.pdf")));
-        Assert.StartsWith("NWC Site Plan.dwg", File.ReadAllText(In("Site Plan.nwc")));
         Assert.Equal((short)2, Application.GetSystemVariable("BACKGROUNDPLOT"));
     }
 
-    /// <summary>Save locally (job 3): DocumentController.NativeSaveLocal's SAVEAS, which AutoCAD runs once idle.</summary>
+    /// <summary>Save locally: DocumentController.NativeSaveLocal posts SAVEAS, which AutoCAD runs once idle.</summary>
     [Fact]
-    public void PostCommandSavesTheDrawingWhenAutoCADIsIdle()
+    public async Task NativeSaveLocalSavesTheDrawingWhenAutoCADIsIdle()
     {
         var drawing = AutoCADSession.OpenDrawing("Local.dwg");
         File.Delete(drawing.Name);
 
-        drawing.PostCommand("_SAVEAS\n");
+        await Below<object>("NativeSaveLocal");
         Assert.False(File.Exists(drawing.Name));
         Autodesk.AutoCAD.ApplicationServices.Core.Application.RaiseIdle();
 
@@ -69,24 +75,33 @@ public class JobTests
     }
 
     /// <summary>
-    /// Recognise drawings opened from the cloud (job 4): DocumentController follows opened drawings, reads the file URL
-    /// the export wrote, and the page hears documentsChanged. Fetching the cloud document and setting the recent project
-    /// need PluginHost.Api and PluginHost.RecentProject.
+    /// A drawing the cloud saved carries its file URL (DocumentController.SaveFileUrl writes it): opening it fetches the
+    /// cloud document into the cache, makes its project the recent one and tells the pages.
     /// </summary>
     [Fact]
-    public async Task OpeningAnExportedDrawingTellsThePageAndItsFileUrlIsRead()
+    public async Task OpeningACloudDrawingRecognisesItAndTellsThePages()
     {
-        var exported = AutoCADSession.NewDrawingFile("Tower.dwg", drawing => drawing.SetVeldalinFileUrl("veldalin://docs/v1/1/2/3/Tower.dwg"));
-        var controller = new DocumentController();
-        var page = new DocumentHostObject();
-        var told = new List<string>();
-        page.Subscribe("documentsChanged", new Action<object>(_ => told.Add("documentsChanged")));
+        var cloud = await PluginCloud.SeedAsync();
+        var tower = await cloud.AddFileAsync("Tower.dwg", "dwg");
+        var saved = AutoCADSession.NewDrawingFile("Tower.dwg", drawing => drawing.SetVeldalinFileUrl(tower.FileUrl));
+        var told = new TaskCompletionSource<bool>();
+        var pages = new DocumentHostObject();
+        pages.Subscribe("documentsChanged", new Action<object>(_ => told.TrySetResult(true)));
 
-        Application.DocumentManager.Open(exported);
+        Application.DocumentManager.Open(saved);
 
-        Assert.Equal(new[] { "documentsChanged" }, told);
-        var url = await controller.GetVeldalinFileUrl();
-        Assert.Equal((1L, 2L, 3L, "Tower.dwg"), (url.CompanyId, url.ProjectId, url.FileId, url.Filename));
-        page.Dispose();
+        Assert.Same(told.Task, await Task.WhenAny(told.Task, Task.Delay(10000)));
+        Assert.True(CloudDocumentCache.TryGetValue(tower.FileUrl, out var cached));
+        Assert.Equal(tower.DownloadUrl, cached.DownloadUrl);
+        Assert.Equal(cloud.ProjectId, PluginHost.RecentProject.ProjectId);
+        Assert.Equal(tower.FileUrl, (await PluginHost.Document.GetVeldalinFileUrl()).ToString());
+    }
+
+    /// <summary>DocumentController's private step below the UIManager call its public job method starts with.</summary>
+    private static async Task<T> Below<T>(string method, params object[] args)
+    {
+        var task = (Task)typeof(DocumentController).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(PluginHost.Document, args);
+        await task;
+        return task is Task<T> result ? result.Result : default;
     }
 }

@@ -4,6 +4,7 @@ using Xunit;
 namespace Veldalin.Plugins.AutoCAD.Tests;
 
 /// <summary>The path guards on downloads and temporary files (private: called by reflection).</summary>
+[Collection("autocad")]
 public class RuleTests
 {
     private static readonly string Temp = Path.GetFullPath(Path.GetTempPath());

@@ -1,76 +1,116 @@
-using System.Runtime.CompilerServices;
+using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.ExternalService;
 using Autodesk.Revit.UI;
 using Newtonsoft.Json;
-using Veldalin.Plugins.Resources;
+using Newtonsoft.Json.Linq;
+using Veldalin.Tests;
 using Xunit;
 
 namespace Veldalin.Plugins.Revit.Tests;
 
 /// <summary>
-/// Issue 10's jobs, each run through the plug-in's own classes down from the highest one that runs here. What sits
-/// above (DocumentController, the panes, the button VMs, App) needs PluginHost or WPF.
+/// The plug-in's jobs through PluginHost on the Revit and API stand-ins. DocumentController's public job methods
+/// (ExportFile, SaveFile, SaveLocal, AppendFiles) start by closing the dialog through UIManager, which Mono can't load (its
+/// dialog field is a WPF window): those jobs run from the controller's step below that call.
 /// </summary>
+[Collection("revit")]
 public class JobTests
 {
     /// <summary>
-    /// Export as RVT (job 1) and save to the cloud (job 2): DocumentController.NativeSave's RVT, the file that gets uploaded,
-    /// for a local model and for a cloud model (copied from Revit's local cache of it).
+    /// A model the cloud saved carries its file URL (DocumentController.SaveFileUrl writes it): opening it fetches the
+    /// cloud document into the cache, makes its project the recent one and tells the pages.
     /// </summary>
     [Fact]
-    public void SaveRvtCopiesLocalAndCloudModels()
+    public async Task OpeningACloudModelRecognisesItAndTellsThePages()
     {
-        var local = RevitSession.NewModel("Local.rvt");
-        var cloud = RevitSession.UIApplication.OpenAndActivateDocument("Autodesk Docs://Project/Tower.rvt");
-        var folder = Directory.CreateTempSubdirectory().FullName;
+        var cloud = await PluginCloud.SeedAsync();
+        var tower = await cloud.AddFileAsync("Tower.rvt", "rvt");
+        var path = Path.Combine(Path.GetDirectoryName(RevitSession.NewModel().Document.PathName), "Tower.rvt");
+        var saved = new UIDocument(RevitSession.UIApplication.Application.NewProjectDocument(null));
+        saved.SetFileUrl(tower.FileUrl);
+        saved.Document.SaveAs(path);
+        saved.Document.Close(false);
+        var told = new TaskCompletionSource<bool>();
+        var pages = new DocumentHostObject();
+        pages.Subscribe("documentsChanged", new Action<object>(_ => told.TrySetResult(true)));
 
-        Assert.Equal(SaveResult.Success, local.SaveRVT(Path.Combine(folder, "Local.rvt")));
-        Assert.Equal(SaveResult.Success, cloud.SaveRVT(Path.Combine(folder, "Tower.rvt")));
+        var opened = RevitSession.UIApplication.OpenAndActivateDocument(path);
 
-        Assert.True(File.Exists(Path.Combine(folder, "Local.rvt")));
-        Assert.True(File.Exists(Path.Combine(folder, "Tower.rvt")));
+        Assert.Same(told.Task, await Task.WhenAny(told.Task, Task.Delay(10000)));
+        Assert.True(CloudDocumentCache.TryGetValue(tower.FileUrl, out var cached));
+        Assert.Equal(tower.DownloadUrl, cached.DownloadUrl);
+        Assert.Equal(cloud.ProjectId, PluginHost.RecentProject.ProjectId);
+        Assert.Equal(tower.FileUrl, (await PluginHost.Document.GetVeldalinFileUrl()).ToString());
     }
 
-    /// <summary>Link cloud files (job 3): NativeAppend's part after the download, for DWG, IFC and RVT.</summary>
+    /// <summary>
+    /// Export and save to the cloud: DocumentController.NativeSave writes the file that gets uploaded, in the format its
+    /// extension names; a cloud model's RVT is copied from Revit's local cache of it.
+    /// </summary>
     [Fact]
-    public void LinkCreatesLinkTypesAndInstancesFromTheCloudReference()
+    public async Task NativeSaveWritesIfcNwcAndRvtAndNoOtherFormat()
     {
-        var model = RevitSession.NewModel();
-        var downloaded = Path.Combine(Path.GetDirectoryName(model.Document.PathName), "Site.dwg");
-        File.WriteAllText(downloaded, "dwg");
-        ExternalResourceReference Reference(string fileName) => new CloudDocument
-        {
-            CompanyId = 1, ProjectId = 2, DocumentId = 3, Filename = fileName, CachePath = downloaded,
-            DownloadUrl = "http://127.0.0.1/files/3", FileUrl = $"veldalin://docs/v1/1/2/3/{fileName}",
-        }.AsExternalResourceReference();
+        RevitSession.NewModel("Tower.rvt");
+        var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
 
-        model.LinkDWG(Reference("Site.dwg"));
-        model.LinkIFC(Reference("Structure.ifc"));
-        model.LinkRVT(Reference("Tower.rvt"));
+        foreach (var file in new[] { "Tower.ifc", "Tower.nwc", "Tower.rvt" })
+        {
+            Assert.Equal(SaveResult.Success, await Below<SaveResult>("NativeSave", Path.Combine(folder, file), new SaveSettings()));
+            Assert.True(File.Exists(Path.Combine(folder, file)));
+        }
+        Assert.Equal(SaveResult.NotImplemented, await Below<SaveResult>("NativeSave", Path.Combine(folder, "Tower.dwg"), new SaveSettings()));
+
+        RevitSession.UIApplication.OpenAndActivateDocument("Autodesk Docs://Project/Annex.rvt");
+        Assert.Equal(SaveResult.Success, await Below<SaveResult>("NativeSave", Path.Combine(folder, "Annex.rvt"), new SaveSettings()));
+        Assert.True(File.Exists(Path.Combine(folder, "Annex.rvt")));
+    }
+
+    /// <summary>
+    /// Link cloud files: DocumentController.NativeAppend downloads each file and links it; the host loads each link
+    /// through the plug-in's resource server (VeldalinResourceServer.LoadResource), which App.OnStartup registers when the
+    /// link flag is on at start-up.
+    /// </summary>
+    [Fact]
+    public async Task LinkingCloudFilesDownloadsAndLinksThemThroughTheResourceServer()
+    {
+        var cloud = await PluginCloud.SeedAsync();
+        var files = new[] { await cloud.AddFileAsync("Site.dwg", "dwg"), await cloud.AddFileAsync("Structure.ifc", "ifc"), await cloud.AddFileAsync("Annex.rvt", "rvt") };
+        var service = ExternalServiceRegistry.GetService(ExternalServices.BuiltInExternalServices.ExternalResourceService);
+        if (service.GetServer(VeldalinResourceServer.ServerId) is null)
+            service.AddServer(new VeldalinResourceServer());
+        var model = RevitSession.NewModel();
+
+        await Below<object>("NativeAppend", files.AsEnumerable());
 
         var cad = Assert.Single(new FilteredElementCollector(model.Document).OfType<CADLinkType>());
         Assert.Equal(LinkedFileStatus.Loaded, cad.GetLinkedFileStatus());
         Assert.Single(new FilteredElementCollector(model.Document).OfType<ImportInstance>());
-        Assert.Equal(new[] { "Structure.ifc", "Tower.rvt" }, new FilteredElementCollector(model.Document).OfType<RevitLinkInstance>().Select(x => x.Name));
-        Assert.True(new VeldalinResourceServer().IsResourceWellFormed(Reference("Tower.rvt")));
+        Assert.Equal(new[] { "Structure.ifc", "Annex.rvt" }, new FilteredElementCollector(model.Document).OfType<RevitLinkInstance>().Select(x => x.Name));
+        Assert.All(new FilteredElementCollector(model.Document).OfType<RevitLinkType>(), x => Assert.Equal(LinkedFileStatus.Loaded, x.GetLinkedFileStatus()));
+        Assert.Equal("rvt", File.ReadAllText(Path.Combine(Path.GetTempPath(), "Annex.rvt")));
     }
 
-    /// <summary>Issues pane camera (job 5): CameraController on the "Veldalin Issues" view.</summary>
+    /// <summary>
+    /// The issues pane's camera: CameraController sets the "Veldalin Issues" view from a BCF camera and tells the pages,
+    /// reads it back, snaps it and sets its section box.
+    /// </summary>
     [Fact]
-    public async Task CameraControllerReadsTheIssuesViewSnapsItAndSetsItsSectionBox()
+    public async Task IssuesCameraSetsTheIssuesViewAndTellsThePages()
     {
         var model = RevitSession.NewModel();
         RevitSession.InTransaction(model.Document, () => new Wall(model.Document, new WallType(model.Document, "Generic")) { BoundingBox = Box(0, 0, 0, 30, 20, 10) });
-        var camera = new CameraController();
-        // CameraController.SetBcfCamera then sends CameraChangedMessage through PluginHost: its Revit part is called here.
+        var told = 0;
+        new CameraHostObject().Subscribe("cameraChanged", new Action<object>(_ => told++));
         var given = JsonConvert.DeserializeObject<BcfCamera>("{\"orthogonal_camera\":{\"camera_view_point\":{\"x\":3,\"y\":-1,\"z\":2},\"camera_direction\":{\"x\":0,\"y\":1,\"z\":0},\"camera_up_vector\":{\"x\":0,\"y\":0,\"z\":1},\"view_to_world_scale\":5,\"unit\":\"m\"}}");
-        model.GetIssuesView().SetBcfCamera(model, given);
 
-        var read = (await camera.GetBcfCamera()).OrthogonalCamera;
-        var snapshot = await camera.GetSnapshot();
-        await camera.SetSections(new[] { new BcfClippingPlane { Location = new BcfCoordinate(1.5, 0, 0), Direction = new BcfCoordinate(-1, 0, 0), Unit = "m" } });
+        await PluginHost.Camera.SetBcfCamera(given);
+        var read = (await PluginHost.Camera.GetBcfCamera()).OrthogonalCamera;
+        var snapshot = await PluginHost.Camera.GetSnapshot();
+        await PluginHost.Camera.SetSections(new[] { new BcfClippingPlane { Location = new BcfCoordinate(1.5, 0, 0), Direction = new BcfCoordinate(-1, 0, 0), Unit = "m" } });
 
+        Assert.Equal(1, told);
         Assert.Equal("Veldalin Issues", model.ActiveView.Name);
         Assert.Equal(new[] { 3.0, -1.0, 2.0 }, read.CameraViewPoint.ToDoubleArray().Select(x => Math.Round(x, 6)));
         Assert.StartsWith("data:image/png;base64,iVBOR", snapshot);
@@ -80,12 +120,17 @@ public class JobTests
         Assert.Equal(20, view.GetSectionBox().Max.Y);
     }
 
-    /// <summary>Grids, Locations and Insights panes (job 6): what ElementsController gives the pages.</summary>
+    /// <summary>
+    /// Grids, Locations and Insights panes: what ElementsController gives the pages, and the element updater it registers
+    /// when the application is handed over, which tells the pages of each change.
+    /// </summary>
     [Fact]
-    public async Task ElementsControllerListsGridsLevelsRoomsAndBuildingElements()
+    public async Task ElementsControllerListsTheModelAndItsUpdaterTellsThePagesOfChanges()
     {
         var model = RevitSession.NewModel();
         var document = model.Document;
+        var told = 0;
+        new ElementsHostObject().Subscribe("elementsChanged", new Action<object>(_ => told++));
         RevitSession.InTransaction(document, () =>
         {
             document.ActiveProjectLocation.SetProjectPosition(XYZ.Zero, new ProjectPosition(100, 50, 10, 0));
@@ -96,14 +141,14 @@ public class JobTests
             new FamilyInstance(document, BuiltInCategory.OST_Doors, new FamilySymbol(document, "Door", "900 x 2100"));
             new FamilyInstance(document, BuiltInCategory.OST_Windows, new FamilySymbol(document, "Window", "1200 x 1500"));
         });
-        // Its constructor subscribes to PluginHost.ApplicationChanged (to register the element updater): made without it.
-        var elements = (ElementsController)RuntimeHelpers.GetUninitializedObject(typeof(ElementsController));
+        var elements = PluginHost.Elements;
 
         var grid = Assert.Single(await elements.GetGrids());
         var level = Assert.Single(await elements.GetLevels());
         var room = Assert.Single(await elements.GetRooms());
         elements.OpenSiteDialog();
 
+        Assert.Equal(1, told);
         Assert.Equal((40.0, 100.0, 50.0), (grid.Curve.End.X, grid.SharedCurve.Start.X, grid.SharedCurve.Start.Y));
         Assert.Equal((12.0, 22.0), (level.Elevation, level.SharedElevation));
         Assert.Equal(("Kitchen", "Level 2"), (room.Name, room.Level.Name));
@@ -113,39 +158,26 @@ public class JobTests
         Assert.Equal("ID_GEO_MANAGE_LOCATIONS", RevitSession.UIApplication.PostedCommands.Last().Name);
     }
 
-    /// <summary>Ribbon and pane by flag (job 8): what IssuesPane does when coordination-issues turns off, then on.</summary>
+    /// <summary>The exports' failures end in their catches, which log through PluginHost and give Error.</summary>
     [Fact]
-    public void FlagOffHidesTheButtonItsPanelAndThePaneAndFlagOnShowsTheButton()
+    public void ExportsThatThrowGiveError()
     {
-        var app = RevitSession.UIApplication;
-        app.CreateRibbonTab(Strings.RibbonTabName);
-        var panel = app.CreateRibbonPanel(Strings.RibbonTabName, Strings.RibbonPanelIssues);
-        panel.AddItem(new PushButtonData("buttonIssues", Strings.RibbonButtonIssues, typeof(PluginHost).Assembly.Location, "Veldalin.Plugins.Revit.IssuesButtonVM"));
-        app.RegisterDockablePane(IssuesPaneId, Strings.PanelTitleIssues, new Provider());
-        app.GetDockablePane(IssuesPaneId).Show();
+        var model = RevitSession.NewModel();
+        var missing = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Tower");
 
-        app.HideButton(Strings.RibbonTabName, Strings.RibbonPanelIssues, Strings.RibbonButtonIssues);
-        app.HidePane(IssuesPaneId);
-
-        Assert.False(panel.Visible);
-        Assert.False(app.IsPaneShown(IssuesPaneId));
-
-        app.ShowButton(Strings.RibbonTabName, Strings.RibbonPanelIssues, Strings.RibbonButtonIssues);
-
-        Assert.True(panel.Visible && panel.GetRibbonItem(Strings.RibbonButtonIssues).Visible);
-        Assert.False(app.IsPaneShown(IssuesPaneId));
+        Assert.Equal(SaveResult.Error, model.ExportIFC(missing + ".ifc", new SaveSettings()));
+        Assert.Equal(SaveResult.Error, model.ExportNWC(missing + ".nwc", new SaveSettings()));
+        Assert.Equal(SaveResult.Error, model.SaveRVT(missing + ".rvt"));
     }
 
-    // IssuesPane.PaneId: IssuesPane itself is a WPF pane provider, which can't load here.
-    private static readonly DockablePaneId IssuesPaneId = new(new Guid("db537b95-76ec-4685-8294-ed6bfff81133"));
+    /// <summary>DocumentController's private step below the UIManager call its public job method starts with.</summary>
+    private static async Task<T> Below<T>(string method, params object[] args)
+    {
+        var task = (Task)typeof(DocumentController).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(PluginHost.Document, args);
+        await task;
+        return task is Task<T> result ? result.Result : default;
+    }
 
     private static BoundingBoxXYZ Box(double x0, double y0, double z0, double x1, double y1, double z1) =>
         new() { Min = new XYZ(x0, y0, z0), Max = new XYZ(x1, y1, z1) };
-
-    private sealed class Provider : IDockablePaneProvider
-    {
-        public void SetupDockablePane(DockablePaneProviderData data)
-        {
-        }
-    }
 }

@@ -4,6 +4,7 @@ using Xunit;
 namespace Veldalin.Plugins.Revit.Tests;
 
 /// <summary>The rules the jobs rest on: unit and coordinate conversion, and the path guard on downloaded links.</summary>
+[Collection("revit")]
 public class RuleTests
 {
     [Theory]
