@@ -157,14 +157,14 @@ namespace Veldalin.Plugins
             string filename
         )
         {
-            var result = await ExecuteApi(companyId, () => _client.ProjectFolders.ShowAsync(projectId, folderId, excludeFolders: true)).ConfigureAwait(false);
+            var result = await ExecuteApi(companyId, () => _client.ProjectFolders.ShowAsync(projectId, folderId, recursive: true)).ConfigureAwait(false);
             if (result == null || !result.IsSuccessful)
             {
                 return null;
             }
 
-            // Matches by name ignoring case and returns the first hit among the folder's files
-            // (subfolders left out), or null when no file matches.
+            // Matches by name ignoring case and returns the first hit from the recursive folder
+            // listing, or null when no file matches.
             return Array.Find(
                     result.ResponseObject.Files,
                     f => f.Name.Equals(filename, StringComparison.OrdinalIgnoreCase)
