@@ -1,6 +1,5 @@
 using System.Web;
 using Newtonsoft.Json.Linq;
-using Veldalin.Api.Cryptography;
 using Veldalin.Api.Models;
 
 namespace Veldalin.Plugins;

@@ -1,7 +1,6 @@
 using Autodesk.Navisworks.Api;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using Veldalin.Api.Cache;
 
 namespace Veldalin.Plugins.Navisworks;
 
