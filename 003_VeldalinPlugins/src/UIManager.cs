@@ -21,11 +21,6 @@ internal static class UIManager
     /// The one open dialog; it is reset to null when that dialog closes.
     /// </summary>
     private static VeldalinDialog _dialog;
-
-    /// <summary>
-    /// The issues palette, kept so that it can be shown; null when its flag was off at startup.
-    /// </summary>
-    private static PaletteSet _issuePalette;
     public static AppTheme Theme { get; private set; } = AppTheme.Light;
 
     public static void CloseDialog() => _dialog?.Close();
@@ -110,11 +105,6 @@ internal static class UIManager
     {
         ComponentManager.ApplicationMenu.Opening -= ApplicationMenuOpening;
         ApplicationProgressHandler.Instance.Unregister();
-
-        if (_issuePalette != null)
-        {
-            PluginHost.Messenger.UnregisterAll(_issuePalette);
-        }
     }
 
     private static void ApplicationMenuOpening(object sender, EventArgs e)
@@ -150,7 +140,7 @@ internal static class UIManager
         // The issues palette is only built when its flag is on at startup.
         if (PluginHost.FeatureFlags.IsCoordinationIssuesEnabled)
         {
-            _issuePalette = new PaletteSet(Resources.Strings.PanelTitleIssues)
+            var issuePalette = new PaletteSet(Resources.Strings.PanelTitleIssues)
             {
                 Size = new Size(400, 600),
                 DockEnabled = DockSides.Left | DockSides.Right,
@@ -159,19 +149,9 @@ internal static class UIManager
             };
 
             // Starts hidden so it does not appear until the user opens it.
-            _issuePalette.Visible = false;
+            issuePalette.Visible = false;
 
-            _issuePalette.AddVisual("IssuesPanel", new IssuesPanel());
-
-            // A PanelVisibilityChangedMessage for the Issues panel shows the palette; its close
-            // button hides it again.
-            PluginHost.Messenger.Register<PaletteSet, PanelVisibilityChangedMessage>(_issuePalette, (palette, message) =>
-            {
-                if (message.PanelType == PanelType.Issues)
-                {
-                    Dispatcher.SafeInvoke(() => palette.Visible = true);
-                }
-            });
+            issuePalette.AddVisual("IssuesPanel", new IssuesPanel());
         }
     }
 
