@@ -50,8 +50,16 @@ internal sealed partial class ApiManager: ObservableObject, IDisposable, IRecipi
 
         // Initialize components
         var apiConfig = new Veldalin.Api.Config.VeldalinConfig(config.ClientId, config.ClientSecret, new Uri(config.AuthCallbackUrl));
-        if (!string.IsNullOrEmpty(config.ApiUri)) apiConfig.VeldalinApiUri = new Uri(config.ApiUri);
-        if (!string.IsNullOrEmpty(config.AuthUri)) apiConfig.VeldalinAuthUri = new Uri(config.AuthUri);
+        if (!string.IsNullOrEmpty(config.ApiUri))
+        {
+            apiConfig.VeldalinApiUri = new Uri(config.ApiUri);
+        }
+
+        if (!string.IsNullOrEmpty(config.AuthUri))
+        {
+            apiConfig.VeldalinAuthUri = new Uri(config.AuthUri);
+        }
+
         var converter = new VeldalinJsonConverter();
         var veldalinService = new VeldalinService(new VeldalinRequestHandler(new HttpRequestExceptionHandler()));
 

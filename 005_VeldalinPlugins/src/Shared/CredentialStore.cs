@@ -20,7 +20,9 @@ namespace Veldalin.Plugins.CredentialManager
         public static Credential ReadCredential()
         {
             if (!Advapi32.CredRead(TargetName, CredentialType.Generic, 0, out var handle))
+            {
                 return null;
+            }
             using var critical = new CriticalCredentialHandle(handle);
             var credential = critical.GetCredential();
             var password = credential.CredentialBlobSize > 0
@@ -45,7 +47,9 @@ namespace Veldalin.Plugins.CredentialManager
             {
                 Marshal.Copy(blob, 0, credential.CredentialBlob, blob.Length);
                 if (!Advapi32.CredWrite(ref credential, 0))
+                {
                     throw new InvalidOperationException($"CredWrite failed ({Marshal.GetLastWin32Error()}).");
+                }
             }
             finally
             {

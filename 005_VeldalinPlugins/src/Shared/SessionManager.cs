@@ -1,35 +1,34 @@
 using CommunityToolkit.Mvvm.Messaging;
 using Veldalin.Api.Models;
 
-namespace Veldalin.Plugins
+namespace Veldalin.Plugins;
+
+/// <summary>Keeps the signed-in user: fetched when authentication changes, cleared on sign-out.</summary>
+internal sealed class SessionManager : IRecipient<AuthenticationChangedMessage>
 {
-    /// <summary>Keeps the signed-in user: fetched when authentication changes, cleared on sign-out.</summary>
-    internal sealed class SessionManager : IRecipient<AuthenticationChangedMessage>
+    private readonly ApiManager _api;
+    private readonly IMessenger _messenger;
+
+    public SessionManager(ApiManager api, IMessenger messenger)
     {
-        private readonly ApiManager _api;
-        private readonly IMessenger _messenger;
+        _api = api;
+        _messenger = messenger;
+        messenger.RegisterAll(this);
+    }
 
-        public SessionManager(ApiManager api, IMessenger messenger)
+    public User User { get; private set; }
+
+    public async void Receive(AuthenticationChangedMessage message)
+    {
+        try
         {
-            _api = api;
-            _messenger = messenger;
-            messenger.RegisterAll(this);
+            User = await _api.IsAuthenticated().ConfigureAwait(false) ? await _api.GetCurrentUser().ConfigureAwait(false) : null;
         }
-
-        public User User { get; private set; }
-
-        public async void Receive(AuthenticationChangedMessage message)
+        catch (Exception ex)
         {
-            try
-            {
-                User = await _api.IsAuthenticated().ConfigureAwait(false) ? await _api.GetCurrentUser().ConfigureAwait(false) : null;
-            }
-            catch (Exception ex)
-            {
-                PluginHost.Log.Warn(ex);
-                User = null;
-            }
-            _messenger.Send(new UserChangedMessage());
+            PluginHost.Log.Warn(ex);
+            User = null;
         }
+        _messenger.Send(new UserChangedMessage());
     }
 }
