@@ -13,7 +13,7 @@ public sealed class VeldalinUriBuilder
 
     public static void Initialize(string baseUrl) => _baseUrl = baseUrl?.TrimEnd('/') ?? string.Empty;
 
-    /// <summary>Pages under a company and project live at /companies/{c}/projects/{p}/...; missing ids are left out.</summary>
+    /// <summary>Adds the company and project as the query parameters companyId and projectId; missing ids are left out.</summary>
     public VeldalinUriBuilder SetCompanyAndProject(long? companyId, long? projectId)
     {
         AddQueryParameter("companyId", companyId);
