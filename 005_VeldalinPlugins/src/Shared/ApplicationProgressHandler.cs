@@ -2,7 +2,7 @@ using CommunityToolkit.Mvvm.Messaging;
 
 namespace Veldalin.Plugins;
 
-/// <summary>Turns Progress&lt;double&gt; reports (0..1) into the Progress*Message the status bar shows.</summary>
+/// <summary>Turns Progress&lt;double&gt; reports (0..1) into the percent the status bar shows.</summary>
 internal sealed class ApplicationProgressHandler
 {
     private bool _registered;
@@ -21,7 +21,7 @@ internal sealed class ApplicationProgressHandler
     {
         if (_registered)
         {
-            PluginHost.Messenger.Send(new ProgressChangedMessage { Progress = value });
+            PluginHost.Messenger.Send(new ProgressChangedMessage { Progress = value * 100 });
         }
     }
 }
