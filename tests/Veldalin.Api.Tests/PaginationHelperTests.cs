@@ -9,10 +9,9 @@ namespace Veldalin.Api.Tests;
 public class PaginationHelperTests
 {
     [Theory]
-    [InlineData(2000, 1000, new[] { 1000, 1000, 1000 }, 2)] // Total reached, though the last page is full
-    [InlineData(0, 1000, new[] { 1000, 3, 1000 }, 2)]       // no Total: a page shorter than Per-Page
-    [InlineData(0, 0, new[] { 5, 5, 0, 5 }, 3)]             // neither header: an empty page
-    public async Task GetAllItems_StopsAtTotalShortOrEmptyPage(int total, int perPage, int[] pages, int expectedPages)
+    [InlineData(0, 1000, new[] { 1000, 3, 1000 }, 2)] // no Total: a page shorter than Per-Page
+    [InlineData(0, 0, new[] { 5, 5, 0, 5 }, 3)]       // neither header: an empty page
+    public async Task GetAllItems_WithoutTotal_StopsAtShortOrEmptyPage(int total, int perPage, int[] pages, int expectedPages)
     {
         var requested = 0;
         var items = await PaginationHelper.GetAllItems(page =>

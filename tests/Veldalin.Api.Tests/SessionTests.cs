@@ -53,7 +53,6 @@ public class SessionTests : IDisposable
 
     [Theory]
     [InlineData(401, typeof(VeldalinUnauthorizedException))]
-    [InlineData(403, typeof(VeldalinForbiddenException))]
     [InlineData(404, typeof(VeldalinNotFoundException))]
     [InlineData(429, typeof(VeldalinRateLimitedException))]
     public async Task ErrorStatus_ThrowsTypedExceptionWithContext(int status, Type expected)

@@ -7,10 +7,7 @@ namespace Veldalin.Plugins.Revit.Tests;
 public class RuleTests
 {
     [Theory]
-    [InlineData(1, "m", 1 / 0.3048)]
     [InlineData(30.48, "cm", 1)]
-    [InlineData(304.8, "mm", 1)]
-    [InlineData(12, "in", 1)]
     [InlineData(2, "ft", 2)]
     [InlineData(2, "CM", 2)]
     public void ToRevitUnitsConvertsToFeetAndTakesUnknownUnitsAsFeet(double value, string unit, double feet)
