@@ -105,10 +105,10 @@ static object NewExportMenu()
 static string ExportMenuItems(object menu) =>
     ((Autodesk.Windows.ApplicationMenuItem)menu).Items is { Count: > 0 } items ? string.Join(", ", items.Select(x => $"\"{x.Text}\" ({x.Id})")) : "nothing added";
 
-static string NewModel()
+string NewModel()
 {
     var path = Path.Combine(Path.GetTempPath(), "Tower.rvt");
-    var document = new Application().NewProjectDocument(null);
+    var document = application.NewProjectDocument(null);
     document.SaveAs(path);
     document.Close(false);
     return path;
