@@ -1,13 +1,12 @@
 using Autodesk.Navisworks.Api;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Veldalin.Plugins.Navisworks.Tests;
 
 /// <summary>
-/// The issues pane's camera (notes §1.4 job 7). CameraHostObject -> CameraController runs every call through
-/// UIManager.Dispatcher (WPF), so the test runs below it: the conversions the controller applies to the current view.
+/// The issues pane's camera: CameraHostObject -> CameraController, which runs every call through UIManager.Dispatcher
+/// (WPF), so the test calls the controller's work below that call, on the current view.
 /// </summary>
 [Collection("navisworks")]
 public class IssuesCameraTests
@@ -19,17 +18,15 @@ public class IssuesCameraTests
         NavisworksHost.SetMainDocument(document);
         var view = document.ActiveView;
 
-        // A camera set as the controller's ApplyCamera does: 1, 2, 3 m, looking along +X, 90° vertical field of view.
-        var camera = JsonConvert.DeserializeObject<AutodeskCamera>(document.CurrentViewpoint.Value.GetCamera());
-        camera.Position = [1, 2, 3];
-        camera.ViewDirection = [1, 0, 0];
-        camera.UpDirection = [0, 0, 1];
-        camera.Projection = CameraProjections.Perspective;
-        camera.TargetDistance = 1;
-        camera.VerticalExtent = 2;
-        var viewpoint = document.CurrentViewpoint.CreateCopy();
-        viewpoint.SetCamera(JsonConvert.SerializeObject(camera));
-        document.CurrentViewpoint.CopyFrom(viewpoint);
+        // A BCF camera at 1, 2, 3 m (given in feet), looking along +X, with a 90° vertical field of view.
+        Assert.True(CameraController.ApplyBcfCamera(new BcfCamera
+        {
+            PerspectiveCamera = new BcfPerspectiveCamera
+            {
+                CameraViewPoint = new BcfCoordinate(1 / 0.3048, 2 / 0.3048, 3 / 0.3048), CameraDirection = new BcfCoordinate(1, 0, 0),
+                CameraUpVector = new BcfCoordinate(0, 0, 1), FieldOfView = 90, Unit = "ft",
+            },
+        }));
 
         // Navisworks -> BCF: feet, whatever the document's units.
         var current = document.CurrentViewpoint.Value;
@@ -42,11 +39,12 @@ public class IssuesCameraTests
         Assert.Equal(new[] { 1.0, 2, 3 }, current.GetPosition().ToArray(), new Tolerance());
         current.Projection = ViewpointProjection.Orthographic;
         var orthogonal = current.ToBcfCamera(document.Units).OrthogonalCamera;
-        Assert.Equal(2 / 0.3048, orthogonal.VerticalExtent.Value, 3);
+        // The height the 90° view sees at its target distance (the view's 10 m).
+        Assert.Equal(20 / 0.3048, orthogonal.VerticalExtent.Value, 3);
 
         // BCF sections -> the view's clipping planes, in the document's units.
         var sections = new[] { new BcfClippingPlane { Direction = new BcfCoordinate(0, 0, 1), Value = 10, Unit = "ft" } };
-        view.SetClippingPlanes(JsonConvert.SerializeObject(new AutodeskClippingPlanes(sections, document.Units)));
+        Assert.True(CameraController.ApplySections(sections));
         var planes = JObject.Parse(view.GetClippingPlanes());
         Assert.Equal(("ClipPlaneSet", true), ((string)planes["Type"], (bool)planes["Enabled"]));
         Assert.Equal(new[] { 0, 0, 1 }, planes["Planes"][0]["Normal"].Select(n => (int)n));
@@ -58,7 +56,7 @@ public class IssuesCameraTests
             Arrows = [new BcfArrowMarkup { Color = new BcfColor { R = 255 }, StartPoint = new BcfPoint(0.1, 0.2), EndPoint = new BcfPoint(0.3, 0.4), Thickness = 2 }],
             Text = [new BcfTextMarkup { Color = new BcfColor(), Origin = new BcfPoint(0.5, 0.5), Text = "Clash" }],
         };
-        view.SetRedlines(JsonConvert.SerializeObject(new AutodeskMarkup(markup)));
+        Assert.True(CameraController.ApplyMarkup(markup));
         var redlines = JObject.Parse(view.GetRedlines());
         Assert.Equal("RedlineCollection", (string)redlines["Type"]);
         Assert.Equal(new[] { "RedlineArrow", "RedlineText" }, redlines["Values"].Select(v => (string)v["Type"]));

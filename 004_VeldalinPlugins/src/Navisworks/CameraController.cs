@@ -49,36 +49,39 @@ namespace Veldalin.Plugins.Navisworks
 
         public Task SetBcfCamera(BcfCamera bcfCamera)
         {
-            return Run(() =>
+            return Run(() => ApplyBcfCamera(bcfCamera), false);
+        }
+
+        /// <summary>Sets the current view's camera from the BCF camera; false when it holds neither kind.</summary>
+        internal static bool ApplyBcfCamera(BcfCamera bcfCamera)
+        {
+            var camera = JsonConvert.DeserializeObject<AutodeskCamera>(ActiveDocument.CurrentViewpoint.Value.GetCamera());
+
+            if (bcfCamera.PerspectiveCamera is BcfPerspectiveCamera perspective)
             {
-                var camera = JsonConvert.DeserializeObject<AutodeskCamera>(ActiveDocument.CurrentViewpoint.Value.GetCamera());
+                var scale = ToDocumentUnits(perspective.Unit);
+                SetDirections(camera, perspective.CameraViewPoint, perspective.CameraDirection, perspective.CameraUpVector, scale);
+                camera.Projection = CameraProjections.Perspective;
+                // The vertical extent seen at the target distance gives the field of view.
+                camera.VerticalExtent = 2 * camera.TargetDistance * Math.Tan(UnitConverter.SanifyFieldOfView(perspective.FieldOfView) / 2);
+            }
+            else if (bcfCamera.OrthogonalCamera is BcfOrthogonalCamera orthogonal)
+            {
+                var scale = ToDocumentUnits(orthogonal.Unit);
+                SetDirections(camera, orthogonal.CameraViewPoint, orthogonal.CameraDirection, orthogonal.CameraUpVector, scale);
+                camera.Projection = CameraProjections.Orthographic;
+                if (orthogonal.VerticalExtent is double extent && extent > 0)
+                {
+                    camera.VerticalExtent = extent * scale;
+                }
+            }
+            else
+            {
+                return false;
+            }
 
-                if (bcfCamera.PerspectiveCamera is BcfPerspectiveCamera perspective)
-                {
-                    var scale = ToDocumentUnits(perspective.Unit);
-                    SetDirections(camera, perspective.CameraViewPoint, perspective.CameraDirection, perspective.CameraUpVector, scale);
-                    camera.Projection = CameraProjections.Perspective;
-                    // The vertical extent seen at the target distance gives the field of view.
-                    camera.VerticalExtent = 2 * camera.TargetDistance * Math.Tan(UnitConverter.DegreesToRadians(UnitConverter.SanifyFieldOfView(perspective.FieldOfView)) / 2);
-                }
-                else if (bcfCamera.OrthogonalCamera is BcfOrthogonalCamera orthogonal)
-                {
-                    var scale = ToDocumentUnits(orthogonal.Unit);
-                    SetDirections(camera, orthogonal.CameraViewPoint, orthogonal.CameraDirection, orthogonal.CameraUpVector, scale);
-                    camera.Projection = CameraProjections.Orthographic;
-                    if (orthogonal.VerticalExtent is double extent && extent > 0)
-                    {
-                        camera.VerticalExtent = extent * scale;
-                    }
-                }
-                else
-                {
-                    return false;
-                }
-
-                ApplyCamera(camera);
-                return true;
-            }, false);
+            ApplyCamera(camera);
+            return true;
         }
 
         /// <summary>Turns the camera, from where it stands, towards the point.</summary>
@@ -115,11 +118,13 @@ namespace Veldalin.Plugins.Navisworks
 
         public Task SetMarkup(BcfMarkup markup)
         {
-            return Run(() =>
-            {
-                ActiveDocument.ActiveView.SetRedlines(JsonConvert.SerializeObject(new AutodeskMarkup(markup)));
-                return true;
-            }, false);
+            return Run(() => ApplyMarkup(markup), false);
+        }
+
+        internal static bool ApplyMarkup(BcfMarkup markup)
+        {
+            ActiveDocument.ActiveView.SetRedlines(JsonConvert.SerializeObject(new AutodeskMarkup(markup)));
+            return true;
         }
 
         public Task ClearMarkup()
@@ -130,14 +135,16 @@ namespace Veldalin.Plugins.Navisworks
         /// <summary>Sections become the view's clipping planes; none switches clipping off.</summary>
         public Task SetSections(IEnumerable<BcfClippingPlane> sections)
         {
-            return Run(() =>
-            {
-                var planes = new AutodeskClippingPlanes(sections, ActiveDocument.Units);
-                planes.Enabled = planes.Planes.Any();
-                ActiveDocument.ActiveView.SetClippingPlanes(JsonConvert.SerializeObject(planes));
-                ActiveDocument.ActiveView.RequestDelayedRedraw(ViewRedrawRequests.All);
-                return true;
-            }, false);
+            return Run(() => ApplySections(sections), false);
+        }
+
+        internal static bool ApplySections(IEnumerable<BcfClippingPlane> sections)
+        {
+            var planes = new AutodeskClippingPlanes(sections, ActiveDocument.Units);
+            planes.Enabled = planes.Planes.Any();
+            ActiveDocument.ActiveView.SetClippingPlanes(JsonConvert.SerializeObject(planes));
+            ActiveDocument.ActiveView.RequestDelayedRedraw(ViewRedrawRequests.All);
+            return true;
         }
 
         /// <summary>The factor from a BCF camera's unit (feet when it names none) to the document's units.</summary>
