@@ -57,6 +57,12 @@ namespace Autodesk.Navisworks.Api
         public double DistanceTo(Point3D p) => Math.Sqrt(DistanceToSquared(p));
         public override string ToString() => $"({X}, {Y}, {Z})";
 
+        // Points, like boxes, are equal by value.
+        public override bool Equals(object obj) => obj is Point3D p && p.X == X && p.Y == Y && p.Z == Z;
+        public override int GetHashCode() => (X, Y, Z).GetHashCode();
+        public static bool operator ==(Point3D a, Point3D b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(Point3D a, Point3D b) => !(a == b);
+
         public static Point3D operator +(Point3D p, Vector3D v) => p.Add(v);
         public static Vector3D operator -(Point3D a, Point3D b) => a.Subtract(b);
     }
@@ -178,6 +184,11 @@ namespace Autodesk.Navisworks.Api
         public Point3D ClosestPoint(Point3D p) => new Point3D(Clamp(p.X, Min.X, Max.X), Clamp(p.Y, Min.Y, Max.Y), Clamp(p.Z, Min.Z, Max.Z));
 
         private static double Clamp(double v, double lo, double hi) => v < lo ? lo : v > hi ? hi : v;
+
+        public override bool Equals(object obj) => obj is BoundingBox3D b && b.Min == Min && b.Max == Max;
+        public override int GetHashCode() => (Min, Max).GetHashCode();
+        public static bool operator ==(BoundingBox3D a, BoundingBox3D b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(BoundingBox3D a, BoundingBox3D b) => !(a == b);
     }
 
     public class Color

@@ -120,25 +120,48 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         Assert.True(new HeatmapButtonVM().CanExecute());
         var heatMap = ((HeatMapPlugin)PluginHost.GetPluginRecord("Veldalin.Plugins.Navisworks.HeatMap.Render", "DORDENO")).HeatMap;
 
-        // HeatMap.ToggleMap's computation, below its HeatMapDialog.
-        typeof(HeatMap).GetField("_clashManagerSettings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(heatMap, SettingsModel.GetSettingsForActiveModel());
-        var distiller = new Distiller("all clash tests", new DistillSettings.ClashTestSettings { RegroupNew = true, RegroupActive = true, RegroupApproved = true, RegroupReviewed = true, InsertIntoNew = false, InsertIntoActive = false, InsertIntoReviewed = false, SliderSetting = 5 });
-        var cache = new Dictionary<SelectionSet, ModelItemCollection>();
-        var distillate = distiller.Distill(distiller.ClassifyTests(HeatMap.GetNonHotSpotClashTests(new List<string>()), true), out _, ref cache);
-        var field = typeof(HeatMap).GetField("_heatEllipses", BindingFlags.Instance | BindingFlags.NonPublic);
-        field.SetValue(heatMap, distillate.ClashGroups.Select(g => new Ellipse(g)).ToList());
-        Call(heatMap, "SetHeatColor");
+        // HeatMap.ToggleMap below its HeatMapDialog.
+        Assert.True(heatMap.ShowMap());
 
         // Resolved clashes are left out; the two clusters of two clashes over two models are equally hot.
-        var ellipses = (List<Ellipse>)field.GetValue(heatMap);
+        var ellipses = (List<Ellipse>)typeof(HeatMap).GetField("_heatEllipses", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(heatMap);
         Assert.Equal(new[] { 2, 2 }, ellipses.Select(e => e.NumberOfClashes));
         Assert.Equal(new[] { 1.0, 1.0 }, ellipses.Select(e => e.Hotness));
         Assert.Equal((1.0, 0.0, 0.0), (ellipses[0].Color.R, ellipses[0].Color.G, ellipses[0].Color.B));
         Assert.Equal(0.5, ellipses[1].Color.G);
+        heatMap.ToggleMap();
+        Assert.False(heatMap.Showing);
 
         heatMap.RemoveAllHeatMapPublishedData();
         Assert.Equal(new[] { "Ducts vs Beams" }, document.GetClash().TestsData.Tests.Select(t => t.DisplayName));
         Assert.Contains(document.Test().Children, c => c.DisplayName == "Clash1");
+    }
+
+    [Fact]
+    public void PublishedHotSpotCopiesFollowEditsOnIdleWhilePropagationIsOn()
+    {
+        var document = ClashDocument.Open();
+        var heatMap = ((HeatMapPlugin)PluginHost.GetPluginRecord("Veldalin.Plugins.Navisworks.HeatMap.Render", "DORDENO")).HeatMap;
+        // HeatMap.ToggleMap, the view's overlay pass, then HeatMapClickHandler: each below its dialog. Publishing loads the
+        // propagation plug-in.
+        Assert.True(heatMap.ShowMap());
+        document.ActiveView.RenderOverlay();
+        heatMap.Publish();
+        heatMap.ToggleMap();
+        var clash = document.Test().Children.OfType<ClashResult>().Single(c => c.DisplayName.EndsWith("Clash4"));
+        var copy = HeatMap.GetHotSpotClashTests().SelectMany(t => t.Children).OfType<ClashResult>().Single(c => c.DisplayName.EndsWith("Clash4"));
+
+        var data = document.GetClash().TestsData;
+        data.TestsEditResultStatus(clash, ClashResultStatus.Approved);
+        data.TestsEditResultAssignedTo(clash, "Bob");
+        NavisworksHost.RaiseIdle();
+        Assert.Equal((ClashResultStatus.Approved, "Bob"), (copy.Status, copy.AssignedTo.DisplayName));
+
+        // Switched off in the settings: the next edit stays where it was made.
+        new SettingsViewModel { NotifyUserOfSave = false, CloseActionSuccess = () => { }, PropagateClashChanges = false }.SaveSettingsCommand.Execute(null);
+        data.TestsEditResultStatus(clash, ClashResultStatus.Resolved);
+        NavisworksHost.RaiseIdle();
+        Assert.Equal(ClashResultStatus.Approved, copy.Status);
     }
 
     [Fact]

@@ -91,126 +91,138 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.HeatMap
                 _heatMapJSONLogs.Add(HeatMapLogger.HeatMapLog);
                 Showing = false;
             }
-            else
+            else if (!ShowHeatMapDialog() || !ShowMap())
             {
-                var heatMapDialog = new HeatMapDialog
-                {
-                    WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner
-                };
-                var wih = new System.Windows.Interop.WindowInteropHelper(heatMapDialog)
-                {
-                    Owner = Application.Gui.MainWindow.Handle
-                };
-                heatMapDialog.ShowInTaskbar = false;
-                if (heatMapDialog.ShowDialog() != true)
-                {
-                    return;
-                }
-
-                _clashManagerSettings = SettingsModel.GetSettingsForActiveModel();
-
-                Autodesk.Navisworks.Api.Progress clashProgress = Application.BeginProgress("HeatMap", "Calculating Heat Map");
-                try
-                {
-                    GridState = Application.Options.Grids.Enabled;
-                    HeatMapLogger = new HeatMapLogger();
-                    HeatMapLogger.StartExecutionTimer();
-                    _heatEllipses = new List<Ellipse>();
-                    var settings = new ClashTestSettings
-                    {
-                        RegroupNew = true,
-                        RegroupActive = true,
-                        RegroupApproved = true,
-                        RegroupReviewed = true,
-                        InsertIntoNew = false,
-                        InsertIntoActive = false,
-                        InsertIntoReviewed = false,
-                        SliderSetting = 5
-                    };
-                    var distiller = new Distiller("all clash tests", settings);
-                    // HotSpot tests are excluded from the input, so previously published results
-                    // are not counted twice.
-                    var distillate = distiller.ClassifyTests(GetNonHotSpotClashTests(ClashTestNamesToExclude()), true);
-                    clashProgress.Update(.30);
-                    var resultLookup = new Dictionary<SelectionSet, ModelItemCollection>();
-                    distillate = distiller.Distill(distillate, out var _, ref resultLookup);
-                    // A null result from the distiller ends the run without showing anything. The
-                    // finally still ends the progress.
-                    if (distillate == null)
-                    {
-                        return;
-                    }
-
-                    clashProgress.Update(.80);
-                    var limitToAreas = LimitToAreas();
-                    for (var i = 0; i < distillate.ClashGroups.Count; i++)
-                    {
-                        // Cancelling returns from inside the try block, so the finally still ends
-                        // the progress. The map is not shown and the grid state is left as it was.
-                        if (clashProgress.IsCanceled)
-                            // Early exit
-                        {
-                            return;
-                        }
-
-                        // With no areas selected, every cluster is kept. Otherwise a cluster is
-                        // kept only when its centre falls inside one of the selected areas.
-                        if (limitToAreas == null || limitToAreas.Length == 0 || AreasInfo.Instance.GetAllIntersectionAreas(distillate.ClashGroups[i].ClashGroup.Center, limitToAreas).Count != 0)
-                        {
-                            _heatEllipses.Add(new Ellipse(distillate.ClashGroups[i]));
-                        }
-                    }
-
-                    clashProgress.Update(.90);
-                    if (_heatEllipses.Count > 0)
-                    {
-                        SetHeatColor();
-
-                        // The view is switched to a floor plan before zooming, so the overlay
-                        // ellipses can be read as a plan view.
-                        var flippedVp = ClashManagerUtils.GetFloorPlanViewpoint(Application.ActiveDocument.CurrentViewpoint);
-                        Application.ActiveDocument.ActiveView.CopyViewpointFrom(flippedVp, ViewChange.Ignore);
-                        var itemsToZoomTo = new ModelItemCollection();
-                        var orderedEllipses = _heatEllipses.OrderByDescending(x => x.Hotness);
-                        // The ranked spots are kept so that Draw, publishing and the click handler
-                        // all work on the same ranked set.
-                        HotSpotsToRender = orderedEllipses.Take(NumberOfSpotsToRender).ToList();
-                        foreach (var hotSpotToRender in orderedEllipses.Take(NumberOfSpotsToRender))
-                        {
-                            for (var i = 0; i < hotSpotToRender.Clashes.Count(); i++)
-                            {
-                                // A clash result can lack one of its two items, so only items that
-                                // are present are added to the zoom set.
-                                if (!Equals(hotSpotToRender.Clashes[i].ClashResult.Item1, null))
-                                {
-                                    itemsToZoomTo.Add(hotSpotToRender.Clashes[i].ClashResult.Item1);
-                                }
-
-                                if (!Equals(hotSpotToRender.Clashes[i].ClashResult.Item2, null))
-                                {
-                                    itemsToZoomTo.Add(hotSpotToRender.Clashes[i].ClashResult.Item2);
-                                }
-                            }
-                        }
-
-                        ClashManagerUtils.ZoomToModelItems(itemsToZoomTo);
-                        HeatMapLogger.StopExecutionTimer();
-                        HeatMapLogger.StartUsageTimer();
-                        Showing = true;
-                    }
-                    else
-                    {
-                        System.Windows.Forms.MessageBox.Show("There are no clashes in this model", "Zero Clashes", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
-                    }
-                }
-                finally
-                {
-                    Application.EndProgress();
-                }
+                return;
             }
 
             ClashManagerUtils.SetClashManagerContextualIfNeeded();
             Application.ActiveDocument.ActiveView.RequestDelayedRedraw(ViewRedrawRequests.OverlayRender);
+        }
+
+        /// <summary>The heat map's options (WPF); true when they were confirmed.</summary>
+        private static bool ShowHeatMapDialog()
+        {
+            var heatMapDialog = new HeatMapDialog
+            {
+                WindowStartupLocation = System.Windows.WindowStartupLocation.CenterOwner
+            };
+            var wih = new System.Windows.Interop.WindowInteropHelper(heatMapDialog)
+            {
+                Owner = Application.Gui.MainWindow.Handle
+            };
+            heatMapDialog.ShowInTaskbar = false;
+            return heatMapDialog.ShowDialog() == true;
+        }
+
+        /// <summary>
+        /// Ranks the clash clusters with the saved settings and shows the hottest in a floor plan; false when the run ended
+        /// early (nothing distilled, or cancelled).
+        /// </summary>
+        internal bool ShowMap()
+        {
+            _clashManagerSettings = SettingsModel.GetSettingsForActiveModel();
+
+            Autodesk.Navisworks.Api.Progress clashProgress = Application.BeginProgress("HeatMap", "Calculating Heat Map");
+            try
+            {
+                GridState = Application.Options.Grids.Enabled;
+                HeatMapLogger = new HeatMapLogger();
+                HeatMapLogger.StartExecutionTimer();
+                _heatEllipses = new List<Ellipse>();
+                var settings = new ClashTestSettings
+                {
+                    RegroupNew = true,
+                    RegroupActive = true,
+                    RegroupApproved = true,
+                    RegroupReviewed = true,
+                    InsertIntoNew = false,
+                    InsertIntoActive = false,
+                    InsertIntoReviewed = false,
+                    SliderSetting = 5
+                };
+                var distiller = new Distiller("all clash tests", settings);
+                // HotSpot tests are excluded from the input, so previously published results
+                // are not counted twice.
+                var distillate = distiller.ClassifyTests(GetNonHotSpotClashTests(ClashTestNamesToExclude()), true);
+                clashProgress.Update(.30);
+                var resultLookup = new Dictionary<SelectionSet, ModelItemCollection>();
+                distillate = distiller.Distill(distillate, out var _, ref resultLookup);
+                // A null result from the distiller ends the run without showing anything. The
+                // finally still ends the progress.
+                if (distillate == null)
+                {
+                    return false;
+                }
+
+                clashProgress.Update(.80);
+                var limitToAreas = LimitToAreas();
+                for (var i = 0; i < distillate.ClashGroups.Count; i++)
+                {
+                    // Cancelling returns from inside the try block, so the finally still ends
+                    // the progress. The map is not shown and the grid state is left as it was.
+                    if (clashProgress.IsCanceled)
+                        // Early exit
+                    {
+                        return false;
+                    }
+
+                    // With no areas selected, every cluster is kept. Otherwise a cluster is
+                    // kept only when its centre falls inside one of the selected areas.
+                    if (limitToAreas == null || limitToAreas.Length == 0 || AreasInfo.Instance.GetAllIntersectionAreas(distillate.ClashGroups[i].ClashGroup.Center, limitToAreas).Count != 0)
+                    {
+                        _heatEllipses.Add(new Ellipse(distillate.ClashGroups[i]));
+                    }
+                }
+
+                clashProgress.Update(.90);
+                if (_heatEllipses.Count > 0)
+                {
+                    SetHeatColor();
+
+                    // The view is switched to a floor plan before zooming, so the overlay
+                    // ellipses can be read as a plan view.
+                    var flippedVp = ClashManagerUtils.GetFloorPlanViewpoint(Application.ActiveDocument.CurrentViewpoint);
+                    Application.ActiveDocument.ActiveView.CopyViewpointFrom(flippedVp, ViewChange.Ignore);
+                    var itemsToZoomTo = new ModelItemCollection();
+                    var orderedEllipses = _heatEllipses.OrderByDescending(x => x.Hotness);
+                    // The ranked spots are kept so that Draw, publishing and the click handler
+                    // all work on the same ranked set.
+                    HotSpotsToRender = orderedEllipses.Take(NumberOfSpotsToRender).ToList();
+                    foreach (var hotSpotToRender in orderedEllipses.Take(NumberOfSpotsToRender))
+                    {
+                        for (var i = 0; i < hotSpotToRender.Clashes.Count(); i++)
+                        {
+                            // A clash result can lack one of its two items, so only items that
+                            // are present are added to the zoom set.
+                            if (!Equals(hotSpotToRender.Clashes[i].ClashResult.Item1, null))
+                            {
+                                itemsToZoomTo.Add(hotSpotToRender.Clashes[i].ClashResult.Item1);
+                            }
+
+                            if (!Equals(hotSpotToRender.Clashes[i].ClashResult.Item2, null))
+                            {
+                                itemsToZoomTo.Add(hotSpotToRender.Clashes[i].ClashResult.Item2);
+                            }
+                        }
+                    }
+
+                    ClashManagerUtils.ZoomToModelItems(itemsToZoomTo);
+                    HeatMapLogger.StopExecutionTimer();
+                    HeatMapLogger.StartUsageTimer();
+                    Showing = true;
+                }
+                else
+                {
+                    System.Windows.Forms.MessageBox.Show("There are no clashes in this model", "Zero Clashes", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                }
+            }
+            finally
+            {
+                Application.EndProgress();
+            }
+
+            return true;
         }
 
         public static List<ClashTest> GetHotSpotClashTests()
@@ -316,6 +328,21 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.HeatMap
                 }
             }
 
+            Publish();
+
+            System.Windows.Forms.MessageBox.Show("Heat Map publish complete.", "Publish & Tagging Complete", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+
+            // Toggling afterwards hides the map, because it is showing whenever the publish button
+            // can be clicked.
+            ToggleMap();
+        }
+
+        /// <summary>
+        /// Tags the clashes with their hot spot numbers and, when the settings ask for them, makes a HotSpot test for each
+        /// hot spot; automatic propagation is paused meanwhile.
+        /// </summary>
+        internal void Publish()
+        {
             Application.BeginProgress("Tagging Clashes", "Tagging clashes with HotSpot numbers...");
             try
             {
@@ -381,12 +408,6 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.HeatMap
             {
                 Application.EndProgress();
             }
-
-            System.Windows.Forms.MessageBox.Show("Heat Map publish complete.", "Publish & Tagging Complete", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
-
-            // Toggling afterwards hides the map, because it is showing whenever the publish button
-            // can be clicked.
-            ToggleMap();
         }
 
         private SavedItem TagClashesWithHotSpotNumbers(SavedItem topLevelClash)

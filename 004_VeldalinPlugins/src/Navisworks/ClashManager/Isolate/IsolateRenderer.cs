@@ -259,8 +259,8 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Isolate
                     UpdateAllDragHandles();
                     UpdateScreenSpaceAxisLines();
 
-                    // This is a reference comparison. It is true whenever something outside
-                    // assigns a new box object. The box is then applied once more as the section
+                    // True whenever something outside assigns a box with other corners. The box
+                    // is then applied once more as the section
                     // box and cached, so the next frame skips this branch until the box changes
                     // again.
                     if (lastBoundingBox != boundingBox)
