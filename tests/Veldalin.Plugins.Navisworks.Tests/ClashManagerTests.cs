@@ -275,37 +275,20 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         Select(document.Result("Clash4"));
         Assert.True(new CreateIssueFromClashButtonVM().CanExecute());
 
-        var issue = await CreateLinkedIssueAsync(document, "Clash4");
+        // IssueOptionsDialog's Create, below its warning box (WPF), with the options the dialog gives.
+        var vm = new IssueOptionsViewModel { ClashList = new List<SavedItem> { document.Result("Clash4") }, ClashTest = document.Test(), IssueName = "Clash4" };
+        Assert.Equal(1, await vm.CreateIssues());
 
-        var stored = (await ClashDocument.ApiAsync(HttpMethod.Get, "projects/53/coordination_issues")).Single(i => (long)i["id"] == issue.id);
+        var link = new LinkedClashDb().ReadAll().Single().Value;
+        Assert.Equal(("Clash4", (int)ClashResultStatus.Active, "Ann"), (link.NavisName, link.NavisStatus, link.NavisAssignment));
+        var stored = (await ClashDocument.ApiAsync(HttpMethod.Get, "projects/53/coordination_issues")).Single(i => (long)i["id"] == link.VeldalinId);
         Assert.Equal(("Clash4", "open", 57L), ((string)stored["title"], (string)stored["status"], (long)stored["bim_model_id"]));
         Assert.Equal(document.Result("Clash4").Guid.ToString(), (string)stored["origin"]["origin_id"]);
         Assert.NotNull(stored["viewpoints"][0]["camera_data"]);
-        var link = new LinkedClashDb().ReadAll().Single().Value;
-        Assert.Equal((issue.id, "Clash4", (int)ClashResultStatus.Active, "Ann"), (link.VeldalinId, link.NavisName, link.NavisStatus, link.NavisAssignment));
+        var snapshot = (string)stored["viewpoints"][0]["snapshot_upload_uuid"];
+        Assert.Equal("completed", (string)(await ClashDocument.ApiAsync(HttpMethod.Get, $"projects/53/uploads/{snapshot}"))["status"]);
         PluginHost.ClearModelContext();
         Select();
-    }
-
-    /// <summary>
-    /// IssueOptionsViewModel.CreateIssues for one clash: its warning box is WPF, so its body can't run here; this is its
-    /// step for each clash, with the options the button's dialog gives.
-    /// </summary>
-    private static async Task<VeldalinCoordinationIssue> CreateLinkedIssueAsync(Document document, string clashName)
-    {
-        var clash = document.Result(clashName);
-        var vm = new IssueOptionsViewModel { ClashList = new List<SavedItem> { clash }, ClashTest = document.Test(), IssueName = clashName };
-        var issue = await VeldalinUtils.Instance.CreateIssueAsync(vm.ToIssue(clash));
-        new LinkedClashDb().CreateMany(new[]
-        {
-            new LinkedClash
-            {
-                NavisGUID = clash.Guid.ToString(), NavisTestGUID = vm.ClashTest.Guid.ToString(), NavisStatus = (int)clash.Status,
-                NavisName = clash.DisplayName, NavisAssignment = clash.AssignedTo, VeldalinId = issue.id, VeldalinUUID = issue.uuid,
-                VeldalinStatus = issue.status, VeldalinName = issue.title, VeldalinAssignment = issue.assignee?.name,
-            },
-        });
-        return issue;
     }
 
     [Fact]
@@ -314,13 +297,13 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         await navisworks.SignInAsync();
         var document = ClashDocument.Open();
         PluginHost.SetModelContext(61, 63, 67);
-        var first = await CreateLinkedIssueAsync(document, "Clash1");
-        var second = await CreateLinkedIssueAsync(document, "Clash2");
-        var third = await CreateLinkedIssueAsync(document, "Clash3");
+        var clashes = new List<SavedItem> { document.Result("Clash1"), document.Result("Clash2"), document.Result("Clash3") };
+        await new IssueOptionsViewModel { ClashList = clashes, ClashTest = document.Test(), IssueName = "Multiple" }.CreateIssues();
+        var issue = new LinkedClashDb().ReadAll().ToDictionary(l => l.Value.NavisName, l => l.Value.VeldalinId);
         // Navisworks: Clash1 approved. Veldalin: issue 2 renamed, issue 3 closed.
         document.GetClash().TestsData.TestsEditResultStatus(document.Result("Clash1"), ClashResultStatus.Approved);
-        await ClashDocument.ApiAsync(new HttpMethod("PATCH"), $"projects/63/coordination_issues/{second.id}", new { title = "Beam clash" });
-        await ClashDocument.ApiAsync(new HttpMethod("PATCH"), $"projects/63/coordination_issues/{third.id}", new { status = "closed" });
+        await ClashDocument.ApiAsync(new HttpMethod("PATCH"), $"projects/63/coordination_issues/{issue["Clash2"]}", new { title = "Beam clash" });
+        await ClashDocument.ApiAsync(new HttpMethod("PATCH"), $"projects/63/coordination_issues/{issue["Clash3"]}", new { status = "closed" });
 
         var vm = new SyncIssuesViewModel();
         await ClashDocument.Until(() => vm.IssuesThatCouldSync.Count == 3);
@@ -337,10 +320,10 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         await ClashDocument.Until(() => vm.IssuesThatCouldSync.Count == 0);
 
         var issues = (await ClashDocument.ApiAsync(HttpMethod.Get, "projects/63/coordination_issues")).ToDictionary(i => (long)i["id"]);
-        Assert.Equal("closed", (string)issues[first.id]["status"]);
+        Assert.Equal("closed", (string)issues[issue["Clash1"]]["status"]);
         Assert.NotNull(document.Result("Beam clash"));
         Assert.Equal(ClashResultStatus.New, document.Result("Clash3").Status);
-        Assert.Equal("closed", new LinkedClashDb().ReadAll().Single(l => l.Value.VeldalinId == third.id).Value.VeldalinStatus);
+        Assert.Equal("closed", new LinkedClashDb().ReadAll().Single(l => l.Value.VeldalinId == issue["Clash3"]).Value.VeldalinStatus);
         PluginHost.ClearModelContext();
     }
 

@@ -5,6 +5,8 @@ using Veldalin.Plugins.Navisworks.ClashManager.Connections.Veldalin;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
@@ -57,10 +59,22 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.ClashManager.IssueOptions
         public bool AppendClashRedlineText { get; set; }
         public ConfigurableFieldSetResponse FieldSet { get; set; }
 
-        public ICommand CreateCommand => createCommand ??= new RelayCommand(async _ => await CreateIssues(), _ => ClashList?.Count > 0 && !string.IsNullOrWhiteSpace(IssueName));
+        public ICommand CreateCommand => createCommand ??= new RelayCommand(async _ =>
+        {
+            var created = await CreateIssues();
+            if (created < ClashList.Count)
+            {
+                MessageBox.Show($"{ClashList.Count - created} of {ClashList.Count} issues could not be created.", "Create Issue", MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
 
-        /// <summary>The issue for one clash, with the current view (the clash's, once selected in Clash Detective) as viewpoint.</summary>
-        internal VeldalinCoordinationIssueToCreate ToIssue(SavedItem clash)
+            Close?.Invoke(created > 0);
+        }, _ => ClashList?.Count > 0 && !string.IsNullOrWhiteSpace(IssueName));
+
+        /// <summary>
+        /// The issue for one clash, with the current view (the clash's, once selected in Clash Detective) as viewpoint: its
+        /// camera and its image.
+        /// </summary>
+        internal async Task<VeldalinCoordinationIssueToCreate> ToIssueAsync(SavedItem clash)
         {
             var description = Description ?? string.Empty;
             if (AppendClashComments && clash.Comments.Count > 0)
@@ -85,19 +99,46 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.ClashManager.IssueOptions
                 issue_type = IssueType?.Value,
                 priority = Priority?.Value,
                 origin = new Origin { title = ClashTest?.DisplayName, origin_type = "navisworks_clash", origin_id = clash.Guid.ToString() },
-                viewpoints = new[] { new ViewpointToCreate { name = clash.DisplayName, camera_data = CameraConverter.ToBcfCamera(viewpoint.GetCamera()) } },
+                viewpoints = new[]
+                {
+                    new ViewpointToCreate
+                    {
+                        name = clash.DisplayName,
+                        camera_data = CameraConverter.ToBcfCamera(viewpoint.GetCamera()),
+                        snapshot_upload_uuid = await UploadSnapshotAsync(),
+                    },
+                },
             };
         }
 
-        /// <summary>Creates the issues and links each to its clash; clashes whose issue failed stay unlinked.</summary>
-        internal async Task CreateIssues()
+        /// <summary>The current view with its overlays, uploaded to the project as a PNG; null when the upload failed.</summary>
+        private static async Task<string> UploadSnapshotAsync()
+        {
+            var path = Path.Combine(Path.GetTempPath(), $"{Guid.NewGuid()}.png");
+            try
+            {
+                using (var image = NavisApiNormalizer.GenerateImageWithOverlay())
+                {
+                    image.Save(path, ImageFormat.Png);
+                }
+
+                return await PluginHost.Api.UploadProjectFile(PluginHost.CurrentModelCompany, PluginHost.CurrentModelProject, path, "snapshot.png", "image/png");
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        /// <summary>Creates the issues and links each to its clash; clashes whose issue failed stay unlinked. Gives how many were made.</summary>
+        internal async Task<int> CreateIssues()
         {
             var linkedClashDb = new LinkedClashDb();
             var created = 0;
 
             foreach (var clash in ClashList)
             {
-                var issue = await VeldalinUtils.Instance.CreateIssueAsync(ToIssue(clash));
+                var issue = await VeldalinUtils.Instance.CreateIssueAsync(await ToIssueAsync(clash));
                 if (issue == null)
                 {
                     continue;
@@ -128,12 +169,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.ClashManager.IssueOptions
                 LinkedClashesChanged.Invoke(null, EventArgs.Empty);
             }
 
-            if (created < ClashList.Count)
-            {
-                MessageBox.Show($"{ClashList.Count - created} of {ClashList.Count} issues could not be created.", "Create Issue", MessageBoxButton.OK, MessageBoxImage.Warning);
-            }
-
-            Close?.Invoke(created > 0);
+            return created;
         }
 
         private void OnPropertyChanged([CallerMemberName] string propertyName = null)
