@@ -573,6 +573,9 @@ namespace Autodesk.Navisworks.Api.DocumentParts
 
         internal void Add(Model model)
         {
+            // A document takes a source GUID with its first model, saved or not; one read from its file comes first.
+            if (_document.DocumentInfo.Value.SourceGuid == Guid.Empty)
+                _document.DocumentInfo.Value = new DocumentInfo { SourceGuid = Guid.NewGuid() };
             Items.Add(model);
             CollectionChanged?.Invoke(_document, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, model));
         }

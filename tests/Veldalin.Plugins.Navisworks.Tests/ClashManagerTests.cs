@@ -383,6 +383,21 @@ public class ClashManagerTests(NavisworksFixture navisworks)
     }
 
     [Fact]
+    public void SettingsOpenOnADocumentNotYetSaved()
+    {
+        // A model appended to a new document, which has no file name until it is saved.
+        NavisworksHost.SetMainDocument(new Document());
+        var model = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".nwc");
+        File.WriteAllText(model, "Level 1");
+        Assert.True(Application.MainDocument.TryAppendFile(model));
+        Assert.True(new ClashSettingsButtonVM().CanExecute());
+
+        // The dialog's view model loads the defaults (saving then stops at its "Unsaved Model" message).
+        var vm = new SettingsViewModel();
+        Assert.Equal(("North", "10", true), (vm.FloorPlanDirection, vm.HeatMapNumberOfHotSpots, vm.PropagateClashChanges));
+    }
+
+    [Fact]
     public void DistillGroupsWithinTheSliderDistanceAndNumbersPastExistingGroups()
     {
         var document = ClashDocument.Open(json =>
