@@ -61,7 +61,7 @@ namespace Autodesk.Navisworks.Api.Clash
         public ClashResultStatus Status { get; set; } = ClashResultStatus.New;
         public Assignee AssignedTo { get; set; } = new Assignee(string.Empty);
         public DateTime? CreatedTime { get; set; } = DateTime.Now;
-        public bool HasSavedViewpoint => false;
+        public bool HasSavedViewpoint => StoredViewpoint != null;
 
         public BoundingBox3D BoundingBox
         {
@@ -79,7 +79,7 @@ namespace Autodesk.Navisworks.Api.Clash
     {
         public ClashResultStatus Status { get; set; } = ClashResultStatus.New;
         public Assignee AssignedTo { get; set; } = new Assignee(string.Empty);
-        public bool HasSavedViewpoint => false;
+        public bool HasSavedViewpoint => StoredViewpoint != null;
         public Point3D Center => BoundingBox.IsEmpty ? new Point3D() : BoundingBox.Center;
 
         public BoundingBox3D BoundingBox => Children.OfType<IClashResult>().Aggregate(new BoundingBox3D(), (box, r) => box.Extend(r.BoundingBox));

@@ -260,8 +260,14 @@ namespace Autodesk.Navisworks.Clash
         public void TestsEditResultStatus(IClashResult result, ClashResultStatus status, string user) =>
             Application.ActiveDocument.GetClash().TestsData.TestsEditResultStatus(result, status, user);
 
-        /// <summary>Jumps to the current result's saved viewpoint; results here keep none.</summary>
-        public bool LoadCurrentResultView() => false;
+        /// <summary>Jumps to the current result's saved viewpoint; false when it keeps none.</summary>
+        public bool LoadCurrentResultView()
+        {
+            var viewpoint = LcClCurrentIssue.GetInstance(LcOpState.GetActiveInstance()).Current?.StoredViewpoint;
+            if (viewpoint != null)
+                Application.ActiveDocument.ActiveView.CopyViewpointFrom(viewpoint, ViewChange.JumpTo);
+            return viewpoint != null;
+        }
 
         public void FocusOnCurrentClash()
         {

@@ -379,6 +379,8 @@ namespace Autodesk.Navisworks.Api
         public GroupItem Parent { get; internal set; }
         public CommentCollection Comments { get; internal set; } = new CommentCollection();
         public virtual bool IsGroup => false;
+        /// <summary>A clash result's or group's own viewpoint, kept with it in the document.</summary>
+        internal Viewpoint StoredViewpoint { get; set; }
 
         /// <summary>A deep copy with the same Guids.</summary>
         public SavedItem CreateCopy() => Copy(true, keepGuids: true);
@@ -504,32 +506,63 @@ namespace Autodesk.Navisworks.Api
 
     public class GridSystem
     {
-        public GridSystem(string displayName, Point3D origin, IEnumerable<GridLevel> levels)
+        public GridSystem(string displayName, Point3D origin, IEnumerable<GridLevel> levels, IEnumerable<GridLine> lines = null)
         {
             DisplayName = displayName;
             Origin = origin;
             Levels = new ReadOnlyCollection<GridLevel>(levels.ToList());
+            Lines = (lines ?? Enumerable.Empty<GridLine>()).ToList();
         }
 
         public string DisplayName { get; }
         public Point3D Origin { get; }
         public ReadOnlyCollection<GridLevel> Levels { get; }
+        internal IReadOnlyList<GridLine> Lines { get; }
 
-        /// <summary>The grid intersection nearest the point; the stand-in's grids have levels but no lines, so none.</summary>
-        public GridIntersection ClosestIntersection(Point3D point) => null;
+        /// <summary>Where two of the grid's lines cross nearest the point in plan; null when no two lines cross.</summary>
+        public GridIntersection ClosestIntersection(Point3D point) => Lines
+            .SelectMany((a, i) => Lines.Skip(i + 1).Select(b => (a, b, at: a.Crossing(b))))
+            .Where(x => x.at != null)
+            .Select(x => new GridIntersection(x.a, x.b, new Point3D(Origin.X + x.at.X, Origin.Y + x.at.Y, Origin.Z)))
+            .OrderBy(x => new Point2D(x.Position.X, x.Position.Y).DistanceTo(new Point2D(point.X, point.Y)))
+            .FirstOrDefault();
     }
 
     public class GridIntersection
     {
+        internal GridIntersection(GridLine line1, GridLine line2, Point3D position)
+        {
+            Line1 = line1;
+            Line2 = line2;
+            Position = position;
+        }
+
         public GridLine Line1 { get; }
         public GridLine Line2 { get; }
-        public GridLevel Level { get; }
         public Point3D Position { get; }
     }
 
+    /// <summary>A straight grid line through two points in plan, from the grid's origin.</summary>
     public class GridLine
     {
+        internal GridLine(string displayName, Point2D start, Point2D end)
+        {
+            DisplayName = displayName;
+            Start = start;
+            End = end;
+        }
+
         public string DisplayName { get; }
+        internal Point2D Start { get; }
+        internal Point2D End { get; }
+
+        /// <summary>Where the two lines, drawn on without end, cross; null when they are parallel.</summary>
+        internal Point2D Crossing(GridLine other)
+        {
+            Vector2D d = End.Subtract(Start), e = other.End.Subtract(other.Start), s = other.Start.Subtract(Start);
+            var cross = d.X * e.Y - d.Y * e.X;
+            return Math.Abs(cross) < 1e-9 ? null : Start.Add(d.Multiply((s.X * e.Y - s.Y * e.X) / cross));
+        }
     }
 
     public class GridLevel

@@ -1,11 +1,12 @@
 // Stand-in for Navisworks' file readers and writers (ship with Navisworks; not served): the stand-in's own plain JSON
 // document format, read by TryOpenFile/TryAppendFiles and written by TrySaveFile/TryPublishFile. Shape:
 // { "units": "Meters", "sourceGuid": "...", "models": [{ "fileName": "...", "root": ITEM }], "grids": [{ "name", "origin": [x,y,z],
-//   "levels": [{ "name", "elevation" }] }], "selectionSets": [{ "name", "items": [guid] }], "clashTests": [{ "name", "guid",
+//   "levels": [{ "name", "elevation" }], "lines": [{ "name", "start": [x,y], "end": [x,y] }] }],
+//   "selectionSets": [{ "name", "items": [guid] }], "clashTests": [{ "name", "guid",
 //   "selectionA": [guid], "selectionB": [guid], "results": [RESULT] }], "database": base64 of the embedded SQLite file }
 // ITEM = { "name", "class", "guid", "box": [minX,minY,minZ,maxX,maxY,maxZ], "properties": { category: { name: value } }, "children": [ITEM] }
 // RESULT = { "name", "guid", "status", "assignedTo", "item1": guid, "item2": guid, "center": [x,y,z], "comments": [{ "body", "status" }],
-//   "group": true, "results": [RESULT] }
+//   "viewpoint": the camera as Viewpoint.GetCamera writes it, "group": true, "results": [RESULT] }
 // A file that is not JSON becomes one model with a single item named after the file.
 using System;
 using System.Collections.Generic;
@@ -58,6 +59,10 @@ namespace Autodesk.Navisworks.Api
                     ["name"] = g.DisplayName,
                     ["origin"] = Point(g.Origin),
                     ["levels"] = new JArray(g.Levels.Select(l => new JObject { ["name"] = l.DisplayName, ["elevation"] = l.Elevation })),
+                    ["lines"] = new JArray(g.Lines.Select(l => new JObject
+                    {
+                        ["name"] = l.DisplayName, ["start"] = new JArray(l.Start.X, l.Start.Y), ["end"] = new JArray(l.End.X, l.End.Y),
+                    })),
                 })),
                 ["selectionSets"] = new JArray(document.SelectionSets.RootItem.Children.OfType<SelectionSet>().Select(s => new JObject
                 {
@@ -103,7 +108,8 @@ namespace Autodesk.Navisworks.Api
             foreach (var g in json["grids"] ?? new JArray())
             {
                 document.Grids.Systems.Add(new GridSystem((string)g["name"], ReadPoint(g["origin"]),
-                    (g["levels"] ?? new JArray()).Select(l => new GridLevel((string)l["name"], (double)l["elevation"]))));
+                    (g["levels"] ?? new JArray()).Select(l => new GridLevel((string)l["name"], (double)l["elevation"])),
+                    (g["lines"] ?? new JArray()).Select(l => new GridLine((string)l["name"], ReadPoint2D(l["start"]), ReadPoint2D(l["end"])))));
             }
             document.Grids.ActiveSystem ??= document.Grids.Systems.FirstOrDefault();
 
@@ -184,6 +190,11 @@ namespace Autodesk.Navisworks.Api
                 };
             }
             item.DisplayName = (string)json["name"];
+            if (json["viewpoint"] is JObject camera)
+            {
+                item.StoredViewpoint = new Viewpoint();
+                item.StoredViewpoint.SetCamera(camera.ToString());
+            }
             if (Guid.TryParse((string)json["guid"], out var guid))
                 item.Guid = guid;
             foreach (var c in json["comments"] ?? new JArray())
@@ -210,12 +221,16 @@ namespace Autodesk.Navisworks.Api
                 json["group"] = true;
                 json["results"] = new JArray(group.Children.Select(WriteResult));
             }
+            if (item.StoredViewpoint != null)
+                json["viewpoint"] = JObject.Parse(item.StoredViewpoint.GetCamera());
             if (item.Comments.Count > 0)
                 json["comments"] = new JArray(item.Comments.Select(c => new JObject { ["body"] = c.Body, ["status"] = c.Status.ToString() }));
             return json;
         }
 
         private static JArray Point(Point3D p) => new JArray(p.X, p.Y, p.Z);
+
+        private static Point2D ReadPoint2D(JToken json) => new Point2D((double)json[0], (double)json[1]);
 
         private static Point3D ReadPoint(JToken json) => json is JArray a ? new Point3D((double)a[0], (double)a[1], (double)a[2]) : new Point3D();
     }

@@ -8,7 +8,7 @@ namespace Veldalin.Plugins.Navisworks.Tests;
 
 /// <summary>
 /// A stand-in document for the Clash Manager: models "Structure.nwc" (beams) and "MEP.nwc" (ducts), grid "Grid A" with
-/// levels L1 (0), L2 (4), L3 (8), and the clash test "Ducts vs Beams": clashes 1 and 2 a metre apart at x 0, clash 3 and
+/// levels L1 (0), L2 (4), L3 (8) and lines 1, 2, 3 (x 0, 20, 40) across A (y 0), and the clash test "Ducts vs Beams": clashes 1 and 2 a metre apart at x 0, clash 3 and
 /// the active clash 4 (assigned to Ann) at x 20, the resolved clash 5 at x 40. Each document has a new source GUID, so
 /// its tables and their backups are its own.
 /// </summary>
@@ -38,6 +38,8 @@ public static class ClashDocument
             {
                 ["name"] = "Grid A", ["origin"] = new JArray(0, 0, 0),
                 ["levels"] = new JArray(new JObject { ["name"] = "L1", ["elevation"] = 0 }, new JObject { ["name"] = "L2", ["elevation"] = 4 }, new JObject { ["name"] = "L3", ["elevation"] = 8 }),
+                ["lines"] = new JArray(new[] { ("1", 0), ("2", 20), ("3", 40) }.Select(l => new JObject { ["name"] = l.Item1, ["start"] = new JArray(l.Item2, -10), ["end"] = new JArray(l.Item2, 10) })
+                    .Append(new JObject { ["name"] = "A", ["start"] = new JArray(-10, 0), ["end"] = new JArray(50, 0) })),
             }),
             ["selectionSets"] = new JArray(new JObject { ["name"] = "Ducts", ["items"] = new JArray(ducts.Select(d => d["guid"])) }),
             ["clashTests"] = new JArray(new JObject

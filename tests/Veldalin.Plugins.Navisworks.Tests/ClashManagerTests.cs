@@ -230,13 +230,26 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         var closed = false;
 
         var vm = new RenameViewModel { CloseAction = () => closed = true };
-        vm.ClashNaming = "{TestName}-{#}-{Level}-{Assignment}";
+        vm.ClashNaming = "{TestName}-{#}-{Level}-{Gridline1}/{Gridline2}-{Assignment}";
         vm.ApplyCommand.Execute(null);
 
         Assert.True(closed);
-        Assert.Equal(new[] { "Ducts vs Beams-1-L1-", "Clash2", "Clash3", "Ducts vs Beams-2-L1-Ann", "Clash5" }, document.Test().Children.Select(c => c.DisplayName));
+        Assert.Equal(new[] { "Ducts vs Beams-1-L1-1/A-", "Clash2", "Clash3", "Ducts vs Beams-2-L1-2/A-Ann", "Clash5" }, document.Test().Children.Select(c => c.DisplayName));
         Assert.Equal(2, DistillUtil.GetClashTestSetting("Ducts vs Beams", DistillUtil.GetDistillSettingsFromNavisworkDatabase()).MaxNumberUsed);
         Select();
+    }
+
+    [Fact]
+    public void ActivateClashShowsItsSavedViewpointElseLooksDownOnIt()
+    {
+        var document = ClashDocument.Open(json => json["clashTests"][0]["results"][3]["viewpoint"] = new JObject { ["Position"] = new JArray(5, 6, 7) });
+
+        // ClashDetective.ActivateClash below its ActivateResultsTab (the Results tab is a WPF control).
+        Assert.True(ClashDetective.ActivateClashDetective());
+        Assert.True(ClashDetective.ShowClash(document.Result("Clash4").Guid));
+        Assert.Equal(new Point3D(5, 6, 7), document.CurrentViewpoint.Value.Position);
+        Assert.True(ClashDetective.ShowClash(document.Result("Clash3").Guid));
+        Assert.Equal(new Point3D(20, 0, 12.4), document.CurrentViewpoint.Value.Position);
     }
 
     [Fact]

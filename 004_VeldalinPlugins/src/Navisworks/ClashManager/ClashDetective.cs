@@ -78,6 +78,14 @@ namespace Veldalin.Plugins.Navisworks.ClashManager
             if (resultsTabSuccess == false)
                 return false;
 
+            return ShowClash(guid);
+        }
+
+        /// <summary>
+        /// Makes the clash current in the active Clash Detective and shows it, from its saved viewpoint when it has one.
+        /// </summary>
+        public static bool ShowClash(Guid guid)
+        {
             try
             {
                 var tests = ClashDockPane.Resolve<TestsVM>();
