@@ -51,6 +51,11 @@ namespace Navisworks.Host
                     var state = started.Contains(record) ? "loaded" : NavisworksHost.LoadFailures.TryGetValue(record.Id, out var ex) ? "FAILED: " + Describe(ex) : "not loaded (on demand)";
                     Console.WriteLine($"    {record.GetType().Name,-26} {record.Id,-70} {state}");
                 }
+
+                foreach (var skipped in Application.Plugins.TypesNotLoaded.Where(x => x.Key.Assembly == plugin))
+                {
+                    Console.WriteLine($"    {"no record",-26} {skipped.Key.FullName,-70} NOT LOADED: {Describe(skipped.Value)}");
+                }
             });
 
             Step("Create the main document (MainDocumentChanging/MainDocumentChanged)", () => NavisworksHost.SetMainDocument(new Document()));

@@ -267,8 +267,9 @@ namespace Autodesk.Navisworks.Api.Plugins
             }
             catch (ReflectionTypeLoadException ex)
             {
-                // Types that need an assembly the machine lacks are left out; the others still load.
-                types = ex.Types.Where(t => t != null).ToArray();
+                // Types that need an assembly the machine lacks don't load (null here, in the order of the assembly's type
+                // table from its second row); found by their token, they are left out by IsPlugin, which names the plug-ins.
+                types = ex.Types.Select((t, i) => t ?? assembly.ManifestModule.ResolveType(0x02000002 + i)).ToArray();
             }
             foreach (var type in types.Where(t => !t.IsAbstract && IsPlugin(t)))
             {
@@ -282,14 +283,19 @@ namespace Autodesk.Navisworks.Api.Plugins
             return added;
         }
 
-        private static bool IsPlugin(Type type)
+        /// <summary>The [Plugin] classes that got no record because their type does not load here, with why.</summary>
+        public Dictionary<Type, TypeLoadException> TypesNotLoaded { get; } = new Dictionary<Type, TypeLoadException>();
+
+        private bool IsPlugin(Type type)
         {
             try
             {
                 return typeof(Plugin).IsAssignableFrom(type);
             }
-            catch (TypeLoadException)
+            catch (TypeLoadException ex)
             {
+                if (type.GetCustomAttribute<PluginAttribute>() != null)
+                    TypesNotLoaded[type] = ex;
                 return false;
             }
         }
