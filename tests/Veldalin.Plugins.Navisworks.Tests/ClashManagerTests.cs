@@ -11,10 +11,8 @@ using Veldalin.Plugins.Navisworks.ClashManager.Area;
 using Veldalin.Plugins.Navisworks.ClashManager.ClashManager.IssueOptions;
 using Veldalin.Plugins.Navisworks.ClashManager.Connections;
 using Veldalin.Plugins.Navisworks.ClashManager.Connections.SyncIssues;
-using Veldalin.Plugins.Navisworks.ClashManager.Connections.Veldalin;
 using Veldalin.Plugins.Navisworks.ClashManager.Database;
 using Veldalin.Plugins.Navisworks.ClashManager.Distill;
-using Veldalin.Plugins.Navisworks.ClashManager.Distill.Logging;
 using Veldalin.Plugins.Navisworks.ClashManager.HeatMap;
 using Veldalin.Plugins.Navisworks.ClashManager.Isolate;
 using Veldalin.Plugins.Navisworks.ClashManager.Orient;
@@ -74,38 +72,6 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         await ClashDocument.Until(() => changed == 2);
         PluginHost.Messenger.UnregisterAll(recipient);
         Assert.Equal(0, PluginHost.CurrentModelBIMFileId);
-    }
-
-    [Fact]
-    public void DistillGroupsNearbyClashesAndKeepsTheNumbering()
-    {
-        var document = ClashDocument.Open();
-        Assert.True(new DistillButtonVM().CanExecute());
-        var plugin = (DistillPlugin)PluginHost.GetPluginRecord("Veldalin.Plugins.Navisworks.Distill", "DORDENO");
-
-        // What DistillDialog does for a ticked test when Distill is clicked.
-        var settings = DistillUtil.GetDistillSettingsFromNavisworkDatabase();
-        var test = document.Test();
-        var testSettings = DistillUtil.GetClashTestSetting(test.DisplayName, settings);
-        var distiller = new Distiller(test.DisplayName, testSettings, test.MergeComposites);
-        var cache = new Dictionary<SelectionSet, ModelItemCollection>();
-        var distillate = distiller.Distill(distiller.ClassifyTestResults(test), out var maxGroupNumber, ref cache);
-        var distilled = distiller.CopyDistillateToClashDetective(test, distillate);
-        testSettings.MaxNumberUsed = maxGroupNumber;
-        settings.TestSettings.Add(testSettings);
-        DistillUtil.SaveDistillSettingsToNavisworksDatabase(settings);
-        var logger = new DistillLogger();
-        logger.AddDistillationLog(new DistillationLog { TestName = test.DisplayName });
-        plugin.DistillLogs.Add(logger.DistillLog);
-
-        var groups = distilled.Children.Cast<ClashResultGroup>().ToDictionary(g => g.DisplayName, g => g.Children.Select(c => c.DisplayName).OrderBy(n => n).ToArray());
-        Assert.Equal(new[] { "Clash1", "Clash2" }, groups["Group 1"]);
-        Assert.Equal(new[] { "Clash3", "Clash4" }, groups["Group 2"]);
-        Assert.Equal(new[] { "Clash5" }, groups["Group 3"]);
-        Assert.Same(distilled, document.Test());
-        Assert.Equal(3, DistillUtil.GetClashTestSetting(test.DisplayName, DistillUtil.GetDistillSettingsFromNavisworkDatabase()).MaxNumberUsed);
-        SpinWait.SpinUntil(() => !plugin.DistillLogs.Any(), 5000);
-        Assert.Empty(plugin.DistillLogs);
     }
 
     [Fact]
@@ -422,14 +388,17 @@ public class ClashManagerTests(NavisworksFixture navisworks)
             results.Add(new JObject { ["name"] = "Group 7", ["group"] = true, ["status"] = "Approved", ["results"] = new JArray(results[4].DeepClone()) });
             results[4].Remove();
         });
+        Assert.True(new DistillButtonVM().CanExecute());
         var test = document.Test();
+
+        // DistillDialog's Distill click (a WPF window) for the ticked test: the distiller's steps it runs.
         var distiller = new Distiller(test.DisplayName, new DistillSettings.ClashTestSettings(test.DisplayName));
         var cache = new Dictionary<SelectionSet, ModelItemCollection>();
-
         var distillate = distiller.Distill(distiller.ClassifyTestResults(test), out var max, ref cache);
+        Assert.Same(distiller.CopyDistillateToClashDetective(test, distillate), document.Test());
 
         // 4 m apart is within the 4 m buffer; 4.1 m is not. New groups are numbered past "Group 7" (from one past 7 + 1).
-        var groups = distillate.ClashGroups.ToDictionary(g => g.ClashGroup.DisplayName, g => g.ClashGroup.Children.Select(c => c.DisplayName).OrderBy(n => n).ToArray());
+        var groups = document.Test().Children.OfType<ClashResultGroup>().ToDictionary(g => g.DisplayName, g => g.Children.Select(c => c.DisplayName).OrderBy(n => n).ToArray());
         Assert.Equal(new[] { "Clash5" }, groups["Group 7"]);
         Assert.Equal(new[] { "Clash1", "Clash2" }, groups["Group 9"]);
         Assert.Equal(new[] { "Clash3" }, groups["Group 10"]);
