@@ -12,10 +12,10 @@ using Xunit;
 namespace Veldalin.Plugins.Navisworks.Tests;
 
 /// <summary>
-/// The document jobs (notes §1.4 jobs 1-6) on a project, folder and files seeded on the API stand-in. Mono can't compile
-/// DocumentController.OpenFile/AppendFiles/SaveFile/ExportFile (each calls UIManager, whose dialog field is a WPF window)
-/// nor the native save's DocumentExtensions.Export*/SaveNWF (UIManager.Dispatcher), so those jobs run the controller's steps
-/// below the UIManager calls; file info runs from DocumentHostObject.
+/// The document jobs (open, append, save, save as, export, file info) on a project, folder and files seeded on the API
+/// stand-in. Mono can't compile DocumentController.OpenFile/AppendFiles/SaveFile/ExportFile (each calls UIManager, whose
+/// dialog field is a WPF window) nor the native save's DocumentExtensions.Export*/SaveNWF (UIManager.Dispatcher), so those
+/// jobs run the controller's steps below the UIManager calls; file info runs from DocumentHostObject.
 /// </summary>
 [Collection("navisworks")]
 public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
