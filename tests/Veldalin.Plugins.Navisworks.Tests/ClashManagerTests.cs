@@ -11,10 +11,8 @@ using Veldalin.Plugins.Navisworks.ClashManager.Area;
 using Veldalin.Plugins.Navisworks.ClashManager.ClashManager.IssueOptions;
 using Veldalin.Plugins.Navisworks.ClashManager.Connections;
 using Veldalin.Plugins.Navisworks.ClashManager.Connections.SyncIssues;
-using Veldalin.Plugins.Navisworks.ClashManager.Connections.Veldalin;
 using Veldalin.Plugins.Navisworks.ClashManager.Database;
 using Veldalin.Plugins.Navisworks.ClashManager.Distill;
-using Veldalin.Plugins.Navisworks.ClashManager.Distill.Logging;
 using Veldalin.Plugins.Navisworks.ClashManager.HeatMap;
 using Veldalin.Plugins.Navisworks.ClashManager.Isolate;
 using Veldalin.Plugins.Navisworks.ClashManager.Orient;
@@ -77,38 +75,6 @@ public class ClashManagerTests(NavisworksFixture navisworks)
     }
 
     [Fact]
-    public void DistillGroupsNearbyClashesAndKeepsTheNumbering()
-    {
-        var document = ClashDocument.Open();
-        Assert.True(new DistillButtonVM().CanExecute());
-        var plugin = (DistillPlugin)PluginHost.GetPluginRecord("Veldalin.Plugins.Navisworks.Distill", "DORDENO");
-
-        // What DistillDialog does for a ticked test when Distill is clicked.
-        var settings = DistillUtil.GetDistillSettingsFromNavisworkDatabase();
-        var test = document.Test();
-        var testSettings = DistillUtil.GetClashTestSetting(test.DisplayName, settings);
-        var distiller = new Distiller(test.DisplayName, testSettings, test.MergeComposites);
-        var cache = new Dictionary<SelectionSet, ModelItemCollection>();
-        var distillate = distiller.Distill(distiller.ClassifyTestResults(test), out var maxGroupNumber, ref cache);
-        var distilled = distiller.CopyDistillateToClashDetective(test, distillate);
-        testSettings.MaxNumberUsed = maxGroupNumber;
-        settings.TestSettings.Add(testSettings);
-        DistillUtil.SaveDistillSettingsToNavisworksDatabase(settings);
-        var logger = new DistillLogger();
-        logger.AddDistillationLog(new DistillationLog { TestName = test.DisplayName });
-        plugin.DistillLogs.Add(logger.DistillLog);
-
-        var groups = distilled.Children.Cast<ClashResultGroup>().ToDictionary(g => g.DisplayName, g => g.Children.Select(c => c.DisplayName).OrderBy(n => n).ToArray());
-        Assert.Equal(new[] { "Clash1", "Clash2" }, groups["Group 1"]);
-        Assert.Equal(new[] { "Clash3", "Clash4" }, groups["Group 2"]);
-        Assert.Equal(new[] { "Clash5" }, groups["Group 3"]);
-        Assert.Same(distilled, document.Test());
-        Assert.Equal(3, DistillUtil.GetClashTestSetting(test.DisplayName, DistillUtil.GetDistillSettingsFromNavisworkDatabase()).MaxNumberUsed);
-        SpinWait.SpinUntil(() => !plugin.DistillLogs.Any(), 5000);
-        Assert.Empty(plugin.DistillLogs);
-    }
-
-    [Fact]
     public void HeatMapRanksClusterColoursAndRemovesPublishedData()
     {
         var document = ClashDocument.Open(json =>
@@ -120,25 +86,48 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         Assert.True(new HeatmapButtonVM().CanExecute());
         var heatMap = ((HeatMapPlugin)PluginHost.GetPluginRecord("Veldalin.Plugins.Navisworks.HeatMap.Render", "DORDENO")).HeatMap;
 
-        // HeatMap.ToggleMap's computation, below its HeatMapDialog.
-        typeof(HeatMap).GetField("_clashManagerSettings", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(heatMap, SettingsModel.GetSettingsForActiveModel());
-        var distiller = new Distiller("all clash tests", new DistillSettings.ClashTestSettings { RegroupNew = true, RegroupActive = true, RegroupApproved = true, RegroupReviewed = true, InsertIntoNew = false, InsertIntoActive = false, InsertIntoReviewed = false, SliderSetting = 5 });
-        var cache = new Dictionary<SelectionSet, ModelItemCollection>();
-        var distillate = distiller.Distill(distiller.ClassifyTests(HeatMap.GetNonHotSpotClashTests(new List<string>()), true), out _, ref cache);
-        var field = typeof(HeatMap).GetField("_heatEllipses", BindingFlags.Instance | BindingFlags.NonPublic);
-        field.SetValue(heatMap, distillate.ClashGroups.Select(g => new Ellipse(g)).ToList());
-        Call(heatMap, "SetHeatColor");
+        // HeatMap.ToggleMap below its HeatMapDialog.
+        Assert.True(heatMap.ShowMap());
 
         // Resolved clashes are left out; the two clusters of two clashes over two models are equally hot.
-        var ellipses = (List<Ellipse>)field.GetValue(heatMap);
+        var ellipses = (List<Ellipse>)typeof(HeatMap).GetField("_heatEllipses", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(heatMap);
         Assert.Equal(new[] { 2, 2 }, ellipses.Select(e => e.NumberOfClashes));
         Assert.Equal(new[] { 1.0, 1.0 }, ellipses.Select(e => e.Hotness));
         Assert.Equal((1.0, 0.0, 0.0), (ellipses[0].Color.R, ellipses[0].Color.G, ellipses[0].Color.B));
         Assert.Equal(0.5, ellipses[1].Color.G);
+        heatMap.ToggleMap();
+        Assert.False(heatMap.Showing);
 
         heatMap.RemoveAllHeatMapPublishedData();
         Assert.Equal(new[] { "Ducts vs Beams" }, document.GetClash().TestsData.Tests.Select(t => t.DisplayName));
         Assert.Contains(document.Test().Children, c => c.DisplayName == "Clash1");
+    }
+
+    [Fact]
+    public void PublishedHotSpotCopiesFollowEditsOnIdleWhilePropagationIsOn()
+    {
+        var document = ClashDocument.Open();
+        var heatMap = ((HeatMapPlugin)PluginHost.GetPluginRecord("Veldalin.Plugins.Navisworks.HeatMap.Render", "DORDENO")).HeatMap;
+        // HeatMap.ToggleMap, the view's overlay pass, then HeatMapClickHandler: each below its dialog. Publishing loads the
+        // propagation plug-in.
+        Assert.True(heatMap.ShowMap());
+        document.ActiveView.RenderOverlay();
+        heatMap.Publish();
+        heatMap.ToggleMap();
+        var clash = document.Test().Children.OfType<ClashResult>().Single(c => c.DisplayName.EndsWith("Clash4"));
+        var copy = HeatMap.GetHotSpotClashTests().SelectMany(t => t.Children).OfType<ClashResult>().Single(c => c.DisplayName.EndsWith("Clash4"));
+
+        var data = document.GetClash().TestsData;
+        data.TestsEditResultStatus(clash, ClashResultStatus.Approved);
+        data.TestsEditResultAssignedTo(clash, "Bob");
+        NavisworksHost.RaiseIdle();
+        Assert.Equal((ClashResultStatus.Approved, "Bob"), (copy.Status, copy.AssignedTo.DisplayName));
+
+        // Switched off in the settings: the next edit stays where it was made.
+        new SettingsViewModel { NotifyUserOfSave = false, CloseActionSuccess = () => { }, PropagateClashChanges = false }.SaveSettingsCommand.Execute(null);
+        data.TestsEditResultStatus(clash, ClashResultStatus.Resolved);
+        NavisworksHost.RaiseIdle();
+        Assert.Equal(ClashResultStatus.Approved, copy.Status);
     }
 
     [Fact]
@@ -207,13 +196,26 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         var closed = false;
 
         var vm = new RenameViewModel { CloseAction = () => closed = true };
-        vm.ClashNaming = "{TestName}-{#}-{Level}-{Assignment}";
+        vm.ClashNaming = "{TestName}-{#}-{Level}-{Gridline1}/{Gridline2}-{Assignment}";
         vm.ApplyCommand.Execute(null);
 
         Assert.True(closed);
-        Assert.Equal(new[] { "Ducts vs Beams-1-L1-", "Clash2", "Clash3", "Ducts vs Beams-2-L1-Ann", "Clash5" }, document.Test().Children.Select(c => c.DisplayName));
+        Assert.Equal(new[] { "Ducts vs Beams-1-L1-1/A-", "Clash2", "Clash3", "Ducts vs Beams-2-L1-2/A-Ann", "Clash5" }, document.Test().Children.Select(c => c.DisplayName));
         Assert.Equal(2, DistillUtil.GetClashTestSetting("Ducts vs Beams", DistillUtil.GetDistillSettingsFromNavisworkDatabase()).MaxNumberUsed);
         Select();
+    }
+
+    [Fact]
+    public void ActivateClashShowsItsSavedViewpointElseLooksDownOnIt()
+    {
+        var document = ClashDocument.Open(json => json["clashTests"][0]["results"][3]["viewpoint"] = new JObject { ["Position"] = new JArray(5, 6, 7) });
+
+        // ClashDetective.ActivateClash below its ActivateResultsTab (the Results tab is a WPF control).
+        Assert.True(ClashDetective.ActivateClashDetective());
+        Assert.True(ClashDetective.ShowClash(document.Result("Clash4").Guid));
+        Assert.Equal(new Point3D(5, 6, 7), document.CurrentViewpoint.Value.Position);
+        Assert.True(ClashDetective.ShowClash(document.Result("Clash3").Guid));
+        Assert.Equal(new Point3D(20, 0, 12.4), document.CurrentViewpoint.Value.Position);
     }
 
     [Fact]
@@ -252,37 +254,20 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         Select(document.Result("Clash4"));
         Assert.True(new CreateIssueFromClashButtonVM().CanExecute());
 
-        var issue = await CreateLinkedIssueAsync(document, "Clash4");
+        // IssueOptionsDialog's Create, below its warning box (WPF), with the options the dialog gives.
+        var vm = new IssueOptionsViewModel { ClashList = new List<SavedItem> { document.Result("Clash4") }, ClashTest = document.Test(), IssueName = "Clash4" };
+        Assert.Equal(1, await vm.CreateIssues());
 
-        var stored = (await ClashDocument.ApiAsync(HttpMethod.Get, "projects/53/coordination_issues")).Single(i => (long)i["id"] == issue.id);
+        var link = new LinkedClashDb().ReadAll().Single().Value;
+        Assert.Equal(("Clash4", (int)ClashResultStatus.Active, "Ann"), (link.NavisName, link.NavisStatus, link.NavisAssignment));
+        var stored = (await ClashDocument.ApiAsync(HttpMethod.Get, "projects/53/coordination_issues")).Single(i => (long)i["id"] == link.VeldalinId);
         Assert.Equal(("Clash4", "open", 57L), ((string)stored["title"], (string)stored["status"], (long)stored["bim_model_id"]));
         Assert.Equal(document.Result("Clash4").Guid.ToString(), (string)stored["origin"]["origin_id"]);
         Assert.NotNull(stored["viewpoints"][0]["camera_data"]);
-        var link = new LinkedClashDb().ReadAll().Single().Value;
-        Assert.Equal((issue.id, "Clash4", (int)ClashResultStatus.Active, "Ann"), (link.VeldalinId, link.NavisName, link.NavisStatus, link.NavisAssignment));
+        var snapshot = (string)stored["viewpoints"][0]["snapshot_upload_uuid"];
+        Assert.Equal("completed", (string)(await ClashDocument.ApiAsync(HttpMethod.Get, $"projects/53/uploads/{snapshot}"))["status"]);
         PluginHost.ClearModelContext();
         Select();
-    }
-
-    /// <summary>
-    /// IssueOptionsViewModel.CreateIssues for one clash: its warning box is WPF, so its body can't run here; this is its
-    /// step for each clash, with the options the button's dialog gives.
-    /// </summary>
-    private static async Task<VeldalinCoordinationIssue> CreateLinkedIssueAsync(Document document, string clashName)
-    {
-        var clash = document.Result(clashName);
-        var vm = new IssueOptionsViewModel { ClashList = new List<SavedItem> { clash }, ClashTest = document.Test(), IssueName = clashName };
-        var issue = await VeldalinUtils.Instance.CreateIssueAsync(vm.ToIssue(clash));
-        new LinkedClashDb().CreateMany(new[]
-        {
-            new LinkedClash
-            {
-                NavisGUID = clash.Guid.ToString(), NavisTestGUID = vm.ClashTest.Guid.ToString(), NavisStatus = (int)clash.Status,
-                NavisName = clash.DisplayName, NavisAssignment = clash.AssignedTo, VeldalinId = issue.id, VeldalinUUID = issue.uuid,
-                VeldalinStatus = issue.status, VeldalinName = issue.title, VeldalinAssignment = issue.assignee?.name,
-            },
-        });
-        return issue;
     }
 
     [Fact]
@@ -291,13 +276,13 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         await navisworks.SignInAsync();
         var document = ClashDocument.Open();
         PluginHost.SetModelContext(61, 63, 67);
-        var first = await CreateLinkedIssueAsync(document, "Clash1");
-        var second = await CreateLinkedIssueAsync(document, "Clash2");
-        var third = await CreateLinkedIssueAsync(document, "Clash3");
+        var clashes = new List<SavedItem> { document.Result("Clash1"), document.Result("Clash2"), document.Result("Clash3") };
+        await new IssueOptionsViewModel { ClashList = clashes, ClashTest = document.Test(), IssueName = "Multiple" }.CreateIssues();
+        var issue = new LinkedClashDb().ReadAll().ToDictionary(l => l.Value.NavisName, l => l.Value.VeldalinId);
         // Navisworks: Clash1 approved. Veldalin: issue 2 renamed, issue 3 closed.
         document.GetClash().TestsData.TestsEditResultStatus(document.Result("Clash1"), ClashResultStatus.Approved);
-        await ClashDocument.ApiAsync(new HttpMethod("PATCH"), $"projects/63/coordination_issues/{second.id}", new { title = "Beam clash" });
-        await ClashDocument.ApiAsync(new HttpMethod("PATCH"), $"projects/63/coordination_issues/{third.id}", new { status = "closed" });
+        await ClashDocument.ApiAsync(new HttpMethod("PATCH"), $"projects/63/coordination_issues/{issue["Clash2"]}", new { title = "Beam clash" });
+        await ClashDocument.ApiAsync(new HttpMethod("PATCH"), $"projects/63/coordination_issues/{issue["Clash3"]}", new { status = "closed" });
 
         var vm = new SyncIssuesViewModel();
         await ClashDocument.Until(() => vm.IssuesThatCouldSync.Count == 3);
@@ -314,10 +299,10 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         await ClashDocument.Until(() => vm.IssuesThatCouldSync.Count == 0);
 
         var issues = (await ClashDocument.ApiAsync(HttpMethod.Get, "projects/63/coordination_issues")).ToDictionary(i => (long)i["id"]);
-        Assert.Equal("closed", (string)issues[first.id]["status"]);
+        Assert.Equal("closed", (string)issues[issue["Clash1"]]["status"]);
         Assert.NotNull(document.Result("Beam clash"));
         Assert.Equal(ClashResultStatus.New, document.Result("Clash3").Status);
-        Assert.Equal("closed", new LinkedClashDb().ReadAll().Single(l => l.Value.VeldalinId == third.id).Value.VeldalinStatus);
+        Assert.Equal("closed", new LinkedClashDb().ReadAll().Single(l => l.Value.VeldalinId == issue["Clash3"]).Value.VeldalinStatus);
         PluginHost.ClearModelContext();
     }
 
@@ -377,6 +362,21 @@ public class ClashManagerTests(NavisworksFixture navisworks)
     }
 
     [Fact]
+    public void SettingsOpenOnADocumentNotYetSaved()
+    {
+        // A model appended to a new document, which has no file name until it is saved.
+        NavisworksHost.SetMainDocument(new Document());
+        var model = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".nwc");
+        File.WriteAllText(model, "Level 1");
+        Assert.True(Application.MainDocument.TryAppendFile(model));
+        Assert.True(new ClashSettingsButtonVM().CanExecute());
+
+        // The dialog's view model loads the defaults (saving then stops at its "Unsaved Model" message).
+        var vm = new SettingsViewModel();
+        Assert.Equal(("North", "10", true), (vm.FloorPlanDirection, vm.HeatMapNumberOfHotSpots, vm.PropagateClashChanges));
+    }
+
+    [Fact]
     public void DistillGroupsWithinTheSliderDistanceAndNumbersPastExistingGroups()
     {
         var document = ClashDocument.Open(json =>
@@ -388,14 +388,17 @@ public class ClashManagerTests(NavisworksFixture navisworks)
             results.Add(new JObject { ["name"] = "Group 7", ["group"] = true, ["status"] = "Approved", ["results"] = new JArray(results[4].DeepClone()) });
             results[4].Remove();
         });
+        Assert.True(new DistillButtonVM().CanExecute());
         var test = document.Test();
+
+        // DistillDialog's Distill click (a WPF window) for the ticked test: the distiller's steps it runs.
         var distiller = new Distiller(test.DisplayName, new DistillSettings.ClashTestSettings(test.DisplayName));
         var cache = new Dictionary<SelectionSet, ModelItemCollection>();
-
         var distillate = distiller.Distill(distiller.ClassifyTestResults(test), out var max, ref cache);
+        Assert.Same(distiller.CopyDistillateToClashDetective(test, distillate), document.Test());
 
         // 4 m apart is within the 4 m buffer; 4.1 m is not. New groups are numbered past "Group 7" (from one past 7 + 1).
-        var groups = distillate.ClashGroups.ToDictionary(g => g.ClashGroup.DisplayName, g => g.ClashGroup.Children.Select(c => c.DisplayName).OrderBy(n => n).ToArray());
+        var groups = document.Test().Children.OfType<ClashResultGroup>().ToDictionary(g => g.DisplayName, g => g.Children.Select(c => c.DisplayName).OrderBy(n => n).ToArray());
         Assert.Equal(new[] { "Clash5" }, groups["Group 7"]);
         Assert.Equal(new[] { "Clash1", "Clash2" }, groups["Group 9"]);
         Assert.Equal(new[] { "Clash3" }, groups["Group 10"]);
