@@ -1,4 +1,3 @@
-using System.Net.Http;
 using Autodesk.Navisworks.Api;
 using Veldalin.Tests;
 using Xunit;
@@ -24,13 +23,7 @@ public sealed class NavisworksFixture : IDisposable
     public VeldalinServerProcess Server { get; }
 
     /// <summary>Signs in through the plug-in: its authorize URL, the code the sign-in stand-in grants, then the token.</summary>
-    public async Task SignInAsync()
-    {
-        using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-        var answer = await http.GetAsync(PluginHost.Api.AuthorizeUrl);
-        var code = System.Web.HttpUtility.ParseQueryString(answer.Headers.Location.Query)["code"];
-        await PluginHost.Api.GetAccessToken(code);
-    }
+    public Task SignInAsync() => PluginCloud.SignInAsync();
 
     public void Dispose() => Server.Dispose();
 }
