@@ -1,8 +1,8 @@
 using System.IO.Compression;
-using System.Reflection;
 using Veldalin.Plugins.AutoCAD;
 using Veldalin.Tests;
 using Xunit;
+using static Veldalin.Tests.DocumentSteps;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 
 namespace Veldalin.Plugins.AutoCAD.Tests;
@@ -67,7 +67,7 @@ public class JobTests
         var drawing = AutoCADSession.OpenDrawing("Local.dwg");
         File.Delete(drawing.Name);
 
-        await Below<object>("NativeSaveLocal");
+        await Below("NativeSaveLocal");
         Assert.False(File.Exists(drawing.Name));
         Autodesk.AutoCAD.ApplicationServices.Core.Application.RaiseIdle();
 
@@ -95,13 +95,5 @@ public class JobTests
         Assert.Equal(tower.DownloadUrl, cached.DownloadUrl);
         Assert.Equal(cloud.ProjectId, PluginHost.RecentProject.ProjectId);
         Assert.Equal(tower.FileUrl, (await PluginHost.Document.GetVeldalinFileUrl()).ToString());
-    }
-
-    /// <summary>DocumentController's private step below the UIManager call its public job method starts with.</summary>
-    private static async Task<T> Below<T>(string method, params object[] args)
-    {
-        var task = (Task)typeof(DocumentController).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(PluginHost.Document, args);
-        await task;
-        return task is Task<T> result ? result.Result : default;
     }
 }

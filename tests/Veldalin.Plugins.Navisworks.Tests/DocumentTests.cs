@@ -1,6 +1,5 @@
 using System.Net.Http;
 using System.Net.Http.Headers;
-using System.Reflection;
 using System.Text;
 using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.OdViewDll;
@@ -8,6 +7,7 @@ using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Veldalin.Tests.DocumentSteps;
 
 namespace Veldalin.Plugins.Navisworks.Tests;
 
@@ -113,7 +113,7 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
         Assert.Equal(tower.FileUrl, Application.MainDocument.FileName);
 
         // The failure path: a format the native save doesn't write, then the export page with its error type.
-        var result = await (Task<SaveResult>)Below("NativeSave", Path.Combine(Path.GetTempPath(), "Tower.ifc"), null);
+        var result = await Below<SaveResult>("NativeSave", Path.Combine(Path.GetTempPath(), "Tower.ifc"), null);
         Assert.Equal(SaveResult.NotImplemented, result);
         var page = new ExportPage { CompanyId = cloud.CompanyId, ErrorType = Enum.GetName(typeof(SaveResult), result), Filename = "Tower.ifc", FolderId = cloud.FolderId, ProjectId = cloud.ProjectId };
         var query = System.Web.HttpUtility.ParseQueryString(new Uri(page.GenerateUrl()).Query);
@@ -212,10 +212,6 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
 
     static Task FailNextAsync(int status) =>
         Http.PostAsync("/_stub/fail", new StringContent($"{{\"status\":{status},\"count\":1}}", Encoding.UTF8, "application/json"));
-
-    /// <summary>The controller's private step below the UIManager call its public method starts with.</summary>
-    static Task Below(string method, params object[] args) =>
-        (Task)typeof(DocumentController).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(PluginHost.Document, args);
 
     static async Task<JObject> RestAsync(HttpMethod method, string path, object body = null)
     {

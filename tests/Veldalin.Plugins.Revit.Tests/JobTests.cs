@@ -1,4 +1,3 @@
-using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExternalService;
@@ -7,6 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Veldalin.Tests;
 using Xunit;
+using static Veldalin.Tests.DocumentSteps;
 
 namespace Veldalin.Plugins.Revit.Tests;
 
@@ -82,7 +82,7 @@ public class JobTests
             service.AddServer(new VeldalinResourceServer());
         var model = RevitSession.NewModel();
 
-        await Below<object>("NativeAppend", files.AsEnumerable());
+        await Below("NativeAppend", files.AsEnumerable());
 
         var cad = Assert.Single(new FilteredElementCollector(model.Document).OfType<CADLinkType>());
         Assert.Equal(LinkedFileStatus.Loaded, cad.GetLinkedFileStatus());
@@ -168,14 +168,6 @@ public class JobTests
         Assert.Equal(SaveResult.Error, model.ExportIFC(missing + ".ifc", new SaveSettings()));
         Assert.Equal(SaveResult.Error, model.ExportNWC(missing + ".nwc", new SaveSettings()));
         Assert.Equal(SaveResult.Error, model.SaveRVT(missing + ".rvt"));
-    }
-
-    /// <summary>DocumentController's private step below the UIManager call its public job method starts with.</summary>
-    private static async Task<T> Below<T>(string method, params object[] args)
-    {
-        var task = (Task)typeof(DocumentController).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(PluginHost.Document, args);
-        await task;
-        return task is Task<T> result ? result.Result : default;
     }
 
     private static BoundingBoxXYZ Box(double x0, double y0, double z0, double x1, double y1, double z1) =>
