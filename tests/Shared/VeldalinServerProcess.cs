@@ -13,7 +13,7 @@ namespace Veldalin.Tests;
 /// </summary>
 public sealed class VeldalinServerProcess : IDisposable
 {
-    private Process _process;
+    private readonly Process _process;
 
     /// <param name="port">The port, e.g. the one the plug-in's Development configuration names; 0 takes a free one.</param>
     public VeldalinServerProcess(int port = 0)
@@ -41,22 +41,24 @@ public sealed class VeldalinServerProcess : IDisposable
         // stand-in then stops at once, and is started again once the port is free.
         for (var attempt = 0; ; attempt++)
         {
-            _process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {Uri.AbsoluteUri.TrimEnd('/')}")
+            var process = Process.Start(new ProcessStartInfo("dotnet", $"\"{dll}\" --urls {Uri.AbsoluteUri.TrimEnd('/')}")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             });
-            _process.StandardError.BaseStream.CopyToAsync(Stream.Null);
+            process.StandardError.BaseStream.CopyToAsync(Stream.Null);
             string line;
-            while ((line = _process.StandardOutput.ReadLine()) != null && !line.Contains("Now listening on"))
+            while ((line = process.StandardOutput.ReadLine()) != null && !line.Contains("Now listening on"))
             {
             }
             if (line != null)
             {
+                _process = process;
                 break;
             }
-            _process.WaitForExit();
+            process.WaitForExit();
+            process.Dispose();
             if (attempt == 600)
             {
                 throw new InvalidOperationException($"The API stand-in could not listen on {Uri}.");
