@@ -6,6 +6,7 @@ using Autodesk.Navisworks.OdViewDll;
 using CommunityToolkit.Mvvm.Messaging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Veldalin.Tests;
 using Xunit;
 using static Veldalin.Tests.DocumentSteps;
 
@@ -34,8 +35,8 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
     [Fact]
     public async Task OpenCloudFile()
     {
-        var cloud = await SeedAsync();
-        var document = await cloud.AddFileAsync("Tower.nwd", "Level 1");
+        var cloud = await PluginCloud.SeedAsync();
+        var document = await cloud.AddFileAsync("Tower.nwd", DocumentJson("Level 1"));
 
         // DocumentHostObject.OpenDocument -> DocumentController.OpenFile, below its UIManager.CloseDialog.
         PluginHost.RecentProject.SetRecentProject(document);
@@ -63,9 +64,9 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
     [Fact]
     public async Task AppendCloudFiles()
     {
-        var cloud = await SeedAsync();
-        var tower = await cloud.AddFileAsync("Tower.nwd", "Level 1");
-        var annex = await cloud.AddFileAsync("Annex.nwd", "Roof");
+        var cloud = await PluginCloud.SeedAsync();
+        var tower = await cloud.AddFileAsync("Tower.nwd", DocumentJson("Level 1"));
+        var annex = await cloud.AddFileAsync("Annex.nwd", DocumentJson("Roof"));
         await Below("NativeOpen", CloudDocumentCache.AddOrUpdate(tower.FileUrl, tower));
 
         // DocumentHostObject.AppendDocuments -> DocumentController.AppendFiles, below its UIManager.CloseDialog.
@@ -82,8 +83,8 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
     [Fact]
     public async Task SaveAndSaveAs()
     {
-        var cloud = await SeedAsync();
-        var tower = await cloud.AddFileAsync("Tower.nwd", "Level 1");
+        var cloud = await PluginCloud.SeedAsync();
+        var tower = await cloud.AddFileAsync("Tower.nwd", DocumentJson("Level 1"));
         await Below("NativeOpen", CloudDocumentCache.AddOrUpdate(tower.FileUrl, tower));
         Application.MainDocument.TryAppendFile(WriteDocument("Site.nwd", "Site"));
 
@@ -103,8 +104,8 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
     [Fact]
     public async Task Export()
     {
-        var cloud = await SeedAsync();
-        var tower = await cloud.AddFileAsync("Tower.nwd", "Level 1");
+        var cloud = await PluginCloud.SeedAsync();
+        var tower = await cloud.AddFileAsync("Tower.nwd", DocumentJson("Level 1"));
         await Below("NativeOpen", CloudDocumentCache.AddOrUpdate(tower.FileUrl, tower));
 
         // Like Save, without reopening: the open document stays what it was.
@@ -129,9 +130,9 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
     [Fact]
     public async Task FileInfoAndUpdates()
     {
-        var cloud = await SeedAsync();
-        var tower = await cloud.AddFileAsync("Tower.nwd", "Level 1");
-        var annex = await cloud.AddFileAsync("Annex.nwd", "Roof");
+        var cloud = await PluginCloud.SeedAsync();
+        var tower = await cloud.AddFileAsync("Tower.nwd", DocumentJson("Level 1"));
+        var annex = await cloud.AddFileAsync("Annex.nwd", DocumentJson("Roof"));
         await Below("NativeOpen", CloudDocumentCache.AddOrUpdate(tower.FileUrl, tower));
         var site = WriteDocument("Site.nwd", "Site");
         Application.MainDocument.TryAppendFile(site);
@@ -143,7 +144,7 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
         Assert.Equal(new long[] { 1, 1, 0 }, files.Select(f => (long)f["revisionNumber"]));
 
         // Someone saves a newer version: the page compares revisions and flags the update.
-        var upload = await cloud.UploadAsync("Tower.nwd", "Level 2");
+        var upload = await PluginHost.Api.UploadProjectFile(cloud.CompanyId, cloud.ProjectId, WriteDocument("Tower.nwd", "Level 2"), "Tower.nwd", MimeType);
         await PluginHost.Api.CreateFileVersion(cloud.CompanyId, cloud.ProjectId, tower.DocumentId, upload);
         var newer = await PluginHost.Api.GetCloudDocument(cloud.CompanyId, cloud.ProjectId, tower.DocumentId);
         var changes = 0;
@@ -167,10 +168,10 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
     [Fact]
     public async Task NonNativeAndMissingCloudFiles()
     {
-        var cloud = await SeedAsync();
+        var cloud = await PluginCloud.SeedAsync();
 
         // A Revit file opens through the Navisworks cache file converted from its download (cached under a .nwc link).
-        var plant = await cloud.AddFileAsync("Plant Room.rvt", "Pumps");
+        var plant = await cloud.AddFileAsync("Plant Room.rvt", DocumentJson("Pumps"));
         var opened = CloudDocumentCache.AddOrUpdate(plant.FileUrl, plant);
         await Below("NativeOpen", opened);
         Assert.Equal(Path.ChangeExtension(plant.FileUrl, ".nwc"), Application.MainDocument.FileName);
@@ -179,7 +180,7 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
         Assert.Equal(new FileInfo(opened.CachePath).Length, opened.Size);
 
         // An uncached link is named from its URL, without a call; one whose file is gone doesn't open.
-        var gone = await cloud.AddFileAsync("Old Tower.nwd", "Level 0");
+        var gone = await cloud.AddFileAsync("Old Tower.nwd", DocumentJson("Level 0"));
         await RestAsync(HttpMethod.Delete, $"files/{gone.DocumentId}?project_id={cloud.ProjectId}");
         var protocol = Application.Plugins.LoadedPlugins.OfType<VeldalinFileProtocol>().Single();
         Assert.True(protocol.TryGetDisplayName(new Uri(gone.FileUrl), out var displayName));
@@ -192,7 +193,7 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
     /// DocumentController.SaveFile (reopen) or ExportFile, below their UIManager calls: the native save's DocumentExtensions.ExportNWD
     /// stops at UIManager.Dispatcher, so the document is published to the temp file (named as the target) by the call inside it.
     /// </summary>
-    static async Task<CloudDocument> SaveAsync(Cloud cloud, string filename, bool reopen)
+    static async Task<CloudDocument> SaveAsync(PluginCloud cloud, string filename, bool reopen)
     {
         var tempPath = Path.Combine(Path.GetTempPath(), filename);
         Assert.True(Application.MainDocument.TryPublishFile(tempPath, new NwdExportOptions(), new PublishProperties()));
@@ -226,7 +227,7 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
     }
 
     /// <summary>The analytic events the plug-in sent (fire and forget) for the seeded company.</summary>
-    static async Task<JArray> AnalyticsAsync(Cloud cloud, string eventName)
+    static async Task<JArray> AnalyticsAsync(PluginCloud cloud, string eventName)
     {
         for (var i = 0; i < 50; i++)
         {
@@ -238,35 +239,15 @@ public class DocumentTests(NavisworksFixture navisworks) : IAsyncLifetime
         throw new Xunit.Sdk.XunitException($"no {eventName} event");
     }
 
-    static async Task<Cloud> SeedAsync()
-    {
-        var company = await RestAsync(HttpMethod.Post, "companies", new { name = "Veldalin Builders" });
-        var project = await RestAsync(HttpMethod.Post, $"projects?company_id={company["id"]}", new { name = "Tower", company });
-        var folder = await RestAsync(HttpMethod.Post, $"folders?project_id={project["id"]}", new { name = "Models" });
-        return new Cloud((long)company["id"], (long)project["id"], (long)folder["id"]);
-    }
-
     /// <summary>A stand-in document file (one model with one item) of the given name.</summary>
     static string WriteDocument(string filename, string item)
     {
         var path = Path.Combine(Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName, filename);
-        File.WriteAllText(path, new JObject { ["models"] = new JArray(new JObject { ["root"] = new JObject { ["name"] = item } }) }.ToString());
+        File.WriteAllText(path, DocumentJson(item));
         return path;
     }
 
-    sealed class Cloud(long companyId, long projectId, long folderId)
-    {
-        public long CompanyId => companyId;
-        public long ProjectId => projectId;
-        public long FolderId => folderId;
-
-        public async Task<string> UploadAsync(string filename, string item) =>
-            await PluginHost.Api.UploadProjectFile(CompanyId, ProjectId, WriteDocument(filename, item), filename, MimeType);
-
-        public async Task<CloudDocument> AddFileAsync(string filename, string item)
-        {
-            var file = await PluginHost.Api.CreateFile(CompanyId, ProjectId, FolderId, filename, await UploadAsync(filename, item));
-            return await PluginHost.Api.GetCloudDocument(CompanyId, ProjectId, file.Id);
-        }
-    }
+    /// <summary>A stand-in document (one model with one item), as its file holds it.</summary>
+    static string DocumentJson(string item) =>
+        new JObject { ["models"] = new JArray(new JObject { ["root"] = new JObject { ["name"] = item } }) }.ToString();
 }
