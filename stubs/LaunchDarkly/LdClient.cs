@@ -133,9 +133,11 @@ namespace LaunchDarkly.Sdk.Client
             {
                 try
                 {
-                    return File.Exists(_flagFile)
-                        ? JsonConvert.DeserializeObject<Dictionary<string, bool>>(File.ReadAllText(_flagFile)) ?? new Dictionary<string, bool>()
-                        : new Dictionary<string, bool>();
+                    if (!File.Exists(_flagFile))
+                        return new Dictionary<string, bool>();
+                    // Shared for writing, so the one who edits the file is never refused while it is read.
+                    using var reader = new StreamReader(new FileStream(_flagFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete));
+                    return JsonConvert.DeserializeObject<Dictionary<string, bool>>(reader.ReadToEnd()) ?? new Dictionary<string, bool>();
                 }
                 catch (IOException) when (attempt < 5)
                 {
