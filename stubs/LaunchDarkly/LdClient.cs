@@ -48,6 +48,7 @@ namespace LaunchDarkly.Sdk.Client
     public sealed class LdClient : IDisposable
     {
         private readonly object _lock = new object();
+        private readonly object _reloadLock = new object();
         private readonly string _flagFile;
         private readonly FileSystemWatcher _watcher;
         private readonly Tracker _tracker = new Tracker();
@@ -106,17 +107,21 @@ namespace LaunchDarkly.Sdk.Client
         /// <summary>Re-reads the flag file and reports each flag whose value changed.</summary>
         public void Reload()
         {
-            var next = ReadFlags();
-            Dictionary<string, bool> previous;
-            lock (_lock)
+            // One reload at a time: a read started earlier, of a file still being written, never lands after a later one.
+            lock (_reloadLock)
             {
-                previous = _values;
-                _values = next;
-            }
-            foreach (var pair in next)
-            {
-                if (!previous.TryGetValue(pair.Key, out var old) || old != pair.Value)
-                    _tracker.Raise(new FlagValueChangeEvent(pair.Key, LdValue.Of(old), LdValue.Of(pair.Value)));
+                var next = ReadFlags();
+                Dictionary<string, bool> previous;
+                lock (_lock)
+                {
+                    previous = _values;
+                    _values = next;
+                }
+                foreach (var pair in next)
+                {
+                    if (!previous.TryGetValue(pair.Key, out var old) || old != pair.Value)
+                        _tracker.Raise(new FlagValueChangeEvent(pair.Key, LdValue.Of(old), LdValue.Of(pair.Value)));
+                }
             }
         }
 
@@ -137,7 +142,8 @@ namespace LaunchDarkly.Sdk.Client
                         return new Dictionary<string, bool>();
                     // Shared for writing, so the one who edits the file is never refused while it is read.
                     using var reader = new StreamReader(new FileStream(_flagFile, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete));
-                    return JsonConvert.DeserializeObject<Dictionary<string, bool>>(reader.ReadToEnd()) ?? new Dictionary<string, bool>();
+                    // An empty file is one the writer has only just opened: it keeps the values, as a half-written one does.
+                    return JsonConvert.DeserializeObject<Dictionary<string, bool>>(reader.ReadToEnd()) ?? _values;
                 }
                 catch (IOException) when (attempt < 5)
                 {
