@@ -49,16 +49,19 @@ static void credential_path(const uint16_t *target, uint32_t type, char *path, s
 
 int CredWriteW(const CREDENTIALW *credential, uint32_t flags)
 {
-    char path[1024];
+    char path[1024], written[1040];
     credential_path(credential->TargetName, credential->Type, path, sizeof path);
-    FILE *file = fopen(path, "wb");
+    /* Written beside it, then renamed over it: a reader meanwhile finds the old credential whole, never a part. */
+    snprintf(written, sizeof written, "%s.XXXXXX", path);
+    int descriptor = mkstemp(written);
+    FILE *file = descriptor < 0 ? NULL : fdopen(descriptor, "wb");
     if (!file)
         return 0;
     size_t user = wide_length(credential->UserName) * sizeof(uint16_t);
     fwrite(&user, sizeof user, 1, file);
     fwrite(credential->UserName, 1, user, file);
     fwrite(credential->CredentialBlob, 1, credential->CredentialBlobSize, file);
-    return fclose(file) == 0;
+    return fclose(file) == 0 && rename(written, path) == 0;
 }
 
 int CredReadW(const uint16_t *target, uint32_t type, uint32_t flags, CREDENTIALW **credential)
