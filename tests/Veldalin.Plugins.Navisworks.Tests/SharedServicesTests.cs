@@ -123,10 +123,11 @@ public class SharedServicesTests(NavisworksFixture navisworks)
             using (var downloader = new FileDownloader(url, path))
             {
                 await downloader.DownloadAsync(progress.Enqueue);
+                // WebClient posts its reports to the test's synchronization context, which may run the last after
+                // completion: the downloader stays undisposed (its handlers attached) until that one arrives.
+                Assert.True(await Probe.Eventually(() => progress.Contains(100)), string.Join(",", progress));
             }
             Assert.Equal(update, File.ReadAllBytes(path));
-            // WebClient posts its reports to the test's synchronization context, which may run the last after completion.
-            Assert.True(await Probe.Eventually(() => progress.Contains(100)), string.Join(",", progress));
         }
         finally
         {
