@@ -104,12 +104,40 @@ public class ClashManagerTests(NavisworksFixture navisworks)
     }
 
     [Fact]
-    public void PublishedHotSpotCopiesFollowEditsOnIdleWhilePropagationIsOn()
+    public void ClashEditsReachTheSameClashInOtherTestsOnIdleWhilePropagationIsOn()
+    {
+        // Main document created, then a document opened whose second test shares Clash4 (the same two items).
+        NavisworksHost.SetMainDocument(new Document());
+        var document = ClashDocument.Open(json =>
+        {
+            var shared = json["clashTests"][0]["results"][3].DeepClone();
+            shared["guid"] = Guid.NewGuid().ToString();
+            json["clashTests"].Value<JArray>().Add(new JObject { ["name"] = "Ducts vs Beams again", ["results"] = new JArray(shared) });
+        });
+        var tests = document.GetClash().TestsData.Tests.OfType<ClashTest>().ToList();
+        var (clash, same) = ((ClashResult)tests[0].Children[3], (ClashResult)tests[1].Children[0]);
+
+        var data = document.GetClash().TestsData;
+        data.TestsEditResultStatus(clash, ClashResultStatus.Approved);
+        data.TestsEditResultAssignedTo(clash, "Bob");
+        NavisworksHost.RaiseIdle();
+        Assert.Equal((ClashResultStatus.Approved, "Bob"), (same.Status, same.AssignedTo.DisplayName));
+        Assert.Equal(ClashResultStatus.New, ((ClashResult)tests[0].Children[2]).Status);
+
+        // Switched off in the settings: the next edit stays where it was made.
+        new SettingsViewModel { NotifyUserOfSave = false, CloseActionSuccess = () => { }, PropagateClashChanges = false }.SaveSettingsCommand.Execute(null);
+        data.TestsEditResultStatus(clash, ClashResultStatus.Resolved);
+        NavisworksHost.RaiseIdle();
+        Assert.Equal(ClashResultStatus.Approved, same.Status);
+    }
+
+    [Fact]
+    public void PublishedHotSpotCopiesFollowEditsOnIdle()
     {
         var document = ClashDocument.Open();
         var heatMap = ((HeatMapPlugin)PluginHost.GetPluginRecord("Veldalin.Plugins.Navisworks.HeatMap.Render", "DORDENO")).HeatMap;
-        // HeatMap.ToggleMap, the view's overlay pass, then HeatMapClickHandler: each below its dialog. Publishing loads the
-        // propagation plug-in.
+        // HeatMap.ToggleMap, the view's overlay pass, then HeatMapClickHandler: each below its dialog. Publishing
+        // pauses propagation and resumes it.
         Assert.True(heatMap.ShowMap());
         document.ActiveView.RenderOverlay();
         heatMap.Publish();
@@ -117,15 +145,7 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         var clash = document.Test().Children.OfType<ClashResult>().Single(c => c.DisplayName.EndsWith("Clash4"));
         var copy = HeatMap.GetHotSpotClashTests().SelectMany(t => t.Children).OfType<ClashResult>().Single(c => c.DisplayName.EndsWith("Clash4"));
 
-        var data = document.GetClash().TestsData;
-        data.TestsEditResultStatus(clash, ClashResultStatus.Approved);
-        data.TestsEditResultAssignedTo(clash, "Bob");
-        NavisworksHost.RaiseIdle();
-        Assert.Equal((ClashResultStatus.Approved, "Bob"), (copy.Status, copy.AssignedTo.DisplayName));
-
-        // Switched off in the settings: the next edit stays where it was made.
-        new SettingsViewModel { NotifyUserOfSave = false, CloseActionSuccess = () => { }, PropagateClashChanges = false }.SaveSettingsCommand.Execute(null);
-        data.TestsEditResultStatus(clash, ClashResultStatus.Resolved);
+        document.GetClash().TestsData.TestsEditResultStatus(clash, ClashResultStatus.Approved);
         NavisworksHost.RaiseIdle();
         Assert.Equal(ClashResultStatus.Approved, copy.Status);
     }

@@ -1,6 +1,7 @@
 using Autodesk.Navisworks.Api;
 using Autodesk.Navisworks.Api.Plugins;
 using CommunityToolkit.Mvvm.Messaging;
+using Veldalin.Plugins.Navisworks.ClashManager.AutoPropagate;
 using Veldalin.Plugins.Navisworks.ClashManager.Connections;
 using System;
 using System.Linq;
@@ -180,6 +181,8 @@ namespace Veldalin.Plugins.Navisworks
             if (Application.MainDocument != null)
             {
                 PluginHost.Document?.SetDocument(Application.MainDocument);
+                // Clash edits propagate from the start, on this main document.
+                ((PropagateClashChanges)PluginHost.GetPluginRecord("Veldalin.Plugins.Navisworks.AutoPropagateClashChanges", "DORDENO")).StartMonitor();
             }
         }
 
