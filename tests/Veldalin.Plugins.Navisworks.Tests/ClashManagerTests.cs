@@ -114,15 +114,14 @@ public class ClashManagerTests(NavisworksFixture navisworks)
             shared["guid"] = Guid.NewGuid().ToString();
             json["clashTests"].Value<JArray>().Add(new JObject { ["name"] = "Ducts vs Beams again", ["results"] = new JArray(shared) });
         });
-        var tests = document.GetClash().TestsData.Tests.OfType<ClashTest>().ToList();
-        var (clash, same) = ((ClashResult)tests[0].Children[3], (ClashResult)tests[1].Children[0]);
-
         var data = document.GetClash().TestsData;
+        var (clash, same) = (document.Result("Clash4"), (ClashResult)((ClashTest)data.Tests[1]).Children[0]);
+
         data.TestsEditResultStatus(clash, ClashResultStatus.Approved);
         data.TestsEditResultAssignedTo(clash, "Bob");
         NavisworksHost.RaiseIdle();
         Assert.Equal((ClashResultStatus.Approved, "Bob"), (same.Status, same.AssignedTo.DisplayName));
-        Assert.Equal(ClashResultStatus.New, ((ClashResult)tests[0].Children[2]).Status);
+        Assert.Equal(ClashResultStatus.New, document.Result("Clash3").Status);
 
         // Switched off in the settings: the next edit stays where it was made.
         new SettingsViewModel { NotifyUserOfSave = false, CloseActionSuccess = () => { }, PropagateClashChanges = false }.SaveSettingsCommand.Execute(null);
