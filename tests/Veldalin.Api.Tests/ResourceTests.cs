@@ -65,6 +65,18 @@ public class ResourceTests : IDisposable
     }
 
     [Fact]
+    public async Task Albums_RenameAddressesTheAlbum()
+    {
+        const long projectId = 22;
+        await _server.SignInAsync(_client);
+
+        var album = (await _client.Albums.CreateAsync(projectId, new Album { Name = "Site" })).ResponseObject;
+        album.Name = "Progress";
+        await _client.Albums.RenameAsync(projectId, album);
+        Assert.Equal("Progress", (await _client.Albums.ShowAsync(projectId, album.Id)).ResponseObject.Name);
+    }
+
+    [Fact]
     public async Task ListAll_GathersEveryPage()
     {
         // ListAll asks for 1000 a page, so 1001 locations take two.

@@ -98,9 +98,9 @@ namespace Veldalin.Api.Managers
         /// <returns>An (OPTIONAL) of Albums.</returns>
         public Task<IVeldalinResponse<Album>> RenameAsync(long projectId, Album album, CancellationToken cancellationToken = default)
         {
-            // The PUT targets the collection path with no album ID, so the album being renamed is
-            // identified only by the serialized album in the body.
-            var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, $"image_categories")
+            // The PUT targets the album's own path, with the new name sent in the serialized album
+            // in the body.
+            var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, $"image_categories/{album.Id}")
                             .Method(RequestMethod.Put)
                             .ProjectIdParam(projectId)
                             .Payload(Converter.Serialize(new { image_category = album }));
