@@ -53,6 +53,7 @@ namespace Veldalin.Api.Managers
         {
             var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, "standard_cost_codes/sync")
             .Method(RequestMethod.Patch)
+            .CompanyIdParam(companyId)
             .Payload(Converter.Serialize(body));
             return ToResponseAsync<CompanyCostCodeSyncResponse>(request, cancellationToken);
         }
