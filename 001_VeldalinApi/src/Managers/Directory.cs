@@ -31,7 +31,7 @@ namespace Veldalin.Api.Managers
 
         public Task<IVeldalinResponse<IList<VendorExtendedCompany>>> ListCompanyVendorsAsync(long companyId, CancellationToken cancellationToken = default)
         {
-            var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, "users")
+            var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, "vendors")
             .Method(RequestMethod.Get)
             .CompanyIdParam(companyId);
             return ToResponseAsync<IList<VendorExtendedCompany>>(request, cancellationToken);
