@@ -64,9 +64,9 @@ namespace Veldalin.Api.Managers
         /// <inheritdoc cref="ShowAsync" />
         public Task<IVeldalinResponse<DrawingRevision>> ShowAsync(long projectId, long drawingId, CancellationToken cancellationToken)
         {
-            // Uses the same query as ListByIdAsync but is read as a single revision, so the
-            // service response must hold one object rather than a list.
-            var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, $"projects/{projectId}/drawing_revisions").Method(RequestMethod.Get)
+            // Requests the single revision resource by id, so the service response holds one
+            // object rather than a list.
+            var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, $"projects/{projectId}/drawing_revisions/{drawingId}").Method(RequestMethod.Get)
                 .CurrentSetParam()
                 .Param("drawing_id", drawingId);
 
