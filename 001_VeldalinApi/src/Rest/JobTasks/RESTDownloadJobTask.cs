@@ -132,10 +132,9 @@ namespace Veldalin.Api.Rest.JobTasks
 		}
 
 		/// <inheritdoc />
-		protected override Task DoWorkAsync()
+		protected override async Task DoWorkAsync()
 		{
-			// The using block disposes the client as soon as the task is returned, and the
-			// download is still running at that point.
+			// The using block disposes the client once the download has finished.
 			using (_client = new HttpWebClient())
 			{
 				// Required for FileStream requests
@@ -149,7 +148,7 @@ namespace Veldalin.Api.Rest.JobTasks
 				};
 
 				// Do async.
-				return _client.DownloadFileTaskAsync(Uri, FilePath);
+				await _client.DownloadFileTaskAsync(Uri, FilePath);
 			}
 		}
 
