@@ -72,7 +72,7 @@ namespace Veldalin.Api.Rest.Jobs
         /// The wait handle blocks this call until the download-completed handler fires, whether the
         /// download succeeds or fails.
         /// </summary>
-        protected override async void DoWork()
+        protected override void DoWork()
         {
             var handle = new AutoResetEvent(initialState: false);
             using (var client = new HttpWebClient())
@@ -86,7 +86,7 @@ namespace Veldalin.Api.Rest.Jobs
 
                 // The Authorization header must be set before DownloadFileAsync starts the
                 // request.
-                await _AddAuthorization(uri, client);
+                _AddAuthorization(uri, client).GetAwaiter().GetResult();
 
                 client.DownloadFileAsync(uri, FilePath);
                 handle.WaitOne();
