@@ -73,6 +73,8 @@ namespace Veldalin.Api.Rest.Jobs
                 int maxReadSize = (int)Math.Min(8 * 1024, end - position);
                 byte[] buffer = new byte[maxReadSize];
                 int readSize = source.Read(buffer, 0, maxReadSize);
+                if (readSize == 0)
+                    throw new EndOfStreamException("The file ended before its expected length was read.");
 
                 destination.Write(buffer, 0, readSize);
                 position = position + readSize;
