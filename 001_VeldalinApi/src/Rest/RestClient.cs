@@ -1152,7 +1152,17 @@ namespace Veldalin.Api.Rest
                     // The buffer holds exactly one segment. Size is cast to int for the read, so a
                     // single segment must fit in an int-sized array.
                     var byteArray = new byte[segmentDigest.Size];
-                    await fileStream.ReadAsync(byteArray, 0, (int)segmentDigest.Size, cancellationToken).ConfigureAwait(false);
+                    var totalRead = 0;
+                    while (totalRead < (int)segmentDigest.Size)
+                    {
+                        var read = await fileStream.ReadAsync(byteArray, totalRead, (int)segmentDigest.Size - totalRead, cancellationToken).ConfigureAwait(false);
+                        if (read == 0)
+                        {
+                            break;
+                        }
+
+                        totalRead += read;
+                    }
 
                     // The content reports progress to the caller as a running count of bytes sent
                     // for this segment only, not for the whole file.
@@ -1238,7 +1248,7 @@ namespace Veldalin.Api.Rest
         {
             // A single-part upload needs only a name and a size. The body is an empty string, so
             // every value travels in the query.
-            return PostAsync<FileUpload>(projectId, Endpoints.ProjectsRelativePath(projectId, Endpoints.Uploads), new Dictionary<string, string> { { "response_filename", fileName }, { "size", size } }, new StringContent(string.Empty), cancellationToken);
+            return PostAsync<FileUpload>(projectId, Endpoints.ProjectsRelativePath(projectId, Endpoints.Uploads), new Dictionary<string, string> { { "response_filename", fileName }, { "size", size.ToString(System.Globalization.CultureInfo.InvariantCulture) } }, new StringContent(string.Empty), cancellationToken);
         }
 
         /// <summary>
