@@ -22,6 +22,7 @@ internal sealed partial class ApiManager: ObservableObject, IDisposable, IRecipi
     private readonly CredentialManagerAuthRepository _auth;
     private readonly VeldalinClient _client;
     private readonly ApiGatekeeper _gatekeeper;
+    private readonly SemaphoreSlim _apiLock = new(1, 1);
     [ObservableProperty]
     private bool _isRateLimited;
     private readonly Timer _tokenRefreshTimer;
@@ -209,7 +210,7 @@ internal sealed partial class ApiManager: ObservableObject, IDisposable, IRecipi
     /// <returns>A task that represents checkout of the Cloud Doc.</returns>
     public async Task<CloudDocument?> GetCloudDocument(long companyId, long projectId, long fileId)
     {
-        // Both requests run in parallel, and a document is returned only when both succeed; either
+        // Both requests are started together, and a document is returned only when both succeed; either
         // failure yields null.
         var projectTask = ExecuteApi(companyId, () => _client.Projects.GetAsync(companyId, projectId));
         var fileTask = ExecuteApi(companyId, () => _client.ProjectFiles.ShowAsync(projectId, fileId, true));
@@ -447,10 +448,11 @@ internal sealed partial class ApiManager: ObservableObject, IDisposable, IRecipi
     private async Task<T?> ExecuteApi<T>(long companyId, Func<Task<T>> func)
         where T : class
     {
+        await _apiLock.WaitAsync().ConfigureAwait(false);
         try
         {
             // The company id is set on the shared client config for this call and reset to zero in
-            // finally. Concurrent calls such as those in GetCloudDocument share this field.
+            // finally. Calls such as those in GetCloudDocument run one at a time under _apiLock.
             _client.Config.VeldalinCompanyId = companyId;
             return await _gatekeeper.ExecuteApi(func).ConfigureAwait(false);
         }
@@ -474,6 +476,7 @@ internal sealed partial class ApiManager: ObservableObject, IDisposable, IRecipi
         finally
         {
             _client.Config.VeldalinCompanyId = 0;
+            _apiLock.Release();
         }
 
         return null;
