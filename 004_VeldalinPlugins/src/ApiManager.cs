@@ -25,6 +25,7 @@ namespace Veldalin.Plugins
         private readonly CredentialManagerAuthRepository _auth;
         private readonly VeldalinClient _client;
         private readonly ApiGatekeeper _gatekeeper;
+        private readonly SemaphoreSlim _companyIdLock = new(1, 1);
         private readonly Timer _tokenRefreshTimer;
         private bool _useTimer;
 
@@ -215,8 +216,8 @@ namespace Veldalin.Plugins
         )
         {
             var projectTask = ExecuteApi(companyId, () => _client.Projects.GetAsync(companyId, projectId));
-            // Both requests run concurrently; a document is returned only when both succeed,
-            // otherwise null.
+            // Both requests are started together but run one at a time through ExecuteApi; a
+            // document is returned only when both succeed, otherwise null.
             var fileTask = ExecuteApi(companyId, () => _client.ProjectFiles.ShowAsync(projectId, fileId, true));
 
             await Task.WhenAll(projectTask, fileTask).ConfigureAwait(false);
@@ -410,6 +411,7 @@ namespace Veldalin.Plugins
             IDictionary<string, object> properties = null
         )
         {
+            await _companyIdLock.WaitAsync().ConfigureAwait(false);
             try
             {
                 if (companyId.HasValue)
@@ -441,6 +443,7 @@ namespace Veldalin.Plugins
                 // Reset to 0 even on failure so the company id used here does not carry into later
                 // calls.
                 _client.Config.VeldalinCompanyId = 0;
+                _companyIdLock.Release();
             }
         }
 
@@ -461,11 +464,12 @@ namespace Veldalin.Plugins
         private async Task<T> ExecuteApi<T>(long companyId, Func<Task<T>> func)
             where T : class
         {
+            await _companyIdLock.WaitAsync().ConfigureAwait(false);
             try
             {
                 // The company id is set on the shared client config for the duration of one call
-                // and cleared in the finally block. Calls that overlap, such as the two in
-                // GetCloudDocument, share this single value.
+                // and cleared in the finally block. Calls are run one at a time under a lock so
+                // each keeps its own value until it finishes.
                 _client.Config.VeldalinCompanyId = companyId;
                 return await _gatekeeper.ExecuteApi(func).ConfigureAwait(false);
             }
@@ -491,6 +495,7 @@ namespace Veldalin.Plugins
             finally
             {
                 _client.Config.VeldalinCompanyId = 0;
+                _companyIdLock.Release();
             }
 
             return default;
