@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace Veldalin.Plugins
@@ -20,6 +21,12 @@ namespace Veldalin.Plugins
         private event EventHandler<InternalEventArgs> _internalEvent;
 
         /// <summary>
+        /// Handlers added by Subscribe, with the event name and callback they were created for.
+        /// </summary>
+        private readonly List<Tuple<string, object, EventHandler<InternalEventArgs>>> _subscriptions =
+            new List<Tuple<string, object, EventHandler<InternalEventArgs>>>();
+
+        /// <summary>
         /// Subscribe to event from JavaScript.
         /// </summary>
         /// <param name="eventName">Name of event.</param>
@@ -28,11 +35,13 @@ namespace Veldalin.Plugins
         {
             // Each call adds a new filtering handler. A callback receives only events published
             // under its own name, and it is invoked through WebViewDispatcher.
-            _internalEvent += (sender, e) =>
+            EventHandler<InternalEventArgs> handler = (sender, e) =>
             {
                 if (e.EventName == eventName)
                     WebViewDispatcher.Invoke(callback, e.EventValue);
             };
+            _subscriptions.Add(Tuple.Create(eventName, callback, handler));
+            _internalEvent += handler;
         }
 
         /// <summary>
@@ -42,11 +51,12 @@ namespace Veldalin.Plugins
         /// <param name="callback">Delegate to patch from unsubscribing.</param>
         public void Unsubscribe(string eventName, object callback)
         {
-            _internalEvent -= (sender, e) =>
+            var entry = _subscriptions.Find(s => s.Item1 == eventName && Equals(s.Item2, callback));
+            if (entry != null)
             {
-                if (e.EventName == eventName)
-                    WebViewDispatcher.Invoke(callback, e.EventValue);
-            };
+                _subscriptions.Remove(entry);
+                _internalEvent -= entry.Item3;
+            }
         }
 
         /// <summary>
@@ -57,6 +67,7 @@ namespace Veldalin.Plugins
             // Drops every handler at once. It runs on each navigation so that callbacks from a
             // previous page are not invoked.
             _internalEvent = null;
+            _subscriptions.Clear();
         }
 
         /// <summary>
