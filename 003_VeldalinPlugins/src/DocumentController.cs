@@ -147,6 +147,10 @@ internal sealed partial class DocumentController : ObservableObject
             {
                 result = SaveResult.InsufficientPermissions;
             }
+            else if (result == SaveResult.Success)
+            {
+                result = SaveResult.Error;
+            }
 
             var properties = new Dictionary<string, object>
             {
@@ -286,6 +290,10 @@ internal sealed partial class DocumentController : ObservableObject
             if (ex is VeldalinForbiddenException)
             {
                 result = SaveResult.InsufficientPermissions;
+            }
+            else if (result == SaveResult.Success)
+            {
+                result = SaveResult.Error;
             }
 
             var properties = new Dictionary<string, object>

@@ -87,7 +87,7 @@ internal sealed partial class DocumentController : ObservableObject
 
         // The temp file keeps the target filename because NativeSave picks the format from its
         // extension. An unsupported extension gives NotImplemented.
-        var tempPath = Path.Combine(Path.GetTempPath(), filename);
+        var tempPath = GetTempFilePath(filename);
         // filename may hold subfolders, so the directory is created before the save.
         Directory.CreateDirectory(Path.GetDirectoryName(tempPath));
 
@@ -182,6 +182,10 @@ internal sealed partial class DocumentController : ObservableObject
             {
                 result = SaveResult.InsufficientPermissions;
             }
+            else if (result == SaveResult.Success)
+            {
+                result = SaveResult.Error;
+            }
 
             var properties = new Dictionary<string, object>()
             {
@@ -255,7 +259,7 @@ internal sealed partial class DocumentController : ObservableObject
     {
         UIManager.CloseDialog();
 
-        var tempPath = Path.Combine(Path.GetTempPath(), filename);
+        var tempPath = GetTempFilePath(filename);
         Directory.CreateDirectory(Path.GetDirectoryName(tempPath));
 
         var result = SaveResult.Error;
@@ -347,6 +351,10 @@ internal sealed partial class DocumentController : ObservableObject
             {
                 result = SaveResult.InsufficientPermissions;
             }
+            else if (result == SaveResult.Success)
+            {
+                result = SaveResult.Error;
+            }
 
             var properties = new Dictionary<string, object>()
             {
@@ -431,6 +439,18 @@ internal sealed partial class DocumentController : ObservableObject
         }
 
         return await PluginHost.Api.GetCloudDocument(fileUrl.CompanyId, fileUrl.ProjectId, fileUrl.FileId);
+    }
+
+    static string GetTempFilePath(string filename)
+    {
+        var tempPath = Path.GetFullPath(Path.GetTempPath());
+        var path = Path.GetFullPath(Path.Combine(tempPath, filename));
+        if (!path.StartsWith(tempPath, StringComparison.OrdinalIgnoreCase))
+        {
+            throw new InvalidDataException($"File name '{filename}' resolves outside the temporary folder.");
+        }
+
+        return path;
     }
 
     /// <summary>
@@ -593,7 +613,7 @@ internal sealed partial class DocumentController : ObservableObject
     /// </summary>
     async void HandleFileResolving(object? sender, FileResolvingEventArgs e)
     {
-        var isAuthenticated = await PluginHost.Api.IsAuthenticated().ConfigureAwait(false);
+        var isAuthenticated = await PluginHost.Api.IsAuthenticated();
         // Sign-in is prompted only when resolving a cloud reference, not to open, while signed
         // out.
         if (!VeldalinFileUrl.IsVeldalinUrl(e.FileReference) || e.ResolveToOpen || isAuthenticated)
@@ -607,7 +627,7 @@ internal sealed partial class DocumentController : ObservableObject
             // login throws.
             Bridge.HideProgress();
 
-            if (!await PluginHost.EnsureLoggedIn().ConfigureAwait(false))
+            if (!await PluginHost.EnsureLoggedIn())
             {
                 _cancelFileResolving = true;
             }
