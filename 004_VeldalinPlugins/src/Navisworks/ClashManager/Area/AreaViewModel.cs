@@ -116,7 +116,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Area
         }
         public void UpdateLevelFromElevation()
         {
-            GridSystem gridSystem = Autodesk.Navisworks.Api.Application.ActiveDocument.Grids.ActiveSystem;
+            GridSystem gridSystem = Autodesk.Navisworks.Api.Application.ActiveDocument.Grids.Systems.FirstOrDefault(x => x.DisplayName == this.AreaRect.Value.GridSystem) ?? Autodesk.Navisworks.Api.Application.ActiveDocument.Grids.ActiveSystem;
             if (this.AreaRect.Value.LevelFrom == "" || gridSystem == null)
                 return;
 
@@ -155,7 +155,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Area
 
         public void UpdateLevelToElevation()
         {
-            GridSystem gridSystem = Autodesk.Navisworks.Api.Application.ActiveDocument.Grids.ActiveSystem;
+            GridSystem gridSystem = Autodesk.Navisworks.Api.Application.ActiveDocument.Grids.Systems.FirstOrDefault(x => x.DisplayName == this.AreaRect.Value.GridSystem) ?? Autodesk.Navisworks.Api.Application.ActiveDocument.Grids.ActiveSystem;
             if (this.AreaRect.Value.LevelTo == "" || gridSystem == null)
                 return;
 
