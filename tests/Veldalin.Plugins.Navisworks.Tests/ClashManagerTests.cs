@@ -458,6 +458,8 @@ public class ClashManagerTests(NavisworksFixture navisworks)
 
         // Approved in Navisworks while the issue went to review: the issue is closed, the clash stays approved.
         Assert.Equal("Veldalin -> Close", Status(ClashResultStatus.New, ClashResultStatus.Approved, "open", "ready_for_review").PendingChange.DisplayText);
+        // Reviewed in Navisworks while the issue is open: the issue goes to review.
+        Assert.Equal("Veldalin -> Ready for review", Status(ClashResultStatus.Active, ClashResultStatus.Reviewed, "open", "open").PendingChange.DisplayText);
         // A resolved clash is never reopened from Veldalin.
         Assert.Equal(ClashResultStatus.Resolved, Status(ClashResultStatus.Resolved, ClashResultStatus.Resolved, "closed", "open").PendingClashStatus);
         // Reopened in Navisworks: the closed issue is opened again.

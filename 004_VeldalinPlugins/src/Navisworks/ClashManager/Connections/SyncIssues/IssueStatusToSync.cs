@@ -172,6 +172,9 @@ internal class IssueStatusToSync : SyncBase
             if ((CurrentClashStatus == ClashResultStatus.Active || CurrentClashStatus == ClashResultStatus.New) && CurrentVeldalinStatus == "closed")
                 return "open";
 
+            if (CurrentClashStatus == ClashResultStatus.Reviewed && CurrentVeldalinStatus == "open")
+                return "ready_for_review";
+
             return CurrentVeldalinStatus;
         }    
     }
