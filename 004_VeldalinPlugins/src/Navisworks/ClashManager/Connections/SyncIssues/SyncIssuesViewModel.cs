@@ -260,18 +260,25 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Connections.SyncIssues
             DocumentClash clashDoc = Autodesk.Navisworks.Api.Clash.DocumentExtensions.GetClash(Autodesk.Navisworks.Api.Application.ActiveDocument);
             LinkedClashDb linkedClashDb = new LinkedClashDb();
             
-            // begin transaction
-            using (Autodesk.Navisworks.Api.Transaction transaction = Autodesk.Navisworks.Api.Application.ActiveDocument.BeginTransaction("Syncing Changes"))
+            try
             {
-                // Process all issue changes
-                foreach (var issueItem in SelectedIssues)
+                // begin transaction
+                using (Autodesk.Navisworks.Api.Transaction transaction = Autodesk.Navisworks.Api.Application.ActiveDocument.BeginTransaction("Syncing Changes"))
                 {
-                    // Perform sync of the selected item
-                    await issueItem.ExecuteSync(VeldalinUtils.Instance, clashDoc, linkedClashDb);
-                }
+                    // Process all issue changes
+                    foreach (var issueItem in SelectedIssues)
+                    {
+                        // Perform sync of the selected item
+                        await issueItem.ExecuteSync(VeldalinUtils.Instance, clashDoc, linkedClashDb);
+                    }
 
-                // end transaction
-                transaction.Commit();
+                    // end transaction
+                    transaction.Commit();
+                }
+            }
+            catch (Exception ex)
+            {
+                PluginHost.Log.Error(ex, "Failed to sync selected Coordination Issues");
             }
 
             // refresh list in window
@@ -292,8 +299,8 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Connections.SyncIssues
         }
 
         /// <summary>
-        /// Nothing happens unless the user answers Yes. For each item, the local link row is
-        /// deleted before the issue's origin is cleared on the server.
+        /// Nothing happens unless the user answers Yes. For each item, the issue's origin is
+        /// cleared on the server before the local link row is deleted.
         /// </summary>
         private async Task DeleteSelected()
         {
@@ -303,19 +310,26 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Connections.SyncIssues
             var linkedClashDb = new LinkedClashDb();
             foreach (var issueItem in SelectedIssues)
             {
-                linkedClashDb.DeleteRow(issueItem.clash.Key);
-
-                // A null origin stops the issue from being matched by origin id on the next
-                // refresh.
-                var issueUpdate = new VeldalinCoordinationIssueOriginUpdate
+                try
                 {
-                    id = issueItem.clash.Value.VeldalinId,
-                    origin = null
-                };
-                
-                await VeldalinUtils.Instance.UpdateIssueAsync(issueUpdate, true);
+                    // A null origin stops the issue from being matched by origin id on the next
+                    // refresh.
+                    var issueUpdate = new VeldalinCoordinationIssueOriginUpdate
+                    {
+                        id = issueItem.clash.Value.VeldalinId,
+                        origin = null
+                    };
+                    
+                    await VeldalinUtils.Instance.UpdateIssueAsync(issueUpdate, true);
+
+                    linkedClashDb.DeleteRow(issueItem.clash.Key);
+                }
+                catch (Exception ex)
+                {
+                    PluginHost.Log.Error(ex, "Failed to delete link for selected Coordination Issue");
+                }
             }
-            // Raised once, after every selected link is removed.
+            // Raised once, after every selected link is processed.
             LinkedClashesChanged.Invoke(null, EventArgs.Empty);
 
             await RefreshList();
