@@ -482,6 +482,9 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         // The document's table is lost (e.g. the file was saved by a copy that had not stored it): the backup restores it.
         new NavisworksDb().DropTable("FlyPaper_Settings_Table");
         Assert.Equal(3, Assert.Single(new SettingsDb().ReadAll()).Value.HeatMapNumberOfHotSpots);
+        // Emptied on purpose: the backup is emptied too, so nothing comes back.
+        Assert.True(settingsDb.ReplaceAll(Array.Empty<SettingsModel>()));
+        Assert.Empty(new SettingsDb().ReadAll());
 
         NavisworksHost.SetMainDocument(new Document());
         Assert.False(new SettingsDb().ReplaceAll(new[] { new SettingsModel() }));

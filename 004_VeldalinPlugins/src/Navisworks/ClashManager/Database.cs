@@ -139,6 +139,8 @@ namespace Veldalin.Plugins.Navisworks.ClashManager
                 // and false is returned.
                 dbConnection.ClearTableRows(_tableName);
                 CreateMany(rows, skipBackup: false);
+                if (rows.Length == 0)
+                    BackupTableToFile();
                 return true;
             }
             catch (Exception ex)
