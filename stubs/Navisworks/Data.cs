@@ -215,21 +215,15 @@ namespace Autodesk.Navisworks.Api.DocumentParts
 
         public string FilePath => _path ??= NewPath();
 
-        /// <summary>A new open connection to the database; the caller disposes it.</summary>
-        public NavisworksConnection Value
-        {
-            get
-            {
-                var connection = new NavisworksConnection(FilePath);
-                connection.Open();
-                return connection;
-            }
-        }
+        private NavisworksConnection _connection;
+
+        /// <summary>The document's open connection, shared by its callers, who leave it open.</summary>
+        public NavisworksConnection Value => _connection ??= Open();
 
         /// <summary>Opens a connection and a transaction on it; disposing the transaction closes the connection.</summary>
         public NavisworksTransaction BeginTransaction(DatabaseChangedAction action)
         {
-            var connection = Value;
+            var connection = Open();
             var transaction = new NavisworksTransaction(connection, connection.Inner.BeginTransaction(), ownsConnection: true);
             NavisworksDatabaseState.Set(transaction);
             return transaction;
@@ -240,6 +234,8 @@ namespace Autodesk.Navisworks.Api.DocumentParts
         /// <summary>Replaces the database with <paramref name="content"/> (an SQLite file's bytes), or with an empty one when null.</summary>
         internal void Reset(byte[] content)
         {
+            _connection?.Dispose();
+            _connection = null;
             var old = _path;
             _path = null;
             if (old != null)
@@ -248,6 +244,13 @@ namespace Autodesk.Navisworks.Api.DocumentParts
             }
             if (content != null)
                 File.WriteAllBytes(FilePath, content);
+        }
+
+        private NavisworksConnection Open()
+        {
+            var connection = new NavisworksConnection(FilePath);
+            connection.Open();
+            return connection;
         }
 
         private static string NewPath()

@@ -689,9 +689,9 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Database
             Autodesk.Navisworks.Api.Application.ActiveDocument.StartDisableUndo();
             try
             {
-                // Disposing this using block disposes the connection obtained from the document's
-                // database value.
-                using (NavisworksConnection navisworksConnection = doc.Database.Value)
+                // The connection belongs to the document's database value and is shared, so it
+                // is left open here.
+                NavisworksConnection navisworksConnection = doc.Database.Value;
                 {
                     if (navisworksConnection.State != ConnectionState.Open) { return null; }
 
