@@ -423,6 +423,19 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         Assert.Equal(new[] { "Clash3" }, groups["Group 10"]);
         Assert.Equal(new[] { "Clash4" }, groups["Group 11"]);
         Assert.Equal(11, max);
+
+        // Grouping is transitive: clashes each 4 m from the next make one group.
+        document = ClashDocument.Open(json =>
+        {
+            var results = (JArray)json["clashTests"][0]["results"];
+            for (var i = 1; i < 4; i++)
+                results[i]["center"][0] = 4.0 * i;
+        });
+        test = document.Test();
+        distiller = new Distiller(test.DisplayName, new DistillSettings.ClashTestSettings(test.DisplayName));
+        distiller.CopyDistillateToClashDetective(test, distiller.Distill(distiller.ClassifyTestResults(test), out max, ref cache));
+        var chain = document.Test().Children.OfType<ClashResultGroup>().Single(g => g.Children.Any(c => c.DisplayName == "Clash1"));
+        Assert.Equal(new[] { "Clash1", "Clash2", "Clash3", "Clash4" }, chain.Children.Select(c => c.DisplayName).OrderBy(n => n));
     }
 
     [Fact]

@@ -215,10 +215,12 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Distill
                                 // apply that assigned-to person to this clash.
                                 if (groupsWithSingleAssignedTo.Contains(existingGroup))
                                 {
-                                    // The assignee is copied from the group's first child. This
+                                    // The assignee is copied from the group's first child that has one. This
                                     // only holds because the group was found to have exactly one
                                     // distinct non-empty assignee.
-                                    clash.ClashResult.AssignedTo = ((ClashResult)existingGroup.ClashGroup.Children[0]).AssignedTo;
+                                    clash.ClashResult.AssignedTo = existingGroup.ClashGroup.Children
+                                        .Select(x => ((ClashResult)x).AssignedTo)
+                                        .First(x => !string.IsNullOrEmpty(x.DisplayName));
                                 }
 
                                 if (_clashManagerSettings.DistillInsertComment)
@@ -435,11 +437,11 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Distill
                     // modified, even if the replace operations aborted.
                     if (progressBar.IsCanceled)
                     {
-                        // After a cancel, the test is restored from the full copy. The code then
-                        // still goes on to the replacements below, so the distilled results end up
-                        // in the test anyway.
+                        // After a cancel, the test is restored from the full copy and the
+                        // replacements below are skipped.
                         documentClash.TestsData.TestsReplaceWithCopy(testIndex, originalClashTest);
                     }
+                    else
                     try
                     {
                         // Replacing first with the empty copy and then with the results makes the
@@ -739,13 +741,20 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Distill
                 double deltaZ = Math.Pow((queryClash.ClashResult.Center.Z - theResult.ClashResult.Center.Z), 2);
                 double dxyz = deltaX + deltaY + deltaZ;
 
-                // Stop searching once the query clash is farther away than the buffer
-                // along the longest axis of the model.
+                // Skip query clashes behind the buffer and stop searching once the query clash
+                // is farther ahead than the buffer along the longest axis of the model.
                 if ((LongestClashAxis == "x" && deltaX > maxDist) ||
                     (LongestClashAxis == "y" && deltaY > maxDist) ||
                     (LongestClashAxis == "z" && deltaZ > maxDist))
                 {
-                    break;
+                    bool ahead = LongestClashAxis == "x" ? queryClash.ClashResult.Center.X > theResult.ClashResult.Center.X
+                        : LongestClashAxis == "y" ? queryClash.ClashResult.Center.Y > theResult.ClashResult.Center.Y
+                        : queryClash.ClashResult.Center.Z > theResult.ClashResult.Center.Z;
+                    if (ahead)
+                    {
+                        break;
+                    }
+                    continue;
                 }
                 if (dxyz <= maxDist)
                 {
