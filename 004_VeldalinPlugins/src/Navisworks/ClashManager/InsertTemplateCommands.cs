@@ -80,6 +80,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager
                 {
                         // Clearing first means the distill naming from settings replaces the whole
                         // pattern instead of being inserted into it.
+                        textInsertPosition = 0;
                         ClashNaming = string.Empty;
                         SettingsModel settings = SettingsModel.GetSettingsForActiveModel();
                         AppendToClashNaming(settings.DistillGroupNaming);
