@@ -199,6 +199,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Isolate
             else
             {
                 currentlyIsolating = "";
+                ClashDockPane.Resolve<ResultsTabVM>().PropertyChanged -= ResultsTab_PropertyChanged;
                 ClashManagerUtils.RemoveTabFromRibbon(_isolateTab);
                 ClashManagerUtils.EnableContextualTab(_sectionToolsTab);
                 Application.ActiveDocument.ActiveView.SetClippingPlanes(_existingClip);
@@ -252,7 +253,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Isolate
 
         public override void OverlayRender(View view, Graphics graphics)
         {
-            if (isShowing && !_orientAddIn.IsShowing)
+            if (isShowing && !_orientAddIn.IsShowing && boundingBox != null)
             {
                 if (showHandles)
                 {
@@ -412,14 +413,15 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Isolate
             // Scale calculation
             bool recalculate = true;
             int i = 1;
+            double[] axisCoordinates = new double[6] { yMax, yMin, xMax, xMin, zMax, zMin };
             while (recalculate)
             {
                 recalculate = false;
                 // Each handle's scale is its screen distance from a point i model units along its
-                // own axis. A zero distance means that axis points straight at the camera, so i
-                // grows and all six are measured again. For example, with i = 1 every projection
-                // may coincide, with i = 2 one may not. The loop ends only once all six distances
-                // are non-zero.
+                // own axis. A zero distance while the offset is lost to coordinate precision makes
+                // i grow, and all six are measured again. For example, with i = 1 every projection
+                // may coincide, with i = 2 one may not. A zero distance once the offset is kept
+                // means that axis points straight at the camera, and its scale stays zero.
                 Point2D[] referencePoints = new Point2D[6] {
                     ProjectTo2D(new Point3D(dragHandlePointPlusZ.X,dragHandlePointPlusZ.Y+i,dragHandlePointPlusZ.Z),Application.ActiveDocument.ActiveView),
                     ProjectTo2D(new Point3D(dragHandlePointMinusZ.X,dragHandlePointMinusZ.Y+i,dragHandlePointMinusZ.Z),Application.ActiveDocument.ActiveView),
@@ -434,7 +436,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Isolate
                 for (int j = 0; j < referencePoints.Length; j++)
                 {
                     dragHandleScales[j] = dragHandlePoints[j].DistanceTo(referencePoints[j]);
-                    if (dragHandleScales[j] == 0)
+                    if (dragHandleScales[j] == 0 && axisCoordinates[j] + i == axisCoordinates[j])
                     {
                         i++;
                         recalculate = true;
