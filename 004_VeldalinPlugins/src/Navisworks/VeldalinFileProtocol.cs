@@ -257,10 +257,9 @@ namespace Veldalin.Plugins.Navisworks
             {
                 if (!File.Exists(cachePath))
                 {
-                    // Picks the first .nwc in the folder, so a folder holding several cache files
-                    // may yield the wrong one; with none, the null source throws and false is
-                    // returned.
-                    File.Move(Directory.GetFiles(Path.GetDirectoryName(cachePath), "*.nwc").FirstOrDefault(), cachePath);
+                    // Picks the first .nwc in the folder whose name starts with this model's name;
+                    // with none, the null source throws and false is returned.
+                    File.Move(Directory.GetFiles(Path.GetDirectoryName(cachePath), Path.GetFileNameWithoutExtension(cachePath) + ".*nwc").FirstOrDefault(), cachePath);
                 }
                 return true;
             }
