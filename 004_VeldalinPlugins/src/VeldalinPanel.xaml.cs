@@ -16,6 +16,8 @@ namespace Veldalin.Plugins
   {
     private bool _disposedValue;
 
+    private bool _recreateWebViewOnLoad;
+
     protected VeldalinWebView _webView1;
 
     protected VeldalinPanel()
@@ -140,12 +142,18 @@ namespace Veldalin.Plugins
       // This undoes RegisterAll from HandlePanelLoaded, so the messenger keeps no registrations
       // for a panel that is not shown.
       PluginHost.Messenger.UnregisterAll( this );
+      _recreateWebViewOnLoad = _webView1 is not null;
       UninitializeWebView();
     }
 
     private void HandlePanelLoaded( object sender, RoutedEventArgs e )
     {
       PluginHost.Messenger.RegisterAll( this );
+      if ( _recreateWebViewOnLoad && !_disposedValue )
+      {
+        _recreateWebViewOnLoad = false;
+        InitializeWebView();
+      }
     }
   }
 }
