@@ -251,7 +251,10 @@ namespace Veldalin.Plugins
             {
                 try
                 {
-                    OnReady();
+                    if (CoreWebView2 != null)
+                    {
+                        CheckAuthStatus();
+                    }
                 }
                 catch (Exception ex)
                 {
