@@ -158,11 +158,12 @@ internal sealed partial class ApiManager : ObservableObject, IDisposable, IRecip
     public async Task<CloudDocument?> GetCloudDocument(long companyId, long projectId, long fileId)
     {
         var projectTask = ExecuteApi(companyId, () => _client.Projects.GetAsync(companyId, projectId));
+        await projectTask.ConfigureAwait(false);
         var fileTask = ExecuteApi(companyId, () => _client.ProjectFiles.ShowAsync(projectId, fileId));
 
         await Task.WhenAll(projectTask, fileTask).ConfigureAwait(false);
 
-        // Null unless both parallel calls returned objects of the expected types.
+        // Null unless both calls returned objects of the expected types.
         return projectTask.Result?.ResponseObject is Project project && fileTask.Result?.ResponseObject is Api.Models.File file ? new CloudDocument(project, file) : null;
     }
 
