@@ -149,14 +149,16 @@ namespace Veldalin.Plugins
     };
 
     /// <summary>
-    /// Enumerates the live dictionary outside the lock, so an add or remove on another thread
-    /// during enumeration can throw.
+    /// A snapshot of the dictionary values taken under the lock.
     /// </summary>
     public static IEnumerable<CloudDocument> Values
     {
       get
       {
-        return _memCache.Values;
+        lock (_lock)
+        {
+          return new List<CloudDocument>(_memCache.Values);
+        }
       }
     }
 

@@ -12,10 +12,18 @@ internal static class CloudDocumentCache
     private static readonly Dictionary<string, CloudDocument> _memCache = new();
 
     /// <summary>
-    /// This enumerates the live dictionary without the lock, so a concurrent add or remove can make
-    /// enumeration throw.
+    /// This returns a snapshot of the dictionary values taken under the lock.
     /// </summary>
-    public static IEnumerable<CloudDocument> Values => _memCache.Values;
+    public static IEnumerable<CloudDocument> Values
+    {
+        get
+        {
+            lock (_lock)
+            {
+                return new List<CloudDocument>(_memCache.Values);
+            }
+        }
+    }
 
     /// <summary>
     /// Add or update the specified document at the URL.
