@@ -46,7 +46,7 @@ internal sealed partial class DocumentController : ObservableObject
 	{
 		UIManager.CloseDialog();
 
-		var path = Path.Combine(Path.GetTempPath(), filename);
+		var path = GetTempFilePath(filename);
 		Directory.CreateDirectory(Path.GetDirectoryName(path));
 		var result = SaveResult.Error;
 		try
@@ -115,6 +115,10 @@ internal sealed partial class DocumentController : ObservableObject
 			{
 				result = SaveResult.InsufficientPermissions;
 			}
+			else if (result == SaveResult.Success)
+			{
+				result = SaveResult.Error;
+			}
 
 			var metadata = new Dictionary<string, object>()
 			{
@@ -172,7 +176,7 @@ internal sealed partial class DocumentController : ObservableObject
 	{
 		UIManager.CloseDialog();
 
-		var path = Path.Combine(Path.GetTempPath(), filename);
+		var path = GetTempFilePath(filename);
 		Directory.CreateDirectory(Path.GetDirectoryName(path));
 		var result = SaveResult.Error;
 
@@ -244,6 +248,10 @@ internal sealed partial class DocumentController : ObservableObject
 			if (e is VeldalinForbiddenException)
 			{
 				result = SaveResult.InsufficientPermissions;
+			}
+			else if (result == SaveResult.Success)
+			{
+				result = SaveResult.Error;
 			}
 
 			var metadata = new Dictionary<string, object>()
