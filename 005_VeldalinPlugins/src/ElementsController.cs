@@ -84,7 +84,7 @@ namespace Veldalin.Plugins
         /// Returns an empty string, not null, when there is no document or site location.
         /// </summary>
         public async Task<string?> GetSite() =>
-            await RevitTask.RunAsync(app => app.ActiveUIDocument.Document?.SiteLocation?.PlaceName ?? string.Empty);
+            await RevitTask.RunAsync(app => app.ActiveUIDocument?.Document?.SiteLocation?.PlaceName ?? string.Empty);
 
         public async Task<IEnumerable<BimElement>?> GetWalls() =>
             await RevitTask.RunAsync(app =>
@@ -122,17 +122,17 @@ namespace Veldalin.Plugins
             var updater = new ElementUpdater(e);
             // The second argument marks the updater optional, so Revit can open documents without
             // it.
-            _ = UpdaterRegistry.RegisterUpdater(updater, true);
+            UpdaterRegistry.RegisterUpdater(updater, true);
 
             foreach (var category in _watchCategories)
             {
                 var filter = new ElementCategoryFilter(category);
 
                 // One trigger per change type, for each watched category.
-                _ = UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), filter, Element.GetChangeTypeAny());
-                _ = UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), filter, Element.GetChangeTypeElementAddition());
-                _ = UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), filter, Element.GetChangeTypeElementDeletion());
-                _ = UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), filter, Element.GetChangeTypeGeometry());
+                UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), filter, Element.GetChangeTypeAny());
+                UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), filter, Element.GetChangeTypeElementAddition());
+                UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), filter, Element.GetChangeTypeElementDeletion());
+                UpdaterRegistry.AddTrigger(updater.GetUpdaterId(), filter, Element.GetChangeTypeGeometry());
             }
         }
     }

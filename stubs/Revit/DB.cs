@@ -696,29 +696,27 @@ namespace Autodesk.Revit.DB
 
     /// <summary>
     /// Registered updaters run when a transaction commits, if an added, changed or deleted element passes one of their
-    /// triggers. RegisterUpdater and AddTrigger return a value (Revit's return nothing) because the plug-in discards one.
+    /// triggers.
     /// </summary>
     public static class UpdaterRegistry
     {
         private static readonly List<(IUpdater Updater, List<(ElementFilter Filter, ChangeType Change)> Triggers)> Updaters = new();
 
-        public static bool RegisterUpdater(IUpdater updater, bool isOptional)
+        public static void RegisterUpdater(IUpdater updater, bool isOptional)
         {
             if (IsUpdaterRegistered(updater.GetUpdaterId())) throw new InvalidOperationException("The updater is already registered.");
             Updaters.Add((updater, new()));
-            return true;
         }
 
         public static bool IsUpdaterRegistered(UpdaterId id) => Updaters.Any(x => x.Updater.GetUpdaterId().Equals(id));
 
         public static void UnregisterUpdater(UpdaterId id) => Updaters.RemoveAll(x => x.Updater.GetUpdaterId().Equals(id));
 
-        public static bool AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change)
+        public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType change)
         {
             var entry = Updaters.FirstOrDefault(x => x.Updater.GetUpdaterId().Equals(id));
             if (entry.Updater is null) throw new ArgumentException("The updater is not registered.", nameof(id));
             entry.Triggers.Add((filter, change));
-            return true;
         }
 
         internal static void Run(Transaction transaction)
