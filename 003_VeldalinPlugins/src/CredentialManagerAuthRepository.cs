@@ -148,7 +148,7 @@ sealed internal class CredentialManagerAuthRepository: AuthRepository
         {
             // Only waits for the handle to be signaled and does not take the lock, so reads
             // proceed whenever no writer is holding it.
-            if (_storageWaitHandle.WaitOne())
+            if (_storageWaitHandle.WaitOne() && _storageWaitHandle.Set())
             {
                 var credential = CredentialStore.ReadCredential();
                 if (credential is not null)
@@ -215,9 +215,9 @@ sealed internal class CredentialManagerAuthRepository: AuthRepository
     /// <summary>
     /// The named system-wide event is shared by every process using the same name, so each plug-in
     /// instance serializes credential-store access with the others. It starts signaled and is
-    /// manual-reset.
+    /// auto-reset.
     /// </summary>
-    private readonly EventWaitHandle _storageWaitHandle = new EventWaitHandle(true, EventResetMode.ManualReset, @"VeldalinCredentialManagerHandle");
+    private readonly EventWaitHandle _storageWaitHandle = new EventWaitHandle(true, EventResetMode.AutoReset, @"VeldalinCredentialManagerHandle");
     #endregion
     
 }

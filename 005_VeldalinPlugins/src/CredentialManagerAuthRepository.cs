@@ -48,9 +48,8 @@ namespace Veldalin.Plugins
       : base(config, service, converter, session)
     {
       // Named wait handle, so every instance on the machine that uses this name shares it. It
-      // starts signaled and is manual-reset, so reads pass straight through unless a holder has
-      // reset it.
-      _storageWaitHandle = new EventWaitHandle(true, EventResetMode.ManualReset, "VeldalinCredentialManagerHandle");
+      // starts signaled and is auto-reset, so a reader or writer waits while a holder has it.
+      _storageWaitHandle = new EventWaitHandle(true, EventResetMode.AutoReset, "VeldalinCredentialManagerHandle");
 
       _filePath = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.UserProfile),
@@ -174,7 +173,7 @@ namespace Veldalin.Plugins
       try
       {
         // Blocks without a timeout while another holder keeps the handle reset.
-        var locked = _storageWaitHandle.WaitOne();
+        var locked = _storageWaitHandle.WaitOne() && _storageWaitHandle.Set();
 
         if (locked)
         {

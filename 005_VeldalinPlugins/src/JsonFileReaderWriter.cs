@@ -40,7 +40,7 @@ namespace Veldalin.Plugins
             _ = Directory.CreateDirectory(_fileDirectory);
 
             // Starts signalled, so the first reader or writer does not block.
-            _waitHandle = new EventWaitHandle(true, EventResetMode.ManualReset, systemName);
+            _waitHandle = new EventWaitHandle(true, EventResetMode.AutoReset, systemName);
 
             _watcher = new FileSystemWatcher(_fileDirectory, Path.GetFileName(filePath));
             _watcher.Changed += HandleFileWatcherEvent;
@@ -91,7 +91,7 @@ namespace Veldalin.Plugins
             {
                 // Reads wait for the handle but do not hold it. FileShare.ReadWrite lets the read
                 // open the file even while another handle has it open.
-                if (_waitHandle.WaitOne() && File.Exists(_filePath))
+                if (_waitHandle.WaitOne() && _waitHandle.Set() && File.Exists(_filePath))
                 {
                     using var fileStream = new FileStream(_filePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                     using var streamReader = new StreamReader(fileStream);
