@@ -61,6 +61,7 @@ internal static class PluginHost
             using var eventLog = new EventLog("Application") { Source = "Application" };
 
             eventLog.WriteEntry(ex.Message + Environment.NewLine + ex.StackTrace, EventLogEntryType.Error);
+            throw;
         }
     }
 

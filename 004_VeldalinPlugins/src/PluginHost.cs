@@ -73,6 +73,7 @@ namespace Veldalin.Plugins
                 using var eventLog = new EventLog("Application") { Source = "Application" };
 
                 eventLog.WriteEntry(ex.Message + Environment.NewLine + ex.StackTrace, EventLogEntryType.Error);
+                throw;
             }
         }
 

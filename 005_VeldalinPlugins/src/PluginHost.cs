@@ -30,9 +30,8 @@ namespace Veldalin.Plugins
         public static UpdateManager UpdateManager { get; }
 
         /// <summary>
-        /// If any step throws, the catch writes to the Windows event log and leaves the remaining
-        /// properties null. Later use of those properties then fails with NullReferenceException
-        /// rather than a type initialization error.
+        /// If any step throws, the catch writes to the Windows event log and rethrows, so later
+        /// use of the class fails with a type initialization error.
         /// </summary>
         static PluginHost()
         {
@@ -68,6 +67,7 @@ namespace Veldalin.Plugins
                 using var eventLog = new EventLog("Application") { Source = "Application" };
 
                 eventLog.WriteEntry(ex.Message + Environment.NewLine + ex.StackTrace, EventLogEntryType.Error);
+                throw;
             }
         }
 
