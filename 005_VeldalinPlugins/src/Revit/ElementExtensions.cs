@@ -25,7 +25,9 @@ internal static class ElementExtensions
             }
             else if (geometryObject is GeometryInstance geometryInstance)
             {
-                return geometryInstance.GetInstanceGeometry().GetArea();
+                var area = geometryInstance.GetInstanceGeometry().GetArea();
+                if (area > 0)
+                    return area;
             }
         }
 
