@@ -77,4 +77,18 @@ public class RuleTests
 
         Assert.Equal(ExternalResourceLoadStatus.Failure, result.LoadStatus);
     }
+
+    /// <summary>VeldalinResourceServer.AreSameResources: two links are one resource only when they name the same document.</summary>
+    [Fact]
+    public void LinksToOtherDocumentsOfTheProjectAreOtherResources()
+    {
+        Dictionary<string, string> Reference(string documentId) => new()
+        {
+            { "companyId", "1" }, { "projectId", "2" }, { "documentId", documentId }, { "fileName", "a.rvt" }, { "downloadUrl", "http://127.0.0.1/files/" + documentId },
+        };
+        var server = new VeldalinResourceServer();
+
+        Assert.True(server.AreSameResources(Reference("3"), Reference("3")));
+        Assert.False(server.AreSameResources(Reference("3"), Reference("4")));
+    }
 }

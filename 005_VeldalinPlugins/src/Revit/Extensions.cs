@@ -124,14 +124,18 @@ namespace Veldalin.Plugins.Revit
         return false;
       }
 
-      // Two references count as the same resource when company and project match, even if the
-      // document ids differ.
+      // Two references count as the same resource when company, project and document all match.
       if (reference1["companyId"] != reference2["companyId"])
       {
         return false;
       }
 
       if (reference1["projectId"] != reference2["projectId"])
+      {
+        return false;
+      }
+
+      if (reference1["documentId"] != reference2["documentId"])
       {
         return false;
       }
