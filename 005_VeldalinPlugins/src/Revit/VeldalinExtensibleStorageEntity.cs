@@ -39,7 +39,11 @@ internal abstract class VeldalinExtensibleStorageEntity : IDisposable
     {
         var schema = GetSchema(create: true);
 
-        _entity = schema is null ? new Entity(schema) : element.GetEntity(schema);
+        Guard.IsNotNull(schema);
+
+        var entity = element.GetEntity(schema);
+
+        _entity = entity.IsValid() ? entity : new Entity(schema);
     }
 
     public void Dispose()
