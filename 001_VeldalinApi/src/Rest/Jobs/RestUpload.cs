@@ -1,117 +1,147 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Net;
 using System.Collections.Generic;
+using Veldalin.Utilities;
+using Veldalin.Utilities.Miscellaneous;
+using Veldalin.Utilities.Web;
 
 namespace Veldalin.Api.Rest.Jobs
 {
     /// <summary>
-    /// Upload variant that reads the JSON response into Result.
+    /// Uploads one file as a multipart/form-data POST and reports the share of body bytes written
+    /// as Progress.
     /// </summary>
-    public class RestUpload<T> : RestUpload, IFetchesThing<T> where T : new()
+    public class RestUpload : RestPOST, INotifiesProgress
     {
-        public RestUpload(string endPoint, Dictionary<string, string> parameters, string fileParameterName, string filePath) : base(endPoint, parameters, fileParameterName, filePath) { }
-        public T Result { get; private set; }
-        protected override void Send()
-        {
-            Result = base.Send<T>();
-        }
-    }
-
-    /// <summary>
-    /// Posts an email as a multipart form and reports the upload percentage through Progress.
-    /// </summary>
-    public class RestUploadEmail : RestPOST, Veldalin.Utilities.INotifiesProgress
-    {
+        private readonly FormDataHelper _helper = new FormDataHelper();
+        private readonly string _fileParameterName;
+        private readonly string _filePath;
         private int _progress;
-        private readonly Veldalin.Utilities.Web.FormDataHelper _helper = new Veldalin.Utilities.Web.FormDataHelper();
-        /// <summary>
-        /// Form field name under which the email bytes are sent.
-        /// </summary>
-        private readonly string _fileParameterName = "[file]data";
 
-        public RestUploadEmail(string endPoint, Dictionary<string, string> parameters, string fileName, byte[] email) : base(endPoint, parameters)
+        public RestUpload(string endPoint, Dictionary<string, string> parameters, string fileParameterName, string filePath)
+            : base(endPoint, parameters)
         {
-            Email = email;
-            FileName = fileName;
+            _fileParameterName = fileParameterName;
+            _filePath = filePath;
+            MaxRetries = 3;
         }
 
-        public string FileName { get; }
-        public byte[] Email { get; }
+        public string FileName
+            => Path.GetFileName(FilePath);
+
+        public string FilePath
+            => _filePath;
+
         public int Progress
         {
             get => _progress;
+
             protected set
             {
                 _progress = value;
-                OnPropertyChanged(nameof(Progress));
+                OnPropertyChanged("Progress");
             }
         }
+
         /// <summary>
-        /// Rounded percentage, e.g. 512 of 2048 bytes gives 25. A total of zero gives a non-finite
-        /// double, which ToInt32 rejects with an exception.
+        /// Gives the percent of bytes written, rounded to the nearest whole number. The total must
+        /// be positive. Example: 4096 of 16384 bytes gives 25.
         /// </summary>
         private int CalculatePercent(long position, long total)
         {
-            return System.Convert.ToInt32((double)position / (double)total * 100d);
+            return Convert.ToInt32((Convert.ToDouble(position) / Convert.ToDouble(total)) * 100);
         }
 
-        private void WriteFromBytes(System.IO.Stream stream, byte[] bytes, ref long position, long totalSize)
+        private void WriteFromBytes(Stream stream, byte[] bytes, ref long position, long totalSize)
         {
             stream.Write(bytes, 0, bytes.Length);
-            position += bytes.Length;
-
+            position = position + bytes.Length;
             Progress = CalculatePercent(position, totalSize);
         }
 
-        /// <summary>
-        /// The body is written here, inside BuildRequest, so the progress updates happen while the
-        /// request stream is being filled.
-        /// </summary>
-        protected override System.Net.HttpWebRequest BuildRequest(System.Action<System.Net.HttpWebRequest> authenticationCallback)
+        private bool WriteFromStream(Stream destination, Stream source, ref long position, long totalSize)
         {
-            long entireBodyLength = GetEntireBodyLength();
-            long num = 0;
+            // The end is fixed from the file length at the moment copying starts.
+            long end = position + source.Length;
 
-            System.Net.HttpWebRequest request = CreateRequest(_uri);
+            while (position < end)
+            {
+                // Abort is checked before each chunk, so a stop takes effect within one 8 KiB
+                // write.
+                if (Status == Constants.JobStatus.Aborted)
+                    return false;
 
-            // Apply authentication.
+                int maxReadSize = (int)Math.Min(8 * 1024, end - position);
+                byte[] buffer = new byte[maxReadSize];
+                int readSize = source.Read(buffer, 0, maxReadSize);
+
+                destination.Write(buffer, 0, readSize);
+                position = position + readSize;
+                Progress = CalculatePercent(position, totalSize);
+            }
+
+            return true;
+        }
+
+        protected override HttpWebRequest BuildRequest(Action<HttpWebRequest> authenticationCallback)
+        {
+            // ContentLength is declared before the body is sent, so the bytes written below must
+            // add up to exactly this total.
+            long totalSize = _helper.GetEntireBodyLength(_filePath, _fileParameterName, _parameters);
+            long position = 0;
+
+            HttpWebRequest request = CreateRequest(_uri);
+            // Headers must be set before GetRequestStream, because they can no longer change after
+            // it.
             authenticationCallback(request);
+            ProjectAndCompanyIdsMapper.Singleton.TrySetCompanyIdHeader(request, _parameters);
 
-            Veldalin.Utilities.Miscellaneous.ProjectAndCompanyIdsMapper.Singleton.TrySetCompanyIdHeader(request, _parameters);
-
-            // Both timeouts are disabled (-1), so large emails are never cut off by a time limit.
+            // A value of -1 is Timeout.Infinite, so neither the response wait nor stream reads and
+            // writes time out.
             request.ReadWriteTimeout = -1;
             request.Timeout = -1;
-
-            Veldalin.Utilities.Web.HttpRequestContent.MultipartFormData(request, _helper.Boundary);
-
-            // Without chunking, ContentLength must exactly equal the bytes written below, or the
-            // request fails.
+            request.MultipartFormData(_helper.Boundary);
             request.SendChunked = false;
-            request.ContentLength = entireBodyLength;
+            request.ContentLength = totalSize;
 
-            using (System.IO.Stream stream = request.GetRequestStream())
+            using (Stream destination = request.GetRequestStream())
             {
-                // Part order is parameters, file header, file bytes, then the closing boundary;
-                // this must match GetEntireBodyLength.
-                WriteFromBytes(stream, _helper.GetParameterBytes(_parameters), ref num, entireBodyLength);
-                WriteFromBytes(stream, _helper.GetFileHeaderPartBytes(_fileParameterName, FileName), ref num, entireBodyLength);
-                WriteFromBytes(stream, Email, ref num, entireBodyLength);
-                WriteFromBytes(stream, _helper.GetClosingBytes(), ref num, entireBodyLength);
+                // The body order is fixed: form fields, file part header, file contents, closing
+                // boundary.
+                WriteFromBytes(destination, _helper.GetParameterBytes(_parameters), ref position, totalSize);
+                WriteFromBytes(destination,
+                               _helper.GetFileHeaderPartBytes(_fileParameterName, Path.GetFileName(_filePath)),
+                               ref position,
+                               totalSize);
+
+                // FileShare.Read lets other processes read the file but keeps writers out while it
+                // uploads.
+                using (FileStream source = new FileStream(_filePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    if (!WriteFromStream(destination, source, ref position, totalSize))
+                    {
+                        // An aborted job returns the aborted request without writing the closing
+                        // boundary.
+                        request.Abort();
+                        return request;
+                    }
+                }
+
+                WriteFromBytes(destination, _helper.GetClosingBytes(), ref position, totalSize);
             }
 
             return request;
         }
 
-        /// <summary>
-        /// Sums the UTF-8 size of each part in the same order they are written, so it must stay in
-        /// step with BuildRequest.
-        /// </summary>
-        private long GetEntireBodyLength()
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private void OnPropertyChanged(string name)
         {
-            long num = 0L;
-            num += System.Text.Encoding.UTF8.GetByteCount(_helper.GetParts(_parameters));
-            num += System.Text.Encoding.UTF8.GetByteCount(_helper.GetFileHeaderPart(_fileParameterName, FileName));
-            num += (long)Email.Length;
-            return num + System.Text.Encoding.UTF8.GetByteCount(_helper.ClosingBoundary);
+            if (PropertyChanged == null)
+                return;
+            PropertyChanged(this, new PropertyChangedEventArgs(name));
         }
     }
 }
