@@ -18,7 +18,7 @@ namespace Navisworks.Host
         private static int Main(string[] args)
         {
             var exeFolder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
-            var pluginPath = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(exeFolder, "..", "..", "..", "..", "..", "004_VeldalinPlugins", "bin", "Debug", "net48", "Veldalin.Plugins.Navisworks.dll"));
+            var pluginPath = Path.GetFullPath(args.Length > 0 ? args[0] : Path.Combine(exeFolder, "..", "..", "..", "..", "..", "Veldalin.Plugins.Navisworks", "bin", "Debug", "net48", "Veldalin.Plugins.Navisworks.dll"));
             var documentPath = args.Length > 1 ? Path.GetFullPath(args[1]) : WriteSampleDocument();
 
             if (!Step("Start Navisworks (ribbon, application menu, empty main document)", NavisworksHost.Start))

@@ -1,5 +1,5 @@
 // Stand-in for the construction cloud's REST API (api host), its OAuth sign-in (login host) and its file storage,
-// as the SDK (001_VeldalinApi) and the plug-ins call them; the real service is not served here. An in-memory JSON
+// as the SDK (Veldalin.Api) and the plug-ins call them; the real service is not served here. An in-memory JSON
 // store on 127.0.0.1 only, answering from what callers stored.
 // Run: dotnet run --project stubs/VeldalinServer -- --urls http://127.0.0.1:PORT
 using System.Security.Cryptography;
