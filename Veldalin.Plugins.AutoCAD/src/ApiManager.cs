@@ -325,6 +325,7 @@ internal sealed partial class ApiManager: ObservableObject, IDisposable, IRecipi
     /// <returns>A task that represents the reporting of analytic data.</returns>
     public async Task ReportAnalytic(long? companyId, long? projectId, string eventName, IDictionary<string, object>? properties = null)
     {
+        await _apiLock.WaitAsync().ConfigureAwait(false);
         try
         {
             if (companyId is not null)
@@ -354,6 +355,7 @@ internal sealed partial class ApiManager: ObservableObject, IDisposable, IRecipi
             // Resets the shared company id even when no id was passed, so later calls start from
             // zero.
             _client.Config.VeldalinCompanyId = 0;
+            _apiLock.Release();
         }
     }
 

@@ -26,6 +26,7 @@ internal sealed partial class ApiManager : ObservableObject, IDisposable, IRecip
     private readonly CredentialManagerAuthRepository _auth;
     private readonly VeldalinClient _client;
     private readonly ApiGatekeeper _gatekeeper;
+    private readonly SemaphoreSlim _apiLock = new(1, 1);
     private readonly Timer _tokenRefreshTimer;
     private bool _useTimer;
 
@@ -158,7 +159,6 @@ internal sealed partial class ApiManager : ObservableObject, IDisposable, IRecip
     public async Task<CloudDocument?> GetCloudDocument(long companyId, long projectId, long fileId)
     {
         var projectTask = ExecuteApi(companyId, () => _client.Projects.GetAsync(companyId, projectId));
-        await projectTask.ConfigureAwait(false);
         var fileTask = ExecuteApi(companyId, () => _client.ProjectFiles.ShowAsync(projectId, fileId));
 
         await Task.WhenAll(projectTask, fileTask).ConfigureAwait(false);
@@ -247,6 +247,7 @@ internal sealed partial class ApiManager : ObservableObject, IDisposable, IRecip
 
     public async Task ReportAnalytic(long? companyId, long? projectId, string eventName, IDictionary<string, object>? properties = null)
     {
+        await _apiLock.WaitAsync().ConfigureAwait(false);
         try
         {
             if (companyId.HasValue)
@@ -276,6 +277,7 @@ internal sealed partial class ApiManager : ObservableObject, IDisposable, IRecip
             // Resets the shared company id even if it was never set here. This matches
             // ExecuteApi's cleanup.
             _client.Config.VeldalinCompanyId = 0;
+            _apiLock.Release();
         }
     }
 
@@ -373,6 +375,8 @@ internal sealed partial class ApiManager : ObservableObject, IDisposable, IRecip
     /// </summary>
     private async Task<T?> ExecuteApi<T>(long companyId, Func<Task<T>> func) where T : class
     {
+        // Calls run one at a time, so each keeps its company id until it finishes.
+        await _apiLock.WaitAsync().ConfigureAwait(false);
         try
         {
             // This runs inside try so that finally resets the id even when the gatekeeper throws.
@@ -398,6 +402,7 @@ internal sealed partial class ApiManager : ObservableObject, IDisposable, IRecip
         finally
         {
             _client.Config.VeldalinCompanyId = 0;
+            _apiLock.Release();
         }
 
 		return null;
