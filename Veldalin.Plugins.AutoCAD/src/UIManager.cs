@@ -157,7 +157,7 @@ internal static class UIManager
 
     private static void CreateRibbon()
     {
-        var tab = ComponentManager.Ribbon.AddTab("Veldalin", Resources.Strings.RibbonTabName, false);
+        var tab = ComponentManager.Ribbon.AddTab("VeldalinTab", Resources.Strings.RibbonTabName, false);
         var panel = tab.AddPanel(Resources.Strings.RibbonPanelDocuments);
 
         panel.AddButton<ExportButtonVM>(

@@ -96,6 +96,18 @@ namespace Veldalin.Plugins
         }
 
         /// <summary>
+        /// Remove the JavaScript shims from the browser view.
+        /// </summary>
+        private void RemoveShims()
+        {
+            CoreWebView2.RemoveHostObjectFromScript("camera");
+            CoreWebView2.RemoveHostObjectFromScript("document");
+            CoreWebView2.RemoveHostObjectFromScript("elements");
+            CoreWebView2.RemoveHostObjectFromScript("host");
+            CoreWebView2.RemoveHostObjectFromScript("session");
+        }
+
+        /// <summary>
         /// Check the authorization status and navigate to the login page if authorization
         /// is required. If authorization is not required, OnReady is invoked.
         /// </summary>
@@ -208,6 +220,17 @@ namespace Veldalin.Plugins
                 _elementsHostObject.UnsubscribeAll();
                 _hostHostObject.UnsubscribeAll();
                 _sessionHostObject.UnsubscribeAll();
+
+                // Only the plugin's own pages get the host objects; any other page, such as a
+                // followed link, loads without them.
+                if (e.Uri.StartsWith(new VeldalinUriBuilder("/").Build(), StringComparison.OrdinalIgnoreCase))
+                {
+                    AddShims();
+                }
+                else
+                {
+                    RemoveShims();
+                }
 
                 // A navigation to the OAuth callback URL carries the authorization code, which is
                 // exchanged for a token before the view is marked ready.

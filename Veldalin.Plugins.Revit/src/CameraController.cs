@@ -185,7 +185,7 @@ internal class CameraController
                 if (view3d is not null)
                 {
                     uiApp.ActiveUIDocument.RequestViewChange(view3d);
-                    view3d.SetViewOrigin(new XYZ(x, y, z));
+                    view3d.SetViewDirection(new XYZ(x, y, z));
                     RaiseCameraUpdated();
                 }
             }
@@ -211,7 +211,7 @@ internal class CameraController
                 if (view3d is not null)
                 {
                     uiApp.ActiveUIDocument.RequestViewChange(view3d);
-                    view3d.SetViewDirection(new XYZ(x, y, z));
+                    view3d.SetViewOrigin(new XYZ(x, y, z));
                     RaiseCameraUpdated();
                 }
             }

@@ -80,6 +80,15 @@ public class VeldalinWebView : WebView2, IRecipient<AuthenticationChangedMessage
         CoreWebView2.AddHostObjectToScript("session", _sessionHostObject);
     }
 
+    private void RemoveShims()
+    {
+        CoreWebView2.RemoveHostObjectFromScript("camera");
+        CoreWebView2.RemoveHostObjectFromScript("document");
+        CoreWebView2.RemoveHostObjectFromScript("elements");
+        CoreWebView2.RemoveHostObjectFromScript("host");
+        CoreWebView2.RemoveHostObjectFromScript("session");
+    }
+
     private void CheckAuthStatus()
     {
         // The auth check awaits a network call, so it runs on the UI dispatcher to keep later
@@ -157,6 +166,17 @@ public class VeldalinWebView : WebView2, IRecipient<AuthenticationChangedMessage
             _elementsHostObject.UnsubscribeAll();
             _hostHostObject.UnsubscribeAll();
             _sessionHostObject.UnsubscribeAll();
+
+            // Only the plugin's own pages get the host objects; any other page, such as a followed
+            // link, loads without them.
+            if (e.Uri.StartsWith(new VeldalinUriBuilder("/").Build(), StringComparison.OrdinalIgnoreCase))
+            {
+                AddShims();
+            }
+            else
+            {
+                RemoveShims();
+            }
 
             // if navigating to callback URL, exchange authorization code for access_token
             if (!e.Uri.StartsWith(PluginHost.Api.CallbackUrl, StringComparison.OrdinalIgnoreCase))

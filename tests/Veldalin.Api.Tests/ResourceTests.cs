@@ -90,6 +90,19 @@ public class ResourceTests : IDisposable
     }
 
     [Fact]
+    public async Task SegmentItems_ListThePageAsked()
+    {
+        const long projectId = 32;
+        await _server.SignInAsync(_client);
+        var token = await _client.Auth.GetAccessTokenAsync();
+        foreach (var name in new[] { "A", "B", "C" })
+            await _server.SendAsync(HttpMethod.Post, $"rest/v1.0/projects/{projectId}/work_breakdown_structure/segments/5/segment_items", new { name }, token);
+
+        var page = (await _client.SegmentItems.ListProjectSegmentItemsAsync(projectId, 5, 2, 1)).ResponseObject;
+        Assert.Equal("B", Assert.Single(page).Name);
+    }
+
+    [Fact]
     public async Task UploadInSegments_CreateFile_DownloadSameBytes()
     {
         const long projectId = 41;

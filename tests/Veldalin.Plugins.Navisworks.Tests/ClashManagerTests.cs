@@ -184,7 +184,7 @@ public class ClashManagerTests(NavisworksFixture navisworks)
     [Fact]
     public void OrientShowsTheSelectionInPlanAndReverts()
     {
-        var document = ClashDocument.Open();
+        var document = ClashDocument.Open(json => json["models"][0]["root"]["children"][3]["box"] = new JArray(39.8, -0.2, 5, 40.2, 0.2, 5.5));
         PluginHost.SetModelContext(1, 2, 3);
         var before = document.CurrentViewpoint.CreateCopy();
         document.CurrentSelection.CopyFrom(new[] { document.Item("Duct 2") });
@@ -203,6 +203,11 @@ public class ClashManagerTests(NavisworksFixture navisworks)
         Assert.False(orient.IsShowing);
         Assert.Equal(before.Projection, document.CurrentViewpoint.Value.Projection);
         Assert.False(document.Item("Beam 1").Model.RootItem.IsHidden);
+
+        // Given arrow points, the cut still sits at the level above the highest item (Beam 4 at 5 m: L3).
+        orient.OrientFunctions.ShowModelItemInPlan(new ModelItemCollection { document.Item("Beam 4") }, new List<Point3D> { new Point3D(40, 0, 5) });
+        Assert.Contains("\"Distance\":-8", document.ActiveView.GetClippingPlanes());
+        orient.OrientFunctions.RevertToViewpoint();
         PluginHost.ClearModelContext();
     }
 

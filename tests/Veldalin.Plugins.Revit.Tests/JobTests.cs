@@ -118,6 +118,12 @@ public class JobTests
         Assert.True(view.IsSectionBoxActive);
         Assert.Equal(1.5 / 0.3048, view.GetSectionBox().Max.X, 6);
         Assert.Equal(20, view.GetSectionBox().Max.Y);
+
+        // The look-at direction turns the camera where it stands; the position moves it and keeps that direction.
+        await PluginHost.Camera.SetLookAt(1, 0, 0);
+        await PluginHost.Camera.SetPosition(4, 5, 6);
+        Assert.Equal(new[] { 4.0, 5.0, 6.0 }, (await PluginHost.Camera.GetPosition()).ToDoubleArray());
+        Assert.Equal((1.0, 0.0, 0.0), (view.GetOrientation().ForwardDirection.X, view.GetOrientation().ForwardDirection.Y, view.GetOrientation().ForwardDirection.Z));
     }
 
     /// <summary>

@@ -23,26 +23,26 @@ namespace Veldalin.Api.Managers
         /// Creates the register with a POST. The body is serialized as given, so any null handling
         /// follows the converter.
         /// </summary>
-        public Task<IVeldalinResponse<BusinessRegisters>> CreateAsync(BusinessRegisterBody body, long companyId, long vendorId, CancellationToken cancellationToken = default)
+        public Task<IVeldalinResponse<BusinessRegisterBody>> CreateAsync(BusinessRegisterBody body, long companyId, long vendorId, CancellationToken cancellationToken = default)
         {
             var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, $"vendors/{vendorId}/business_register")
                 .Method(RequestMethod.Post)
                 .Payload(Converter.Serialize(body))
                 .CompanyIdParam(companyId);
-            return ToResponseAsync<BusinessRegisters>(request, cancellationToken);
+            return ToResponseAsync<BusinessRegisterBody>(request, cancellationToken);
         }
 
         /// <summary>
         /// Sends a PATCH to the same path as CreateAsync. Only the HTTP method tells an update
         /// apart from a create.
         /// </summary>
-        public Task<IVeldalinResponse<BusinessRegisters>> UpdateAsync(BusinessRegisterBody body, long companyId, long vendorId, CancellationToken cancellationToken = default)
+        public Task<IVeldalinResponse<BusinessRegisterBody>> UpdateAsync(BusinessRegisterBody body, long companyId, long vendorId, CancellationToken cancellationToken = default)
         {
             var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, $"vendors/{vendorId}/business_register")
                 .Method(RequestMethod.Patch)
                 .Payload(Converter.Serialize(body))
                 .CompanyIdParam(companyId);
-            return ToResponseAsync<BusinessRegisters>(request, cancellationToken);
+            return ToResponseAsync<BusinessRegisterBody>(request, cancellationToken);
         }
     }
 }

@@ -10,8 +10,8 @@ namespace Veldalin.Api.Managers
     /// </summary>
     public interface IBusinessRegisters
     {
-        Task<IVeldalinResponse<BusinessRegisters>> CreateAsync(BusinessRegisterBody body, long companyId, long vendorId, CancellationToken cancellationToken = default);
+        Task<IVeldalinResponse<BusinessRegisterBody>> CreateAsync(BusinessRegisterBody body, long companyId, long vendorId, CancellationToken cancellationToken = default);
 
-        Task<IVeldalinResponse<BusinessRegisters>> UpdateAsync(BusinessRegisterBody body, long companyId, long vendorId, CancellationToken cancellationToken = default);
+        Task<IVeldalinResponse<BusinessRegisterBody>> UpdateAsync(BusinessRegisterBody body, long companyId, long vendorId, CancellationToken cancellationToken = default);
     }
 }

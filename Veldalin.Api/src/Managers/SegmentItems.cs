@@ -33,8 +33,8 @@ namespace Veldalin.Api.Managers
         public Task<IVeldalinResponse<IList<SegmentItemResponse>>> ListCompanySegmentItemsAsync(long companyId, long segmentId, int? pageNumber, int? pageSize, CancellationToken cancellationToken = default)
         {
             // The segment item list route is nested under its segment, so both the company id and
-            // the segment id are part of the path and none are sent as query parameters.
-            var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, $"companies/{companyId}/work_breakdown_structure/segments/{segmentId}/segment_items").Method(RequestMethod.Get);
+            // the segment id are part of the path and neither is sent as a query parameter.
+            var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, $"companies/{companyId}/work_breakdown_structure/segments/{segmentId}/segment_items").Method(RequestMethod.Get).PagingParams(pageNumber, pageSize);
 
             return ToResponseAsync<IList<SegmentItemResponse>>(request, cancellationToken);
         }
@@ -46,7 +46,7 @@ namespace Veldalin.Api.Managers
         {
             // This is the same route shape as the company list, rooted at the project. Both ids
             // become path segments.
-            var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, $"projects/{projectId}/work_breakdown_structure/segments/{segmentId}/segment_items").Method(RequestMethod.Get);
+            var request = new VeldalinRequest(Config.VeldalinApiUri, RestVersion.V1_0, $"projects/{projectId}/work_breakdown_structure/segments/{segmentId}/segment_items").Method(RequestMethod.Get).PagingParams(pageNumber, pageSize);
 
             return ToResponseAsync<IList<SegmentItemResponse>>(request, cancellationToken);
         }

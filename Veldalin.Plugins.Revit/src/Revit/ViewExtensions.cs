@@ -108,7 +108,7 @@ internal static class ViewExtensions
     public static void SetViewOrigin(this View3D view, XYZ origin)
     {
         // The current up and view directions are kept, so only the origin moves.
-        using var orientation = new ViewOrientation3D(origin, view.UpDirection, view.ViewDirection);
+        using var orientation = new ViewOrientation3D(origin, view.UpDirection, view.GetOrientation().ForwardDirection);
         view.Document.WithTransaction(
            Strings.TransactionSetViewOrigin,
            () => view.SetOrientation(orientation));

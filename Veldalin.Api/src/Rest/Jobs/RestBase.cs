@@ -77,14 +77,14 @@ namespace Veldalin.Api.Rest.Jobs
         }
 
         /// <summary>
-        /// Async void: failures are caught here and stored in Exception, because no caller can
-        /// await them.
+        /// Blocking send, so the job finishes only once the request has; failures are caught here
+        /// and stored in Exception.
         /// </summary>
-        protected virtual async void Send()
+        protected virtual void Send()
         {
             try
             {
-                using (WebResponse response = await HttpWebRequestShared.SendGetResponseAsync(BuildRequest))
+                using (WebResponse response = HttpWebRequestShared.SendGetResponse(BuildRequest))
                 {
                     // Don't bother reading a response: the result is always uninteresting for REST,
                     // and calling GetResponseStream() drains a chunked transfer (all 0x0-terminated 

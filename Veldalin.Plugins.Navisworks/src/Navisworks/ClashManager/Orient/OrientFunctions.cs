@@ -170,18 +170,17 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Orient
 
             foreach (var item in SelectedItems)
             {
-                // When arrow points are supplied, no per-item arrows are made and no clip centre
-                // is found, so autoSection cuts above the default origin point.
+                var boundingBox = item.BoundingBox();
+
+                if (boundingBox.Max.Z > maxZ)
+                {
+                    maxZ = boundingBox.Max.Z;
+                    centerOfElementWithMaxZ = boundingBox.Center;
+                }
+
+                // When arrow points are supplied, no per-item arrows are made.
                 if (overrideArrowPoints == null)
                 {
-                    var boundingBox = item.BoundingBox();
-
-                    if (boundingBox.Max.Z > maxZ)
-                    {
-                        maxZ = boundingBox.Max.Z;
-                        centerOfElementWithMaxZ = boundingBox.Center;
-                    }
-                    
                     Arrows.Add(new Arrow(item.BoundingBox().Center, activeView));
 
                 }
