@@ -123,7 +123,8 @@ public class JobTests
         await PluginHost.Camera.SetLookAt(1, 0, 0);
         await PluginHost.Camera.SetPosition(4, 5, 6);
         Assert.Equal(new[] { 4.0, 5.0, 6.0 }, (await PluginHost.Camera.GetPosition()).ToDoubleArray());
-        Assert.Equal((1.0, 0.0, 0.0), (view.GetOrientation().ForwardDirection.X, view.GetOrientation().ForwardDirection.Y, view.GetOrientation().ForwardDirection.Z));
+        var forward = view.GetOrientation().ForwardDirection;
+        Assert.Equal((1.0, 0.0, 0.0), (forward.X, forward.Y, forward.Z));
     }
 
     /// <summary>

@@ -181,7 +181,7 @@ namespace Veldalin.Plugins.Navisworks.ClashManager.Orient
                 // When arrow points are supplied, no per-item arrows are made.
                 if (overrideArrowPoints == null)
                 {
-                    Arrows.Add(new Arrow(item.BoundingBox().Center, activeView));
+                    Arrows.Add(new Arrow(boundingBox.Center, activeView));
 
                 }
 
